@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Spring.Data.NHibernate;
+using System.Data.SqlClient;
+using System.Data;
+using QUAROREX.Dao.Base;
+using QUAROREX.Dao.IDao;
+using QUAROREX.Model;
+using System.Data.Common;
+using NHibernate;
+namespace QUAROREX.Dao.Dao
+{
+	public class PositionsDao : BaseDao<Positions>, IPositionsDao
+	{
+		/// <summary>
+		/// SQL通用查询 返回list
+		/// </summary>
+		/// <param name="sql"></param>
+		/// <returns></returns>
+		public IList getPositions(string sql)
+		{
+			IList list = new ArrayList();
+
+			list = HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
+			return list;
+		}
+		/// <summary>
+		/// 获取未删除的记录
+		/// </summary>
+		/// <returns></returns>
+		public IList getRootPositions()
+		{
+			var hql = @"FROM Positions WHERE  DelFlag=0";
+			return HibernateTemplate.Find(hql);
+		}
+        /// <summary>
+        /// 返回二维数组
+        /// </summary>
+        /// <param name="sql"></param>
+        /// <returns></returns>
+        public DataSet getPositionsToDataTable(string sql)
+		{
+
+			var session = HibernateTemplate.SessionFactory.OpenSession();
+			DataSet ds = new DataSet();
+			ITransaction transaction = null;
+			try
+			{
+				SqlDataAdapter orders = new SqlDataAdapter(sql, (SqlConnection)session.Connection);
+				orders.Fill(ds);
+			}
+			catch (Exception ex)
+			{
+				if (transaction != null)
+				{
+					transaction.Rollback();
+				}
+				throw ex;
+
+			}
+			finally
+			{
+				if (session != null)
+				{
+					session.Close();
+				}
+			}
+			return ds;
+		}
+
+
+	}
+}

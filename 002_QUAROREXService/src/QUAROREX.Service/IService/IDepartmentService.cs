@@ -1,0 +1,20 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using QUAROREX.Dao.Base;
+using QUAROREX.Dao.Dao;
+using QUAROREX.Model;
+using QUAROREX.Service.IService;
+
+namespace QUAROREX.Service.IService
+{
+    public interface IDepartmentService : IBaseService<Department>
+    {
+        IList getDepartments(string sql);
+        IList getRootDepartments();
+
+
+        DataSet getDepartmentsToDataTable(string sql);
+
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using QUAROREX.Dao.Base;
+using QUAROREX.Dao.Dao;
+using QUAROREX.Model;
+using QUAROREX.Service.IService;
+
+namespace QUAROREX.Service.IService
+{
+    public interface IMenuRoleService : IBaseService<MenuRole>
+    {
+        IList getMenuRoles(string sql);
+        IList getRootMenuRoles();
+
+
+        DataSet getMenuRolesToDataTable(string sql);
+
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using QUAROREX.Dao.Base;
+using QUAROREX.Dao.Dao;
+using QUAROREX.Model;
+using QUAROREX.Service.IService;
+
+namespace QUAROREX.Service.IService
+{
+    public interface IMenuService : IBaseService<Menu>
+    {
+        IList getMenus(string sql);
+        IList getRootMenus();
+
+
+        DataSet getMenusToDataTable(string sql);
+    }
+}

@@ -1,0 +1,580 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using QUAROREX.Service.IService;
+using QUAROREX.Model;
+using QUAROREX.Tool;
+using System.Collections;
+using System.IO;
+using System.Data;
+using log4net;
+namespace QUAROREX.WebSite.Controllers
+{
+    public class WorkFlowController : Controller
+    {
+        private IWorkFlowService workFlowService;
+
+        public IWorkFlowService WorkFlowService
+        {
+            get { return workFlowService; }
+            set { workFlowService = value; }
+        }
+
+        private IWorkFlowTypeService workFlowTypeService;
+
+        public IWorkFlowTypeService WorkFlowTypeService
+        {
+            get { return workFlowTypeService; }
+            set { workFlowTypeService = value; }
+        }
+
+        private IWorkFlowApproveService workFlowApproveService;
+
+        public IWorkFlowApproveService WorkFlowApproveService
+        {
+            get { return workFlowApproveService; }
+            set { workFlowApproveService = value; }
+        }
+
+        private IWorkFormService workFormService;
+
+        public IWorkFormService WorkFormService
+        {
+            get { return workFormService; }
+            set { workFormService = value; }
+        }
+
+        //WorkFlow
+        public void Print()
+        {
+            try
+            {
+                string datetime = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string file = Server.MapPath("~/File/WorkFlow_Temp_XLS" + datetime + ".xlsx");
+                DataTable dt = new DataTable();
+                string Hql = "select * from WorkFlow WHERE DelFlag=0";
+                dt = WorkFlowService.getWorkFlowsToDataTable(Hql).Tables[0];
+                ExcelHelper.x2007.TableToExcelForXLSX(dt, file);
+                downloadfile(file);
+            }
+            catch (Exception e)
+            {
+                log.Error("导出WorkFlow数据错误:" + e.Message);
+            }
+        }
+
+
+        //log记录
+        ILog log = log4net.LogManager.GetLogger(typeof(WorkFlowController));
+
+        // GET: /WorkFlow/
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+        // GET: /WorkFlow/Update/5
+
+        public ActionResult Update(string ID, String type)
+        {
+            ViewData["ID"] = ID;
+            ViewData["type"] = type;
+
+            WorkFlow workFlow = new WorkFlow();
+            WorkFlowType workFlowType = new WorkFlowType();
+            WorkForm workForm = new WorkForm();
+            if (ID != "")
+            {
+                try
+                {
+                    workFlow = this.WorkFlowService.Get(Convert.ToInt32(ID));
+                    workFlowType = workFlow.WorkFlowType;
+                    workForm = workFlow.WorkForm;
+                }
+                catch (Exception ex)
+                {
+                    workFlow.ID = 0;
+                }
+
+            }
+            else
+            {
+                workFlow.ID = 0;
+            }
+            ViewData["workFlow"] = workFlow;
+            ViewData["WorkFlowType"] = workFlowType;
+            ViewData["WorkForm"] = workForm;
+
+            return View();
+        }
+
+        //根据根回流程定义
+        public string getRootWorkFlows()
+        {
+            string str = "{Rows:[";
+            IList workFlowRoles = this.WorkFlowService.getRootWorkFlows();
+            str += this.childWorkFlows(workFlowRoles);
+            str += "]}";
+            return str;
+        }
+
+        //获取子流程定义
+        public string childWorkFlows(IList workFlowRoles)
+        {
+            string str = "";
+            for (int i = 0; i < workFlowRoles.Count; i++)
+            {
+                WorkFlow wf = (WorkFlow)workFlowRoles[i];
+                if (!wf.DelFlag)
+                {
+                    string st = "{";
+                    st += "ID:" + wf.ID + ",";
+                    st += "Name:'" + wf.Name + "',";
+                    if (wf.WorkFlowType != null)
+                        st += "WorkFlowType:'" + wf.WorkFlowType.Name + "',";
+                    st += "description:'" + wf.description + "',";
+                    if (wf.Status)
+                        st += "Status:'已发布',";
+                    else
+                        st += "Status:'未发布',";
+
+                    if (wf.version > 0)
+                    {
+                        st += "version:'" + wf.version + "',";
+                    }
+                    else
+                    {
+                        st += "version:'未设置',";
+                    }
+                    st += "Remarks:'" + wf.Remarks + "',";
+                    String isDel = "0";
+                    if (wf.DelFlag)
+                        isDel = "1";
+                    st += "DelFlag:'" + isDel + "'";
+                    st += "}";
+                    str += st;
+                    if (i < workFlowRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        // Post: /WorkFlow/Save
+
+        public JsonResult Save(WorkFlow workFlow)
+        {
+            WorkFlow wf = new WorkFlow();
+            try
+            {
+                if (workFlow.ID > 0)
+                {
+                    wf = this.WorkFlowService.Get(workFlow.ID);
+                    wf.Name = workFlow.Name;
+                    wf.description = workFlow.description;
+                    wf.Remarks = workFlow.Remarks;
+                    wf.DelFlag = workFlow.DelFlag;
+                    wf.WorkFlowType = this.WorkFlowTypeService.Get(workFlow.WorkFlowTypeID);
+                    wf.WorkFlowTypeID = workFlow.WorkFlowTypeID;
+                    wf.WorkFormID = workFlow.WorkFormID;
+                    wf.WorkForm = this.WorkFormService.Get(workFlow.WorkFormID);
+                }
+                else
+                {
+                    wf = workFlow;
+                    wf.WorkFlowType = this.WorkFlowTypeService.Get(workFlow.WorkFlowTypeID);
+                    wf.WorkFlowTypeID = workFlow.WorkFlowTypeID;
+                }
+                this.WorkFlowService.SaveOrUpdate(wf);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = true;
+                result.Message = "成功";
+                result.ReturnUrl = "";
+                return Json(result);
+            }
+            catch (Exception ex)
+            {
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = ex.Message;
+                result.ReturnUrl = "";
+                return Json(result);
+            }
+        }
+
+        // Dowfilename
+
+        public void downloadfile(string s_path)
+        {
+            System.IO.FileInfo FileInfo = new System.IO.FileInfo(s_path);
+            HttpContext.Response.ContentType = "application/ms-download";
+            HttpContext.Response.Clear();
+            HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
+            HttpContext.Response.Charset = "utf-8";
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(FileInfo.Name, System.Text.Encoding.UTF8));
+            HttpContext.Response.AddHeader("Content-Length", FileInfo.Length.ToString());
+            HttpContext.Response.WriteFile(FileInfo.FullName);
+            HttpContext.Response.Flush();
+            HttpContext.Response.Clear();
+            HttpContext.Response.End();
+        }
+
+        //根据分类获取
+
+        public string getWorkFlowsByWorkFlowType(string ID)
+        {
+            if ("".Equals(ID))
+            {
+                return "";
+            }
+            WorkFlowType WorkFlowType = this.WorkFlowTypeService.Get(Convert.ToInt32(ID));
+            if (WorkFlowType != null)
+                return childWorkFlowType(WorkFlowType);
+            return "";
+        }
+        public string childWorkFlowType(WorkFlowType dp)
+        {
+            string str = "{Rows:[";
+            if (dp != null)
+            {
+                if (dp.WorkFlows.Count > 0)
+                {
+                    str += childWorkFlowsD(dp.WorkFlows);
+                }
+            }
+            str += "]}";
+            return str;
+        }
+
+        //分类子
+        public string childWorkFlowsD(IList<WorkFlow> userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkFlow user = userRoles[i];
+                if (!user.DelFlag)
+                {
+                    string st = "{";
+                    st += "ID:" + user.ID + ",";
+                    st += "Name:'" + user.Name + "',";
+                    st += "description:'" + user.description + "',";
+                    if (user.Status)
+                        st += "Status:'已发布',";
+                    else
+                        st += "Status:'未发布',";
+                    if (user.version > 0)
+                    {
+                        st += "version:'" + user.version + "',";
+                    }
+                    else
+                    {
+                        st += "version:'未设置',";
+                    }
+                    st += "Remarks:'" + user.Remarks + "',";
+                    if (user.WorkFlowType != null)
+                    {
+                        st += "WorkFlowType:'" + user.WorkFlowType.Name + "',";
+                    }
+                    String isDel = "0";
+                    if (user.DelFlag)
+                        isDel = "1";
+                    st += "DelFlag:'" + isDel + "'";
+                    st += "}";
+                    str += st;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        // 根据根回流程分类
+
+        public string getRootWorkFlowTypes()
+        {
+            string str = "{Rows:[";
+            IList userRoles = this.WorkFlowTypeService.getRootWorkFlowTypes();
+            str += this.childWorkFlowTypes(userRoles);
+            str += "]}";
+            return str;
+        }
+
+        //获取流程分类
+        public string childWorkFlowTypes(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkFlowType user = (WorkFlowType)userRoles[i];
+                if (!user.DelFlag)
+                {
+                    string st = "{";
+                    st += "ID:" + user.ID + ",";
+                    st += "Name:'" + user.Name + "',";
+                    st += "description:'" + user.description + "',";
+                    st += "Remarks:'" + user.Remarks + "',";
+                    String isDel = "0";
+                    if (user.DelFlag)
+                        isDel = "1";
+                    st += "DelFlag:'" + isDel + "'";
+                    st += "}";
+                    str += st;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+
+        // 发布流程
+
+        public JsonResult publishWorkFlow(string ID)
+        {
+            WorkFlow wf = this.WorkFlowService.Get(Convert.ToInt32(ID));
+            if (wf != null)
+            {
+                if (wf.Status)
+                {
+                    wf.Status = false;
+                }
+                else
+                {
+                    wf.Status = true;
+                }
+                try
+                {
+                    this.WorkFlowService.SaveOrUpdate(wf);
+                    LoginResultDTO result = new LoginResultDTO();
+                    result.Success = true;
+                    result.Message = "成功";
+                    result.ReturnUrl = "";
+                    return Json(result);
+                }
+                catch (Exception ex)
+                {
+                    LoginResultDTO result = new LoginResultDTO();
+                    result.Success = false;
+                    result.Message = "失败:" + ex.Message;
+                    result.ReturnUrl = "";
+                    return Json(result);
+                }
+            }
+            else
+            {
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = "ID为[" + ID + "]的流程不存在";
+                result.ReturnUrl = "";
+                return Json(result);
+            }
+        }
+
+
+        //根据工作表单查询
+
+        public string getWorkFlowsByWorkForm(string ID)
+        {
+            if ("".Equals(ID))
+            {
+                return "";
+            }
+            WorkForm WF = this.WorkFormService.Get(Convert.ToInt32(ID));
+            if (WF != null)
+                return childWorkForm(WF);
+            return "";
+        }
+        public string childWorkForm(WorkForm dp)
+        {
+            string str = "{Rows:[";
+            if (dp != null)
+            {
+                if (dp.WorkFlows.Count > 0)
+                {
+                    str += childWorkFlows(dp.WorkFlows);
+                }
+            }
+            str += "]}";
+            return str;
+        }
+        //表单子流程
+        public string childWorkFlows(IList<WorkFlow> userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkFlow user = userRoles[i];
+                if (!user.DelFlag)
+                {
+                    string st = "{";
+                    st += "ID:" + user.ID + ",";
+                    st += "Name:'" + user.Name + "',";
+                    st += "description:'" + user.description + "',";
+                    st += "Remarks:'" + user.Remarks + "',";
+                    if (user.WorkForm != null)
+                    {
+                        st += "WorkForm:'" + user.WorkForm.Name + "',";
+                    }
+                    String isDel = "0";
+                    if (user.DelFlag)
+                        isDel = "1";
+                    st += "DelFlag:'" + isDel + "'";
+                    st += "}";
+                    str += st;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        /**************
+         * 根据工作表单查询
+         * */
+        public string getRootWorkForms()
+        {
+            string str = "{Rows:[";
+            IList userRoles = this.WorkFormService.getRootWorkForms();
+            str += this.childWorkForms(userRoles);
+            str += "]}";
+            return str;
+        }
+
+        //获取表单
+        public string childWorkForms(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkForm user = (WorkForm)userRoles[i];
+                if (!user.DelFlag)
+                {
+                    string st = "{";
+                    st += "ID:" + user.ID + ",";
+                    st += "Name:'" + user.Name + "',";
+                    st += "description:'" + user.description + "',";
+                    st += "Remarks:'" + user.Remarks + "',";
+                    String isDel = "0";
+                    if (user.DelFlag)
+                        isDel = "1";
+                    st += "DelFlag:'" + isDel + "'";
+                    st += "}";
+                    str += st;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+
+
+        /**************
+         * 我的工作流后台方法
+         * 
+         * */
+
+        //我的流程
+
+        public ActionResult MyFlow()
+        {
+            IList WorkFlowTypes = new ArrayList();
+            WorkFlowTypes = this.WorkFlowTypeService.FindIListTByHql("FROM WorkFlowType WHERE DelFlag=0");
+            ViewData["WorkFlowType"] = WorkFlowTypes;
+            return View();
+        }
+
+        //显示WorkFlow分类
+        public ActionResult ShowMyFlow()
+        {
+            string Hql = "";
+            IList iList = new ArrayList();
+            HttpCookie user = ((HttpCookie)Request.Cookies["User"]);
+            long userId;
+            if (user != null && long.TryParse(user["ID"], out userId))
+            {
+                //根据用户查询
+                string str = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
+                    "c.Name Name_,d.Name type_,c.ID WorkFlowID_,a.WorkFlowInfoID from WorkFlowApprove a inner join WorkFlowInfo b on " +
+                    "a.WorkFlowInfoID=b.ID inner join WorkFlow c on b.WorkFlowID=c.ID inner join WorkFlowType d " +
+                    "on c.WorkFlowTypeID=d.id where  a.DelFlag=0 and (a.SubUserID=" + userId + " or a.RegUserID=" + userId + ")";
+                iList = this.WorkFlowApproveService.FindIListTBySql(str);
+                if (iList.Count > 0)
+                    Hql = getWorkFlowsStrBySql(iList);
+            }
+            ViewData["WorkFlowStr"] = Hql;
+            return View();
+        }
+
+        //显示查询所有工作流信息
+
+        public ActionResult ShowAllFlows()
+        {
+            string Hql = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
+                    "c.Name Name_,d.Name type_,c.ID WorkFlowID_,a.WorkFlowInfoID from WorkFlowApprove a inner join WorkFlowInfo b on " +
+                    "a.WorkFlowInfoID=b.ID inner join WorkFlow c on b.WorkFlowID=c.ID inner join WorkFlowType d " +
+                    "on c.WorkFlowTypeID=d.id where  a.DelFlag=0 ";
+            IList iList = new ArrayList();
+            iList = this.WorkFlowApproveService.FindIListTBySql(Hql);
+            string list = "";
+            if (iList.Count > 0)
+                list = getWorkFlowsStrBySql(iList);
+            ViewData["WorkFlowStr"] = list;
+            return View();
+        }
+
+        //根据SQL的信息返回字符串
+        public string getWorkFlowsStrBySql(IList list)
+        {
+            string str = "{Rows:[";
+            str += childWorkFlowsStrBySql(list);
+            str += "]}";
+            return str;
+        }
+
+        //根据SQL的信息返回字符串
+        public string childWorkFlowsStrBySql(IList list)
+        {
+            string str = "";
+            foreach (object[] objs in list)
+            {
+                IList list2 = new ArrayList();
+                list2 = this.WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove w WHERE w.DataID='" + ((String)objs[4] ?? "").Replace("'", "''") + "' " +
+                "order by cast(w.ID as int) desc ");
+                if (list2.Count > 0)
+                {
+                    WorkFlowApprove app = (WorkFlowApprove)list2[0];
+                    string st = "{";
+                    st += "OverFlag_:'" + ((bool)objs[0] ? "结束" : "办理中") + "',";
+                    st += "BeginTime_:'" + objs[1] + "',";
+                    st += "EndTime_:'" + objs[2] + "',";
+                    st += "Title_:'" + objs[3] + "',";
+                    st += "DataID_:'" + objs[4] + "',";
+                    st += "Name_:'" + objs[5] + "',";
+                    st += "type_:'" + objs[6] + "',";
+                    st += "WorkFlowID_:'" + objs[7] + "',";
+                    st += "WorkFlowInfoID:'" + objs[8] + "',";
+                    st += "ID_:'" + app.ID + "'";
+                    st += "}";
+                    str += st;
+                    str += ",";
+                }
+            }
+            str = str.Substring(0, str.Length - 1);
+            return str;
+        }
+    }
+}

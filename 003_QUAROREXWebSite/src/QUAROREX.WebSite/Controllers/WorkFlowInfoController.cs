@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Collections;
+using QUAROREX.Service.IService;
+using QUAROREX.Model;
+using System.IO;
+using System.Data;
+using System.Data.SqlClient;
+using QUAROREX.Tool;
+
+namespace QUAROREX.WebSite.Controllers
+{
+    public class WorkFlowInfoController : Controller
+    {
+        private IWorkFlowInfoService m_WorkFlowInfoService;
+        private IWorkFlowService m_WorkFlowService;
+        private log4net.ILog log = log4net.LogManager.GetLogger(typeof(WorkFlowInfoController));
+
+        public IWorkFlowInfoService WorkFlowInfoService
+        {
+            get { return m_WorkFlowInfoService; }
+            set { m_WorkFlowInfoService = value; }
+        }
+
+
+
+        public IWorkFlowService WorkFlowService
+        {
+            get { return m_WorkFlowService; }
+            set { m_WorkFlowService = value; }
+        }
+
+        public void Print()
+        {
+            try
+            {
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
+                                    + new Random(DateTime.Now.Second).Next(10000); //出来结果的前半部分
+                string path = Server.MapPath("~/File/" + "WorkFlowInfo" + "_"
+                            + "Temp_XLS" + fileNameXLS + ".xlsx");
+                DataTable myTable = new DataTable();
+                string StrSql = "select * from WorkFlowInfo WHERE DelFlag=0";
+                myTable = WorkFlowInfoService.FindIDataSetTBySql(StrSql).Tables[0];
+                ExcelHelper.x2007.TableToExcelForXLSX(myTable, path);
+                downloadfile(path);
+            }
+            catch (Exception e)
+            {
+                log.Error("导出WorkFlowInfo数据错误:" + e.Message);
+            }
+        }
+
+        /*------------------------------------------流程参数-------------------------------------------*/
+        public ActionResult Index(String WorkFlowID, String version)
+        {
+
+            this.ViewData["WorkFlowID"] = WorkFlowID;
+            this.ViewData["version"] = version;
+            return View();
+        }
+        public ActionResult Update(String ID, String type, String WorkFlowID)
+        {
+            ViewData["ID"] = ID;
+            ViewData["type"] = type;
+            ViewData["WorkFlowID"] = WorkFlowID;
+            WorkFlowInfo wi = new WorkFlowInfo();
+            if (ID != "")
+            {
+                try
+                {
+                    wi = WorkFlowInfoService.Get(Convert.ToInt32(ID));
+                }
+                catch (Exception e)
+                {
+                    wi.ID = 0;
+                }
+            }
+            else
+            {
+                wi.ID = 0;
+            }
+            ViewData["workFlowInfo"] = wi;
+            return View();
+        }
+        public string getRootWorkFlowInfos(String WorkFlowID, String version)
+        {
+            string output = "{Rows:[";
+            int workFlowId;
+            int.TryParse(WorkFlowID, out workFlowId);
+            IList taskInstances = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo WHERE  DelFlag=0 AND WorkFlowID=" + workFlowId);
+            output += childWorkFlowInfos(taskInstances, version);
+            output += "]}";
+            return output;
+        }
+        public string childWorkFlowInfos(IList workFlowInfoRoles, String version)
+        {
+            string output = "";
+            for (int i = 0; i < workFlowInfoRoles.Count; i++)
+            {
+                WorkFlowInfo workFlowInfo = (WorkFlowInfo)workFlowInfoRoles[i];
+                if (!workFlowInfo.DelFlag)
+                {
+                    string json = "{";
+                    json += "ID:" + workFlowInfo.ID + ",";
+                    json += "Name:'" + workFlowInfo.Name + "',";
+                    if (workFlowInfo.WorkFlow != null)
+                        json += "WorkFlow:'" + workFlowInfo.WorkFlow.Name + "',";
+                    json += "description:'" + workFlowInfo.description + "',";
+                    if (version.Equals(workFlowInfo.version.ToString()))
+                        json += "version:'" + workFlowInfo.version + "[使用中]',";
+                    else
+                        json += "version:'" + workFlowInfo.version + "',";
+                    json += "Remarks:'" + workFlowInfo.Remarks + "',";
+                    string DelFlag = "0";
+                    if (workFlowInfo.DelFlag)
+                        DelFlag = "1";
+                    json += "DelFlag:'" + DelFlag + "'";
+                    json += "}";
+
+                    output += json;
+                    if (i < workFlowInfoRoles.Count - 1)
+                    {
+                        output += ",";
+                    }
+                }
+            }
+            return output;
+        }
+
+        public JsonResult Save(WorkFlowInfo workFlowInfo)
+        {
+            WorkFlowInfo wi = new WorkFlowInfo();
+            try
+            {
+                if (workFlowInfo.ID > 0)
+                {
+                    wi = WorkFlowInfoService.Get(workFlowInfo.ID);
+                    wi.Name = workFlowInfo.Name;
+                    wi.description = workFlowInfo.description;
+                    wi.Remarks = workFlowInfo.Remarks;
+                    wi.DelFlag = workFlowInfo.DelFlag;
+                }
+                else
+                {
+                    wi = workFlowInfo;
+                    wi.WorkFlow = WorkFlowService.Get(wi.WorkFlowID);
+                    int version = 1;
+                    String StrSql = "";
+                    if (workFlowInfo.WorkFlowID == 0)
+                        StrSql = "SELECT TOP 1 id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID IS NULL AND PID IS NULL ORDER BY version desc";
+                    else
+                        StrSql = "SELECT TOP 1 id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID =" + workFlowInfo.WorkFlowID
+                               + " AND PID IS NULL ORDER BY version desc";
+                    IList list = new ArrayList();
+                    list = WorkFlowService.FindIListTBySql(StrSql);
+                    if (list.Count > 0)
+                    {
+                        object[] o = (object[])list[0];
+                        version = (Int32)o[1] + 1;
+                    }
+                    wi.version = version;
+                }
+                WorkFlowInfoService.SaveOrUpdate(wi);
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = true;
+                LoginResultDTO1.Message = "成功";
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+            catch (Exception ext1)
+            {
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = false;
+                LoginResultDTO1.Message = ext1.Message;
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+
+        }
+        public void downloadfile(string s_path)
+        {
+
+            FileInfo TheFile = new FileInfo(s_path);
+            HttpContext.Response.ContentType = "application/ms-download";
+            HttpContext.Response.Clear();
+            HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
+            HttpContext.Response.Charset = "utf-8";
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + System.Web.HttpUtility.UrlEncode(TheFile.Name, System.Text.Encoding.UTF8));
+            //增加文件头
+            HttpContext.Response.AddHeader("Content-Length", TheFile.Length.ToString());
+            //写文件
+            HttpContext.Response.WriteFile(TheFile.FullName);
+            HttpContext.Response.Flush();
+            HttpContext.Response.Clear();
+            HttpContext.Response.End();
+        }
+
+        //---------------------------编辑界面----------------------------
+        public string getWorkFlowInfosByWorkFlow(string ID)
+        {
+            if ("".Equals(ID))
+            {
+                return "";
+            }
+            WorkFlow dp = WorkFlowService.Get(Convert.ToInt32(ID));
+            if (dp != null)
+                return childWorkFlow(dp);
+            else
+                return "";
+        }
+        public string childWorkFlow(QUAROREX.Model.WorkFlow dp)
+        {
+            string output = "{Rows:[";
+            if (dp != null)
+            {
+                if (dp.WorkFlowInfos.Count > 0)
+                {
+                    output += childWorkFlowInfosD(dp.WorkFlowInfos);
+                }
+            }
+            output += "]}";
+            return output;
+        }
+        public string childWorkFlowInfosD(IList<WorkFlowInfo> userRoles)
+        {
+            string output = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkFlowInfo workFlowInfo = userRoles[i];
+                if (!workFlowInfo.DelFlag)
+                {
+                    string json = "{";
+                    json += "ID:" + workFlowInfo.ID + ",";
+                    json += "Name:'" + workFlowInfo.Name + "'," +
+                            "description:'" + workFlowInfo.description + "'," +
+                            "Remarks:'" + workFlowInfo.Remarks + "',";
+                    if (workFlowInfo.WorkFlow != null)
+                    {
+                        json += "WorkFlow:'" + workFlowInfo.WorkFlow.Name + "',";
+                    }
+                    string DelFlag = "0";
+                    if (workFlowInfo.DelFlag)
+                        DelFlag = "1";
+                    json += "DelFlag:'" + DelFlag + "'";
+
+                    json += "}";
+
+                    output += json;
+                    if (i < userRoles.Count - 1)
+                    {
+                        output += ",";
+                    }
+                }
+            }
+            return output;
+        }
+
+        //---------------------------发布界面----------------------------
+
+        public string getRootWorkFlows(String WorkFlowID)
+        {
+            string output = "{Rows:[";
+            int workFlowId;
+            int.TryParse(WorkFlowID, out workFlowId);
+            IList taskInstances = WorkFlowService.FindIListTByHql("FROM WorkFlow WHERE  DelFlag=0 AND ID=" + workFlowId);
+            output += childWorkFlows(taskInstances);
+            output += "]}";
+            return output;
+        }
+
+        public string childWorkFlows(IList userRoles)
+        {
+            string output = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                WorkFlow workFlow = (WorkFlow)userRoles[i];
+                if (!workFlow.DelFlag)
+                {
+                    string json = "{";
+                    json += "ID:" + workFlow.ID + ",";
+                    json += "Name:'" + workFlow.Name + "'," +
+                            "description:'" + workFlow.description + "'," +
+                            "Remarks:'" + workFlow.Remarks + "',";
+                    string DelFlag = "0";
+                    if (workFlow.DelFlag)
+                        DelFlag = "1";
+                    json += "DelFlag:'" + DelFlag + "'";
+
+                    json += "}";
+
+                    output += json;
+                    if (i < userRoles.Count - 1)
+                    {
+                        output += ",";
+                    }
+                }
+            }
+            return output;
+        }
+        public JsonResult publishWorkFlowInfo(string ID)
+        {
+            WorkFlowInfo workFlowInfo = WorkFlowInfoService.Get(Convert.ToInt32(ID));
+            WorkFlow workFlow = workFlowInfo.WorkFlow;
+            if (workFlow != null)
+            {
+                workFlow.version = workFlowInfo.version;
+                try
+                {
+                    WorkFlowService.SaveOrUpdate(workFlow);
+                    LoginResultDTO LoginResultDTO = new LoginResultDTO();
+                    LoginResultDTO.Success = true;
+                    LoginResultDTO.Message = "成功";
+                    LoginResultDTO.ReturnUrl = "";
+                    return Json(LoginResultDTO);
+                }
+                catch (Exception e)
+                {
+                    LoginResultDTO LoginResultDTO = new LoginResultDTO();
+                    LoginResultDTO.Success = false;
+                    LoginResultDTO.Message = "失败:" + e.Message;
+                    LoginResultDTO.ReturnUrl = "";
+                    return Json(LoginResultDTO);
+                }
+            }
+            else
+            {
+                LoginResultDTO LoginResultDTO = new LoginResultDTO();
+                LoginResultDTO.Success = false;
+                LoginResultDTO.Message = "ID为[" + ID + "]的流程不存在";
+                LoginResultDTO.ReturnUrl = "";
+                return Json(LoginResultDTO);
+            }
+        }
+    }
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Collections;
+using QUAROREX.Service.IService;
+using QUAROREX.Model;
+using System.IO;
+using System.Data;
+using QUAROREX.Tool;
+
+namespace QUAROREX.WebSite.Controllers
+{
+    public class WorkFlowTypeController : Controller
+    {
+        private IWorkFlowTypeService m_WorkFlowTypeService;
+        private log4net.ILog log = log4net.LogManager.GetLogger(typeof(WorkFlowTypeController));
+
+        public IWorkFlowTypeService WorkFlowTypeService
+        {
+            get { return m_WorkFlowTypeService; }
+            set { m_WorkFlowTypeService = value; }
+        }
+
+        public string GetWorkFlowTypes()
+        {
+            string output = "";
+            string selSql = " select ID id,0 pid,isnull(Name,'') text from WorkFlowType where delflag=0 ";
+            IList list = WorkFlowTypeService.getWorkFlowTypes(selSql);
+            object[] o;
+            if (list.Count > 0)
+            {
+                output = "[";
+                foreach (object tmp in list)
+                {
+                    o = (object[])tmp;
+
+                    output += "{";
+                    output += "id:" + (Int32)o[0] + ",";
+                    output += "pid:" + (Int32)o[1] + ",";
+                    output += "text:'" + (string)o[2] + "',";
+
+                    output += "},";
+                }
+
+                output = output.Substring(0, (output.Length - 1));
+                output += "]";
+            }
+            return output;
+        }
+
+        public void Print()
+        {
+            try
+            {
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
+                                   + new Random(DateTime.Now.Second).Next(10000);
+                string path = Server.MapPath("~/File/" + "WorkFlowType" + "_"
+                            + "Temp_XLS" + fileNameXLS + ".xlsx");
+                DataTable myTable = new DataTable();
+                string StrSql = "select * from WorkFlowType WHERE DelFlag=0";
+                myTable = WorkFlowTypeService.getWorkFlowTypesToDataTable(StrSql).Tables[0];
+                ExcelHelper.x2007.TableToExcelForXLSX(myTable, path);
+                downloadfile(path);
+            }
+            catch (Exception e)
+            {
+                log.Error("导出WorkFlowType数据错误:" + e.Message);
+            }
+        }
+
+        /*------------------------------------------流程类型-------------------------------------------*/
+        public ActionResult Index()
+        {
+            return View();
+        }
+        public ActionResult Update(String ID, String type)
+        {
+            ViewData["ID"] = ID;
+            ViewData["type"] = type;
+            WorkFlowType wt = new WorkFlowType();
+            if (ID != "")
+            {
+                try
+                {
+                    wt = WorkFlowTypeService.Get(Convert.ToInt32(ID));
+                }
+                catch (Exception)
+                {
+                    wt.ID = 0;
+                }
+            }
+            else
+            {
+                wt.ID = 0;
+            }
+            ViewData["workFlowType"] = wt;
+            return View();
+        }
+        public string getRootWorkFlowTypes()
+        {
+            string output = "{Rows:[";
+            IList taskInstances = WorkFlowTypeService.getRootWorkFlowTypes();
+            output += childWorkFlowTypes(taskInstances);
+            output += "]}";
+            return output;
+        }
+        public string childWorkFlowTypes(IList workFlowTypeRoles)
+        {
+            string output = "";
+            for (int i = 0; i < workFlowTypeRoles.Count; i++)
+            {
+                WorkFlowType workFlowType = (WorkFlowType)workFlowTypeRoles[i];
+                if (!workFlowType.DelFlag)
+                {
+                    string json = "{";
+                    json += "ID:" + workFlowType.ID + ",";
+                    json += "Name:'" + workFlowType.Name + "'," +
+                            "description:'" + workFlowType.description + "'," +
+                            "Remarks:'" + workFlowType.Remarks + "'," +
+                            "ImgUrl:'" + workFlowType.ImgUrl + "',";
+
+                    string DelFlag = "0";
+                    if (workFlowType.DelFlag)
+                        DelFlag = "1";
+                    json += "DelFlag:'" + DelFlag + "'";
+
+                    json += "}";
+
+                    output += json;
+                    if (i < workFlowTypeRoles.Count - 1)
+                    {
+                        output += ",";
+                    }
+                }
+            }
+            return output;
+        }
+
+        public JsonResult Save(WorkFlowType workFlowType)
+        {
+            WorkFlowType wt = new WorkFlowType();
+            try
+            {
+                if (workFlowType.ID > 0)
+                {
+                    wt = WorkFlowTypeService.Get(workFlowType.ID);
+                    if (workFlowType.DelFlag)
+                    {
+                        if (wt.WorkFlows.Count > 0)
+                        {
+                            LoginResultDTO LoginResultDTO = new LoginResultDTO();
+                            LoginResultDTO.Success = false;
+                            LoginResultDTO.Message = "尚有流程在使用该类型，不能删除";
+                            LoginResultDTO.ReturnUrl = "";
+                            return Json(LoginResultDTO);
+                        }
+                    }
+                    wt.Name = workFlowType.Name;
+                    wt.ImgUrl = workFlowType.ImgUrl;
+                    wt.description = workFlowType.description;
+                    wt.Remarks = workFlowType.Remarks;
+                    wt.DelFlag = workFlowType.DelFlag;
+                }
+                else
+                {
+                    wt = workFlowType;
+                }
+                WorkFlowTypeService.SaveOrUpdate(wt);
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = true;
+                LoginResultDTO1.Message = "成功";
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+            catch (Exception ext1)
+            {
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = false;
+                LoginResultDTO1.Message = ext1.Message;
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+
+        }
+        public void downloadfile(string s_path)
+        {
+
+            FileInfo TheFile = new FileInfo(s_path);
+            HttpContext.Response.ContentType = "application/ms-download";
+            HttpContext.Response.Clear();
+            HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
+            HttpContext.Response.Charset = "utf-8";
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + System.Web.HttpUtility.UrlEncode(TheFile.Name, System.Text.Encoding.UTF8));
+            //增加文件头
+            HttpContext.Response.AddHeader("Content-Length", TheFile.Length.ToString());
+            //写文件
+            HttpContext.Response.WriteFile(TheFile.FullName);
+            HttpContext.Response.Flush();
+            HttpContext.Response.Clear();
+            HttpContext.Response.End();
+        }
+    }
+}

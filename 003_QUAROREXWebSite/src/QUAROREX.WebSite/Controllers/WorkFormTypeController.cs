@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Collections;
+using QUAROREX.Service.IService;
+using QUAROREX.Model;
+using System.IO;
+using System.Data;
+using System.Data.SqlClient;
+using QUAROREX.Tool;
+
+namespace QUAROREX.WebSite.Controllers
+{
+    public class WorkFormTypeController : Controller
+    {
+        private IWorkFormTypeService m_WorkFormTypeService;
+        private log4net.ILog log = log4net.LogManager.GetLogger(typeof(WorkFormTypeController));
+
+        public IWorkFormTypeService WorkFormTypeService
+        {
+            get { return m_WorkFormTypeService; }
+            set { m_WorkFormTypeService = value; }
+        }
+
+        public string GetWorkFormTypes() // GET: WorkFormTypes
+        {
+            string output = "";
+            string selSql=" select ID id,0 pid,isnull(Name,'') text from WorkFormType where delflag=0 ";
+            IList list = WorkFormTypeService.getWorkFormTypes(selSql);
+            object[] o;
+            if (list.Count > 0)
+            {
+                output = "[";
+                foreach (object tmp in list)
+                {
+                    o = (object[])tmp;
+                    
+                    output += "{";
+                    output +="id:"+ (Int32)o[0] +",";
+                    output +="pid:"+ (Int32)o[1] +",";
+                    output +="text:'"+ (string)o[2] +"',";
+                    
+                    output += "},";
+                }
+
+                output = output.Substring(0, (output.Length - 1));
+                output += "]";
+            }
+            return output;
+        }
+
+        public void Print()
+        {
+            try
+            {
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
+                                   + new Random(DateTime.Now.Second).Next(10000); //出来结果的前半部分
+                string path = Server.MapPath("~/File/" + "WorkFormType" + "_"
+                            + "Temp_XLS" + fileNameXLS + ".xlsx");
+                DataTable myTable = new DataTable();
+                string StrSql = "select * from WorkFormType WHERE DelFlag=0";
+                myTable = WorkFormTypeService.getWorkFormTypesToDataTable(StrSql).Tables[0];
+                ExcelHelper.x2007.TableToExcelForXLSX(myTable, path);
+                downloadfile(path);
+            }
+            catch (Exception e)
+            {
+                log.Error("导出WorkFormType数据错误:" + e.Message);
+            }
+        }
+
+        /*------------------------------------------表单类型-------------------------------------------*/
+        public ActionResult Index()
+        {
+            return View();
+        }
+        public ActionResult Update(String ID, String type)
+        {
+            ViewData["ID"] = ID;
+            ViewData["type"] = type;
+            WorkFormType wt = new WorkFormType();
+            if (ID != "")
+            {
+                try
+                {
+                    wt = WorkFormTypeService.Get(Convert.ToInt32(ID));
+                }
+                catch (Exception e)
+                {
+                    wt.ID = 0;
+                }
+            }
+            else
+            {
+                wt.ID = 0;
+            }
+            ViewData["workFormType"] = wt;
+            return View();
+        }
+        public string getRootWorkFormTypes()
+        {
+            string output = "{Rows:[";
+            IList taskInstances = WorkFormTypeService.getRootWorkFormTypes();
+            output += childWorkFormTypes(taskInstances);
+            output += "]}";
+            return output;
+        }
+        public string childWorkFormTypes(IList workFormTypeRoles)
+        {
+            string output = "";
+            for (int i = 0; i < workFormTypeRoles.Count; i++)
+            {
+                WorkFormType workFormType = (WorkFormType)workFormTypeRoles[i];
+                if (!workFormType.DelFlag)
+                {
+                    string json = "{";
+                    json += "ID:" + workFormType.ID + ",";
+                    json += "Name:'" + workFormType.Name + "'," +
+                            "description:'" + workFormType.description + "'," +
+                            "Remarks:'" + workFormType.Remarks + "',";
+
+                    string DelFlag = "0";
+                    if (workFormType.DelFlag)
+                        DelFlag = "1";
+                    json += "DelFlag:'" + DelFlag + "'";
+
+                    json += "}";
+
+                    output += json;
+                    if (i < workFormTypeRoles.Count - 1)
+                    {
+                        output += ",";
+                    }
+                }
+            }
+            return output;
+        }
+
+        public JsonResult Save(WorkFormType workFormType)
+        {
+            WorkFormType wt = new WorkFormType();
+            try
+            {
+                if (workFormType.ID > 0)
+                {
+                    wt = WorkFormTypeService.Get(workFormType.ID);
+                    if (workFormType.DelFlag)
+                    {
+                        if (wt.WorkForms.Count > 0)
+                        {
+                            LoginResultDTO LoginResultDTO = new LoginResultDTO();
+                            LoginResultDTO.Success = false;
+                            LoginResultDTO.Message = "尚有表单在使用该类型，不能删除";
+                            LoginResultDTO.ReturnUrl = "";
+                            return Json(LoginResultDTO);
+                        }
+                    }
+                    wt.Name = workFormType.Name;
+                    wt.description = workFormType.description;
+                    wt.Remarks = workFormType.Remarks;
+                    wt.DelFlag = workFormType.DelFlag;
+                }
+                else
+                {
+                    wt = workFormType;
+                }
+                WorkFormTypeService.SaveOrUpdate(wt);
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = true;
+                LoginResultDTO1.Message = "成功";
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+            catch (Exception ext1)
+            {
+                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
+                LoginResultDTO1.Success = false;
+                LoginResultDTO1.Message = ext1.Message;
+                LoginResultDTO1.ReturnUrl = "";
+                return Json(LoginResultDTO1);
+            }
+
+        }
+        public void downloadfile(string s_path)
+        {
+
+            FileInfo TheFile = new FileInfo(s_path);
+            HttpContext.Response.ContentType = "application/ms-download";
+            HttpContext.Response.Clear();
+            HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
+            HttpContext.Response.Charset = "utf-8";
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + System.Web.HttpUtility.UrlEncode(TheFile.Name, System.Text.Encoding.UTF8));
+            //增加文件头
+            HttpContext.Response.AddHeader("Content-Length", TheFile.Length.ToString());
+            //写文件
+            HttpContext.Response.WriteFile(TheFile.FullName);
+            HttpContext.Response.Flush();
+            HttpContext.Response.Clear();
+            HttpContext.Response.End();
+        }
+    }
+}

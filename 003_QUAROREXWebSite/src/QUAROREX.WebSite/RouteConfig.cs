@@ -1,0 +1,20 @@
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace QUAROREX.WebSite
+{
+    public class RouteConfig
+    {
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+
+            routes.MapRoute(
+                name: "Default",
+                url: "{controller}/{action}/{id}",
+                defaults: new { controller = "Home", action = "Main", id = UrlParameter.Optional }
+            );
+        }
+    }
+}

@@ -1,0 +1,574 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.Mvc;
+using System.Data;
+using Spring.Context;
+using Spring.Context.Support;
+using QUAROREX.Model;
+using QUAROREX.Tool;
+using QUAROREX.Service.IService;
+using log4net;
+using System.Text;
+using System.Linq;
+
+namespace QUAROREX.WebSite.Controllers
+{
+    public class UserController : Controller
+    {
+
+        public void Print()
+        {
+            try
+            {
+                string rand = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string fileName = Server.MapPath("~/File/User_Temp_XLS" + rand + ".xlsx");
+                DataTable dt1 = new DataTable();
+                string sql = "select * from User WHERE DelFlag=0";
+                dt1 = UserService.getUsersToDataTable(sql).Tables[0];
+                ExcelHelper.x2007.TableToExcelForXLSX(dt1, fileName);
+                downloadfile(fileName);
+            }
+            catch (Exception ex)
+            {
+                log.Error("导出User数据错误:" + ex.Message);
+            }
+        }
+
+        #region
+
+        private IMenuRoleService _menuRoleService;
+        private IUserService _userService;
+        private IStationService _StationService;
+        private IPositionsService _PositionsService;
+        private IDepartmentService _DepartmentService;
+        public IMenuRoleService MenuRoleService
+        {
+            get { return _menuRoleService; }
+            set { _menuRoleService = value; }
+        }
+        public IUserService UserService
+        {
+            get { return _userService; }
+            set { _userService = value; }
+        }
+        public IStationService StationService
+        {
+            get { return _StationService; }
+            set { _StationService = value; }
+        }
+        public IPositionsService PositionsService
+        {
+            get { return _PositionsService; }
+            set { _PositionsService = value; }
+        }
+        public IDepartmentService DepartmentService
+        {
+            get { return _DepartmentService; }
+            set { _DepartmentService = value; }
+        }
+        #endregion
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+
+        public ActionResult Update(string ID, string type)
+        {
+            ViewData["ID"] = ID;
+            ViewData["type"] = type;
+            User user = new User();
+            IList<MenuRole> MenuRoles = new List<MenuRole>();
+            Station Station = new Station();
+            Positions Positions = new Positions();
+            Department Department = new Department();
+            if (ID != "")
+            {
+                try
+                {
+                    user = UserService.Get(Convert.ToInt32(ID));
+                    if (user.MenuRoles.Count > 0)
+                    {
+                        MenuRoles = user.MenuRoles;
+                    }
+                    Station = user.Station;
+                    Positions = user.Positions;
+                    Department = user.Department;
+                }
+                catch (Exception e)
+                {
+                    user.ID = 0;
+                }
+            }
+            else
+            {
+                user.ID = 0;
+            }
+            ViewData["user"] = user;
+            ViewData["MenuRoles"] = MenuRoles;
+            ViewData["Station"] = Station;
+            ViewData["Positions"] = Positions;
+            ViewData["Department"] = Department;
+            return View();
+        }
+
+        public JsonResult Save(User user, string MenuRoles)
+        {
+            User u = new User();
+            try
+            {
+                if (user.ID > 0)
+                {
+                    u = UserService.Get(user.ID);
+                    if (!"".Equals(MenuRoles))
+                    {
+                        IList<MenuRole> ms = new List<MenuRole>();
+                        string[] strs = MenuRoles.Split(',');
+                        for (int i = 0; i < strs.Length; i++)
+                        {
+                            MenuRole ms1 = new MenuRole();
+                            ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
+                            ms.Add(ms1);
+                        }
+                        u.MenuRoles = ms;
+                    }
+                    u.StationID = user.StationID;
+                    u.PositionsID = user.PositionsID;
+                    u.DepartmentID = user.DepartmentID;
+                    u.Station = StationService.Get(user.StationID);
+                    u.Positions = PositionsService.Get(user.PositionsID);
+                    u.Department = DepartmentService.Get(user.DepartmentID);
+                    u.Name = user.Name;
+                    u.description = user.description;
+                    u.Remarks = user.Remarks;
+                    u.DelFlag = user.DelFlag;
+                }
+                else
+                {
+                    u = user;
+                    u.Password = "123456";
+                    u.Station = StationService.Get(user.StationID);
+                    u.Positions = PositionsService.Get(user.PositionsID);
+                    u.Department = DepartmentService.Get(user.DepartmentID);
+                    if (!"".Equals(MenuRoles))
+                    {
+                        IList<MenuRole> ms = new List<MenuRole>();
+                        string[] strs = MenuRoles.Split(',');
+                        for (int i = 0; i < strs.Length; i++)
+                        {
+                            MenuRole ms1 = new MenuRole();
+                            ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
+                            ms.Add(ms1);
+                        }
+                        u.MenuRoles = ms;
+                    }
+                }
+                UserService.SaveOrUpdate(u);
+
+                LoginResultDTO loginResult = new LoginResultDTO();
+                loginResult.Success = true;
+                loginResult.Message = "成功";
+                loginResult.ReturnUrl = "";
+                return Json(loginResult);
+            }
+            catch (Exception e)
+            {
+                LoginResultDTO loginResult = new LoginResultDTO();
+                loginResult.Success = false;
+                loginResult.Message = e.Message;
+                loginResult.ReturnUrl = "";
+                return Json(loginResult);
+            }
+        }
+
+        #region Excel导出
+
+        public void downloadfile(string s_path)
+        {
+            System.IO.FileInfo file = new System.IO.FileInfo(s_path);
+            HttpContext.Response.ContentType = "application/ms-download";
+            HttpContext.Response.Clear();
+            HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
+            HttpContext.Response.Charset = "utf-8";
+
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(file.Name, System.Text.Encoding.UTF8));
+            HttpContext.Response.AddHeader("Content-Length", file.Length.ToString());
+            HttpContext.Response.WriteFile(file.FullName);
+            HttpContext.Response.Flush();
+            HttpContext.Response.Clear();
+            HttpContext.Response.End();
+
+        }
+        #endregion
+
+        public string getRootUsers()
+        {
+            string str = "{Rows:[";
+            IList userRoles = UserService.getRootUsers();
+            str += childUsers(userRoles);
+            str += "]}";
+            return str;
+        }
+        public string childUsers(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                User role = (User)userRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    s += "ID:" + role.ID + ",";
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    if (role.Station != null)
+                    {
+                        s = s + "Station:'" + role.Station.Name + "',";
+                    }
+                    if (role.Department != null)
+                    {
+                        s = s + "Department:'" + role.Department.Name + "',";
+                    }
+                    if (role.Positions != null)
+                    {
+                        s = s + "Positions:'" + role.Positions.Name + "',";
+                    }
+                    if (role.MenuRoles.Count > 0)
+                    {
+                        string strr = "";
+                        foreach (MenuRole r in role.MenuRoles)
+                        {
+                            strr = strr + r.Name + ",";
+                        }
+                        strr = strr.Substring(0, strr.Length - 1);
+                        s = s + "MenuRoles:'" + strr + "',";
+                    }
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    s += "}";
+                    str += s;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public string getRootMenuRoles()
+        {
+            string str = "{Rows:[";
+            IList userRoles = MenuRoleService.getRootMenuRoles();
+            str += childMenuRoles(userRoles);
+            str += "]}";
+            return str;
+        }
+        public string childMenuRoles(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                MenuRole role = (MenuRole)userRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    s += "ID:" + role.ID + ",";
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    s += "}";
+                    str += s;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public string getRootStations()
+        {
+            string str = "{Rows:[";
+            IList userRoles = StationService.getRootStations();
+            str += childStations(userRoles);
+            str += "]}";
+            return str;
+        }
+        public string childStations(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                Station role = (Station)userRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    s += "ID:" + role.ID + ",";
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    s += "}";
+                    str += s;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public string getRootPositions()
+        {
+            string str = "{Rows:[";
+            IList userRoles = PositionsService.getRootPositions();
+            str += childPositions(userRoles);
+            str += "]}";
+            return str;
+        }
+        public string childPositions(IList userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                Positions role = (Positions)userRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    s += "ID:" + role.ID + ",";
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    s += "}";
+                    str += s;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public string getRootDepartments()
+        {
+            string str = "{Rows:[";
+            IList userRoles = DepartmentService.getRootDepartments();
+            str += childDepartments(userRoles);
+            str += "]}";
+            return str;
+        }
+        public string childDepartments(IList departmentRoles)
+        {
+            string str = "";
+            for (int i = 0; i < departmentRoles.Count; i++)
+            {
+                Department role = (Department)departmentRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    if (role.parent != null)
+                    {
+                        s += "ID:" + role.ID + ",";
+                        s = s + "PID:" + role.parent.ID + ",";
+
+                    }
+                    else
+                    {
+                        s += "ID:" + role.ID + ",";
+                        s = s + "PID:" + role.PID + ",";
+                    }
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    if (role.children.Count > 0)
+                    {
+                        s += ",children:[";
+                        s += childDepartments((IList)role.children);
+                        s += "]";
+                    }
+                    s += "}";
+                    str += s;
+                    if (i < departmentRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public string getUsersByDepartment(string ID)
+        {
+            if ("".Equals(ID))
+            {
+                return "";
+            }
+            Department dp = DepartmentService.Get(Convert.ToInt32(ID));
+            if (dp != null)
+                return childDepartment(dp);
+            return "";
+        }
+        public string childDepartment(Department dp)
+        {
+            string str = "{Rows:[";
+            if (dp != null)
+            {
+                if (dp.Users.Count > 0)
+                {
+                    str += childUsersD(dp.Users);
+                }
+                if (dp.children.Count > 0)
+                {
+                    foreach (Department d in dp.children)
+                    {
+                        childDepartment(d);
+                    }
+                }
+            }
+            str += "]}";
+            return str;
+        }
+        public string childUsersD(IList<User> userRoles)
+        {
+            string str = "";
+            for (int i = 0; i < userRoles.Count; i++)
+            {
+                User role = userRoles[i];
+                if (!role.DelFlag)
+                {
+                    string s = "{";
+                    s += "ID:" + role.ID + ",";
+                    s = s + "Name:'" + role.Name + "',";
+                    s = s + "description:'" + role.description + "',";
+                    s = s + "Remarks:'" + role.Remarks + "',";
+                    if (role.Station != null)
+                    {
+                        s = s + "Station:'" + role.Station.Name + "',";
+                    }
+                    if (role.Department != null)
+                    {
+                        s = s + "Department:'" + role.Department.Name + "',";
+                    }
+                    if (role.Positions != null)
+                    {
+                        s = s + "Positions:'" + role.Positions.Name + "',";
+                    }
+                    if (role.MenuRoles.Count > 0)
+                    {
+                        string strr = "";
+                        foreach (MenuRole r in role.MenuRoles)
+                        {
+                            strr = strr + r.Name + ",";
+                        }
+                        strr = strr.Substring(0, strr.Length - 1);
+                        s = s + "MenuRoles:'" + strr + "',";
+                    }
+                    string DelFlag = "0";
+                    if (role.DelFlag)
+                        DelFlag = "1";
+                    s = s + "DelFlag:'" + DelFlag + "'";
+                    s += "}";
+                    str += s;
+                    if (i < userRoles.Count - 1)
+                    {
+                        str += ",";
+                    }
+                }
+            }
+            return str;
+        }
+
+        public ActionResult SelectUser()
+        {
+            IList Departments = DepartmentService.getRootDepartments();
+            string Html = "";
+            try
+            {
+                Html = DeparmentStr(Departments);
+            }
+            catch (Exception e)
+            {
+                Html = e.Message;
+            }
+            ViewData["Html"] = Html;
+            return View();
+        }
+
+        public string DeparmentStr(IList DepartmentList)
+        {
+            string str = "";
+            try
+            {
+                if (DepartmentList.Count > 0)
+                {
+                    for (int i = 0; i < DepartmentList.Count; i++)
+                    {
+                        Department Dep = (Department)DepartmentList[i];
+                        string s = "<ul><li>";
+                        s += "<input type=\"checkbox\" name=\"select\" value=\"checkbox\" />";
+                        if (Dep.children.Count > 0)
+                        {
+
+                            s += "<span><i class=\"icon-minus-sign\"></i> " + Dep.Name + "</span>";
+                        }
+                        else
+                        {
+                            s += "<span><i class=\"icon-leaf\"></i>" + Dep.Name + "</span>";
+                        }
+
+                        if (Dep.Users.Count > 0)
+                        {
+                            foreach (User user in Dep.Users)
+                            {
+                                s = s + "<input type=\"checkbox\" name=\"user\" value=\"" + user.ID + "\" text=\"" + user.Name + "\" />" + user.Name + "  ";
+                            }
+                        }
+                        if (Dep.children.Count > 0)
+                        {
+                            IList CDepartmentList = Dep.children.ToArray();
+                            s += DeparmentStr(CDepartmentList);
+                        }
+                        s += "</li></ul>";
+                        str += s;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                throw e;
+            }
+            return str;
+        }
+
+        private ILog log = log4net.LogManager.GetLogger(typeof(UserController));
+
+        public ActionResult Test()
+        {
+            return View();
+        }
+    }
+}
