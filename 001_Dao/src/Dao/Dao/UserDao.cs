@@ -186,7 +186,7 @@ namespace QUAROREX.Dao.Dao
             NHibernate.ITransaction transaction = null;
             try
             {
-                System.Data.SqlClient.SqlDataAdapter adpter = new System.Data.SqlClient.SqlDataAdapter(sql, (System.Data.SqlClient.SqlConnection)session.Connection);
+                Npgsql.NpgsqlDataAdapter adpter = new Npgsql.NpgsqlDataAdapter(sql, (Npgsql.NpgsqlConnection)session.Connection);
                 adpter.Fill(ds);
             }
             catch (Exception e)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Spring.Data.NHibernate;
-using System.Data.SqlClient;
+using Npgsql;
 using System.Data;
 using QUAROREX.Dao.Base;
 using QUAROREX.Dao.IDao;
@@ -47,7 +47,7 @@ namespace QUAROREX.Dao.Dao
 			ITransaction transaction = null;
 			try
 			{
-				SqlDataAdapter orders = new SqlDataAdapter(sql, (SqlConnection)session.Connection);
+				NpgsqlDataAdapter orders = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
 				orders.Fill(ds);
 			}
 			catch (Exception ex)

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using System.Data;
-using Spring.Context;
-using Spring.Context.Support;
 using QUAROREX.Model;
 using QUAROREX.Tool;
 using QUAROREX.Service.IService;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Spring.Data.NHibernate;
-using System.Data.SqlClient;
+using Npgsql;
 using System.Data;
 
 namespace QUAROREX.Dao.Base
@@ -117,7 +117,7 @@ namespace QUAROREX.Dao.Base
             var ds = new DataSet();
             try
             {
-                SqlDataAdapter orders = new SqlDataAdapter(sql, (SqlConnection)session.Connection);
+                NpgsqlDataAdapter orders = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
                 orders.Fill(ds);
             }
             catch (Exception ex)
@@ -141,10 +141,10 @@ namespace QUAROREX.Dao.Base
             var ds = new DataSet();
             try
             {
-                using (SqlConnection conn = (SqlConnection)session.Connection)
+                using (NpgsqlConnection conn = (NpgsqlConnection)session.Connection)
                 {
 
-                    using (SqlCommand cmd = new SqlCommand(sql, conn))
+                    using (NpgsqlCommand cmd = new NpgsqlCommand(sql, conn))
                     {
                         cmd.ExecuteNonQuery();
                     }
