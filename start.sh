@@ -27,15 +27,15 @@ if [ -n "$missing" ]; then
 fi
 
 dotnet build QUAROREX.slnx -nologo -v q
+stop
 
-pg_ctlcluster "$(ls /etc/postgresql | sort -n | tail -1)" main start 2>/dev/null || true
+pg_ctlcluster "$(ls /etc/postgresql | sort -n | tail -1)" main start 2>/dev/null || true  # already running is fine
 sql() { su postgres -c "psql -qtAc \"$1\""; }
 [ "$(sql "SELECT 1 FROM pg_roles WHERE rolname='quarorex'")" = 1 ] || sql "CREATE ROLE quarorex LOGIN PASSWORD 'quarorex'"
 if [ "$FRESH_DB" = 1 ]; then sql "DROP DATABASE IF EXISTS quarorex"; fi
 [ "$(sql "SELECT 1 FROM pg_database WHERE datname='quarorex'")" = 1 ] || sql "CREATE DATABASE quarorex OWNER quarorex"
 PGPASSWORD=quarorex psql -q -h 127.0.0.1 -U quarorex quarorex -f 001_Dao/postgresql.sql
 
-stop
 sed "s|PORT|$PORT|; s|FCGI|$FCGI_PORT|; s|SITE|$SITE|; s|RUN|$RUN|g" > "$RUN/nginx.conf" <<'CONF'
 daemon on; pid RUN/nginx.pid; error_log RUN/nginx-error.log;
 events {}

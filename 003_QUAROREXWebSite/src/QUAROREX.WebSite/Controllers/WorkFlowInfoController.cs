@@ -150,10 +150,10 @@ namespace QUAROREX.WebSite.Controllers
                     int version = 1;
                     String StrSql = "";
                     if (workFlowInfo.WorkFlowID == 0)
-                        StrSql = "SELECT TOP 1 id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID IS NULL AND PID IS NULL ORDER BY version desc";
+                        StrSql = "SELECT id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID IS NULL AND PID IS NULL ORDER BY version desc LIMIT 1";
                     else
-                        StrSql = "SELECT TOP 1 id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID =" + workFlowInfo.WorkFlowID
-                               + " AND PID IS NULL ORDER BY version desc";
+                        StrSql = "SELECT id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID =" + workFlowInfo.WorkFlowID
+                               + " AND PID IS NULL ORDER BY version desc LIMIT 1";
                     IList list = new ArrayList();
                     list = WorkFlowService.FindIListTBySql(StrSql);
                     if (list.Count > 0)

@@ -23,7 +23,7 @@ namespace QUAROREX.WebSite.Controllers
                 string rand = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
                 string fileName = Server.MapPath("~/File/User_Temp_XLS" + rand + ".xlsx");
                 DataTable dt1 = new DataTable();
-                string sql = "select * from User WHERE DelFlag=0";
+                string sql = "select * from Users WHERE DelFlag=0";
                 dt1 = UserService.getUsersToDataTable(sql).Tables[0];
                 ExcelHelper.x2007.TableToExcelForXLSX(dt1, fileName);
                 downloadfile(fileName);

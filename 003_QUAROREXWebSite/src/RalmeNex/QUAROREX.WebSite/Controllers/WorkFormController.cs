@@ -397,7 +397,7 @@ namespace QUAROREX.WebSite.Controllers
                 #region 判断表是否已经建立根据。添加或者修改。
 
                 string tbname = "JEWorkForm_" + WorkFormID;
-                string sqlcheck = "select * from sysobjects where name='"+tbname+"'";
+                string sqlcheck = "select * from pg_tables where tablename='"+tbname.ToLower()+"'";
                  IList ilsqlcheck = new ArrayList();
                  ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
                  if (ilsqlcheck!=null)//不为空说明有查询结果返回
@@ -408,9 +408,9 @@ namespace QUAROREX.WebSite.Controllers
                          {
                              fields += "id,delflag,createtime";
                              workForm.Fields = fields;
-                             sql = "create table "+ tbname + "(ID varchar(200) primary key,DelFlag bit not null default 0,";
+                             sql = "create table "+ tbname + "(ID varchar(200) primary key,DelFlag boolean not null default false,";
                              sql += fielddescribles;
-                             sql += "CreateTime datetime not null  default(getdate()))";
+                             sql += "CreateTime timestamp not null  default(now()))";
                          }
                      }
                  }
@@ -420,9 +420,9 @@ namespace QUAROREX.WebSite.Controllers
                      {
                          fields += "id,delflag,createtime";
                          workForm.Fields = fields;
-                         sql = "create table " + tbname + "(id      int     identity(1,1) primary key,delflag bit not null default 0,";
+                         sql = "create table " + tbname + "(id      serial     primary key,delflag boolean not null default false,";
                          sql += fielddescribles;
-                         sql += "createtime datetime not null  default(getdate()))";
+                         sql += "createtime timestamp not null  default(now()))";
                      }
                  }
                 #endregion 
@@ -736,7 +736,7 @@ namespace QUAROREX.WebSite.Controllers
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             //首先判断表单下的数据库表是否已经创建，否则返回该数据表尚未创建，请联系管理员
             string tbname = "JEWorkForm_" + WorkForm_ID_;
-            string sqlcheck = "select * from sysobjects where name='" + SqlEscape(tbname) + "'";
+            string sqlcheck = "select * from pg_tables where tablename='" + SqlEscape(tbname.ToLower()) + "'";
             IList ilsqlcheck = new ArrayList();
             ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
             if (ilsqlcheck != null)//不为空说明有查询结果返回

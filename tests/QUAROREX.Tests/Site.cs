@@ -1,0 +1,61 @@
+using System.Net;
+using System.Text.Json;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QUAROREX.Tests
+{
+    /// <summary>A browser session on the running site: its own cookies, no automatic redirects.</summary>
+    public class Site
+    {
+        public static readonly string Url = Environment.GetEnvironmentVariable("QUAROREX_URL") ?? "http://127.0.0.1:8080";
+        private static readonly Lazy<string> initData = new Lazy<string>(() => new Site().Get("/Login/InitData"));
+
+        public readonly CookieContainer Cookies = new CookieContainer();
+        private readonly HttpClient client;
+
+        public Site()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false }) { BaseAddress = new Uri(Url) };
+        }
+
+        /// <summary>A session signed in as admin, on the first-run data the tests share.</summary>
+        public static Site Admin()
+        {
+            var site = new Site();
+            Assert.Contains("初始化完成", initData.Value);
+            Assert.Equal("1", site.Post("/Login/Login", ("LoginCode", "admin"), ("Password", "admin")));
+            return site;
+        }
+
+        public HttpResponseMessage Send(string path, params (string, string)[] form)
+        {
+            var request = new HttpRequestMessage(form.Length == 0 ? HttpMethod.Get : HttpMethod.Post, path);
+            if (form.Length > 0)
+            {
+                request.Content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+            }
+            return client.Send(request);
+        }
+
+        public string Get(string path) { return Send(path).Content.ReadAsStringAsync().Result; }
+
+        public string Post(string path, params (string, string)[] form)
+        {
+            var response = Send(path, form.Length == 0 ? new[] { ("_", "") } : form);
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Posts to a JsonResult action and returns its LoginResultDTO Message, asserting Success.</summary>
+        public string Json(string path, bool success, params (string, string)[] form)
+        {
+            var result = JsonDocument.Parse(Post(path, form)).RootElement;
+            string message = result.GetProperty("Message").GetString();
+            Assert.True(success == result.GetProperty("Success").GetBoolean(), message);
+            return message;
+        }
+
+        public static string Unique(string name) { return name + Guid.NewGuid().ToString("N").Substring(0, 6); }
+    }
+}
