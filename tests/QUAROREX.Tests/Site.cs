@@ -47,6 +47,11 @@ namespace QUAROREX.Tests
             return response.Content.ReadAsStringAsync().Result;
         }
 
+        public string Post(string path, HttpContent content)
+        {
+            return client.PostAsync(path, content).Result.Content.ReadAsStringAsync().Result;
+        }
+
         /// <summary>Posts to a JsonResult action and returns its LoginResultDTO Message, asserting Success.</summary>
         public string Json(string path, bool success, params (string, string)[] form)
         {
@@ -57,5 +62,22 @@ namespace QUAROREX.Tests
         }
 
         public static string Unique(string name) { return name + Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+        /// <summary>The ID of the named row in a list action's answer ({ID:5,...,Name:'x'...}).</summary>
+        public static string IdOf(string list, string name)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(list, @"ID:(\d+),[^{}]*?Name:'" + name + "'");
+            Assert.True(match.Success, name + " not in " + list);
+            return match.Groups[1].Value;
+        }
+
+        /// <summary>Downloads an export and returns the text of its .xlsx (shared strings).</summary>
+        public string Xlsx(string path)
+        {
+            var bytes = Send(path).Content.ReadAsByteArrayAsync().Result;
+            using var zip = new System.IO.Compression.ZipArchive(new MemoryStream(bytes));
+            using var reader = new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open());
+            return reader.ReadToEnd();
+        }
     }
 }

@@ -1,6 +1,16 @@
 // QUAROREX page helpers: call the site's actions and show what they answer.
+// Form fields of one name (checked boxes) go as one comma-joined value, as the actions read them.
+function params(data) {
+    var p = new URLSearchParams();
+    if (data instanceof FormData) {
+        data.forEach(function (v, k) { p.set(k, p.get(k) ? p.get(k) + ',' + v : v); });
+    } else {
+        for (var k in data || {}) p.append(k, data[k]);
+    }
+    return p;
+}
 function call(url, data) {
-    return fetch(url, { method: 'POST', credentials: 'same-origin', body: new URLSearchParams(data || {}) })
+    return fetch(url, { method: 'POST', credentials: 'same-origin', body: params(data) })
         .then(function (r) { return r.text(); });
 }
 // The lists the actions answer are JavaScript object literals ({Rows:[...]}, [{id:..}]), not JSON.
@@ -47,4 +57,29 @@ function fillSelect(select, url, selected) {
 function checked(name) {
     var boxes = Array.prototype.slice.call(document.querySelectorAll('input[name=' + name + ']:checked'));
     return { ids: boxes.map(function (b) { return b.value; }).join(','), names: boxes.map(function (b) { return b.getAttribute('text'); }).join(',') };
+}
+// Check boxes named name for the rows of a list action.
+function fillChecks(div, url, name, selected) {
+    return call(url).then(function (t) {
+        div.innerHTML += flat(rowsOf(t)).map(function (r) {
+            var on = (',' + selected + ',').indexOf(',' + r.ID + ',') >= 0 ? ' checked' : '';
+            return '<label><input type="checkbox" name="' + name + '" value="' + r.ID + '"' + on + ' /> ' + esc(r.Name) + '</label>';
+        }).join('');
+    });
+}
+function edit(controller) {
+    return function (r) { return '<a href="/' + controller + '/Update?ID=' + r.ID + '&type=edit">编辑</a>'; };
+}
+function back(controller) { return function () { location.href = '/' + controller + '/Index'; }; }
+// Deletes by DelFlag: the action refuses while the record is in use, and the page shows why.
+function remove(form, done) {
+    form.DelFlag.value = 'true';
+    saveForm(form, done);
+    form.DelFlag.value = 'false';
+}
+// Picker pages hand the checked ids and names back to the page that opened them.
+function pick(name) {
+    var c = checked(name);
+    document.getElementById('msg').textContent = c.ids + ' ' + c.names;
+    if (window.opener && window.opener.picked) { window.opener.picked(c); window.close(); }
 }

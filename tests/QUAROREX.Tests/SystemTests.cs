@@ -1,0 +1,119 @@
+using Xunit;
+
+namespace QUAROREX.Tests
+{
+    /// <summary>System management: departments, menus, menu roles, users, stations, positions, desk, uploads.</summary>
+    public class SystemTests
+    {
+        private readonly Site site = Site.Admin();
+
+        private string Add(string controller, string list, string name, params (string, string)[] fields)
+        {
+            site.Json("/" + controller + "/Save", true, fields.Concat(new[] { ("ID", "0"), ("DelFlag", "false"), ("Name", name) }).ToArray());
+            return Site.IdOf(site.Get("/" + controller + "/" + list), name);
+        }
+
+        [Fact]
+        public void DepartmentsAddEditMoveDeleteExportAndPick()
+        {
+            string parentName = Site.Unique("研发"), childName = Site.Unique("一组");
+            string parent = Add("Department", "getRootDepartments", parentName, ("PID", "0"));
+            string child = Add("Department", "getRootDepartments", childName, ("PID", "0"));
+            site.Json("/Department/Save", true, ("ID", child), ("DelFlag", "false"), ("Name", childName), ("description", "改"), ("PID", parent));
+            Assert.Contains("children:[{ID:" + child + ",PID:" + parent + ",Name:'" + childName + "',description:'改'", site.Get("/Department/getRootDepartments"));
+            Assert.Contains("{id:" + child + ",pid:" + parent + ",text:'" + childName + "',}", site.Get("/Department/GetDepartments"));
+            Assert.Contains("（当前：" + parentName + "）", site.Get("/Department/Update?ID=" + child + "&type=edit"));
+            Assert.Contains("value=\"" + child + "\" text=\"" + childName + "\"", site.Get("/Department/SelectDepartment"));
+            Assert.Contains(childName, site.Xlsx("/Department/Print"));
+
+            Assert.Equal("该部门有下级部门，不能删除", site.Json("/Department/Save", false, ("ID", parent), ("DelFlag", "true"), ("PID", "0")));
+            site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), ("DepartmentID", child), ("MenuRoles", ""));
+            Assert.Equal("该部门下存在用户，不能删除", site.Json("/Department/Save", false, ("ID", child), ("DelFlag", "true"), ("PID", parent)));
+            string empty = Add("Department", "getRootDepartments", Site.Unique("空"), ("PID", "0"));
+            site.Json("/Department/Save", true, ("ID", empty), ("DelFlag", "true"), ("PID", "0"));
+            Assert.DoesNotContain("ID:" + empty + ",", site.Get("/Department/getRootDepartments"));
+        }
+
+        [Fact]
+        public void MenusWithRolesRefuseDeleteAndExport()
+        {
+            string role = Add("MenuRole", "getRootMenuRoles", Site.Unique("角色"));
+            string name = Site.Unique("菜单");
+            string menu = Add("Menu", "getRootMenus", name, ("url", "/x/Index"), ("PID", "1"), ("MenuRoles", role));
+            Assert.Contains("ID:" + menu + ",PID:1,Name:'" + name + "',description:'',url:'/x/Index'", site.Get("/Menu/getRootMenus"));
+            Assert.Contains("'MenuRoles', '" + role + "'", site.Get("/Menu/Update?ID=" + menu + "&type=edit"));
+            Assert.Equal("尚有群组在使用该菜单，不能删除", site.Json("/Menu/Save", false, ("ID", menu), ("DelFlag", "true"), ("PID", "1")));
+            Assert.Equal("尚有菜单在使用该角色，不能删除", site.Json("/MenuRole/Save", false, ("ID", role), ("DelFlag", "true")));
+            Assert.Contains(name, site.Xlsx("/Menu/Print"));
+        }
+
+        [Fact]
+        public void MenuRolesEditDeleteAndExport()
+        {
+            string name = Site.Unique("角色");
+            string role = Add("MenuRole", "getRootMenuRoles", name);
+            site.Json("/MenuRole/Save", true, ("ID", role), ("DelFlag", "false"), ("Name", name), ("Remarks", "备注"));
+            Assert.Contains("Name:'" + name + "',description:'',Remarks:'备注'", site.Get("/MenuRole/getRootMenuRoles"));
+            Assert.Contains(name, site.Xlsx("/MenuRole/Print"));
+            site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), ("MenuRoles", role));
+            Assert.Equal("尚有用户在使用该角色，不能删除", site.Json("/MenuRole/Save", false, ("ID", role), ("DelFlag", "true")));
+            string free = Add("MenuRole", "getRootMenuRoles", Site.Unique("闲"));
+            site.Json("/MenuRole/Save", true, ("ID", free), ("DelFlag", "true"));
+            Assert.DoesNotContain("ID:" + free + ",", site.Get("/MenuRole/getRootMenuRoles"));
+        }
+
+        [Fact]
+        public void NewUserGetsDefaultPasswordAndIsListedPickedAndExported()
+        {
+            string dep = Add("Department", "getRootDepartments", Site.Unique("部"), ("PID", "0"));
+            string station = Add("Station", "getRootStations", Site.Unique("岗"));
+            string positions = Add("Positions", "getRootPositions", Site.Unique("职"));
+            string name = Site.Unique("用户"), login = Site.Unique("login");
+            string user = Add("User", "getRootUsers", name, ("LoginCode", login), ("StationID", station), ("PositionsID", positions), ("DepartmentID", dep), ("MenuRoles", "1"));
+            Assert.Contains("ID:" + user + ",Name:'" + name + "'", site.Get("/User/getUsersByDepartment?ID=" + dep));
+            Assert.Contains("MenuRoles:'系统管理组'", site.Get("/User/getUsersByDepartment?ID=" + dep));
+            Assert.Contains("name=\"user\" value=\"" + user + "\" text=\"" + name + "\"", site.Get("/User/SelectUser"));
+            Assert.Contains(name, site.Xlsx("/User/Print"));
+            Assert.Contains("用户测试页", site.Get("/User/Test"));
+
+            var newcomer = new Site();
+            Assert.Equal("1", newcomer.Post("/Login/Login", ("LoginCode", login), ("Password", "123456")));
+            Assert.Contains("欢迎，" + name, newcomer.Get("/Home/Main"));
+        }
+
+        [Theory]
+        [InlineData("Station", "getRootStations", "SelectStation", "尚有用户在使用该岗位，不能删除", "StationID")]
+        [InlineData("Positions", "getRootPositions", "SelectPositions", "尚有用户在使用该职务，不能删除", "PositionsID")]
+        public void StationsAndPositionsRefuseDeleteWhileHeld(string controller, string list, string picker, string refusal, string userField)
+        {
+            string name = Site.Unique("名");
+            string id = Add(controller, list, name);
+            Assert.Contains("value=\"" + id + "\" text=\"" + name + "\"", site.Get("/" + controller + "/" + picker));
+            Assert.Contains(name, site.Xlsx("/" + controller + "/Print"));
+            site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), (userField, id), ("MenuRoles", ""));
+            Assert.Equal(refusal, site.Json("/" + controller + "/Save", false, ("ID", id), ("DelFlag", "true")));
+            string free = Add(controller, list, Site.Unique("闲"));
+            site.Json("/" + controller + "/Save", true, ("ID", free), ("DelFlag", "true"), ("Name", "x"));
+            Assert.DoesNotContain("ID:" + free + ",", site.Get("/" + controller + "/" + list));
+        }
+
+        [Fact]
+        public void DeskShowsServerTimeAndPendingCount()
+        {
+            Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}$", site.Get("/Home/GetServerDateTime"));
+            Assert.Matches("^\\d+$", site.Json("/Home/GetMessage", true, ("ID", "1")));
+        }
+
+        [Fact]
+        public void UploadsAreStored()
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "Filedata", "shot.png");
+            Assert.Equal("shot.png", site.Post("/Shared/UploadFile", form));
+            Assert.Equal(3, site.Send("/upload/images/shot.png").Content.ReadAsByteArrayAsync().Result.Length);
+            var doc = new MultipartFormDataContent();
+            doc.Add(new ByteArrayContent(new byte[] { 1 }), "file", "a.doc");
+            Assert.Equal("true", site.Post("/upload.aspx", doc));
+        }
+    }
+}
