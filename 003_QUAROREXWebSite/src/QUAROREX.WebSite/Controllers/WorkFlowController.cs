@@ -188,6 +188,7 @@ namespace QUAROREX.WebSite.Controllers
                     wf = workFlow;
                     wf.WorkFlowType = this.WorkFlowTypeService.Get(workFlow.WorkFlowTypeID);
                     wf.WorkFlowTypeID = workFlow.WorkFlowTypeID;
+                    wf.WorkForm = this.WorkFormService.Get(workFlow.WorkFormID);
                 }
                 this.WorkFlowService.SaveOrUpdate(wf);
                 LoginResultDTO result = new LoginResultDTO();

@@ -498,7 +498,7 @@ namespace QUAROREX.WebSite.Controllers
             ViewData["WorkFlowInfo"] = wf;
             ViewData["WorkForm"] = wr;
             ViewData["WorkFlow"] = ws;
-            string sql = "JEWorkForm_" + w.ID;
+            string sql = "JEWorkForm_" + wr.ID;
             sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
             DataSet ds = new DataSet();
             ds = WorkFlowService.FindIDataSetTBySql(sql);
@@ -631,7 +631,7 @@ namespace QUAROREX.WebSite.Controllers
             ViewData["WorkForm"] = wr;
             ViewData["WorkFlow"] = ws;
 
-            string sql = "JEWorkForm_" + w.ID;
+            string sql = "JEWorkForm_" + wr.ID;
             sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
             DataSet ds = new DataSet();
             ds = WorkFlowService.FindIDataSetTBySql(sql);
