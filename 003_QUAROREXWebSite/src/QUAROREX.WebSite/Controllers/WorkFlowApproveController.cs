@@ -893,7 +893,7 @@ namespace QUAROREX.WebSite.Controllers
                     s += "EndTime:'" + workFlowInfoRole.EndTime + "',";
                     s += "SubUser:'" + workFlowInfoRole.SubUser.Name + "',";
                     s += "SubTime:'" + workFlowInfoRole.SubTime + "',";
-                    s += "RegUser:'" + workFlowInfoRole.RegUser.Name + "',";
+                    s += "RegUser:'" + (workFlowInfoRole.RegUser == null ? "" : workFlowInfoRole.RegUser.Name) + "',";
                     s += "RegTime:'" + workFlowInfoRole.RegTime + "',";
                     s += "Info:'" + workFlowInfoRole.Info + "',";
                     s += "Remarks:'" + workFlowInfoRole.Remarks + "',";
