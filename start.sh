@@ -40,7 +40,7 @@ sed "s|PORT|$PORT|; s|FCGI|$FCGI_PORT|; s|SITE|$SITE|; s|RUN|$RUN|g" > "$RUN/ngi
 daemon on; pid RUN/nginx.pid; error_log RUN/nginx-error.log;
 events {}
 http {
-    access_log off; client_body_temp_path RUN; fastcgi_temp_path RUN; client_max_body_size 20m;
+    access_log off; charset utf-8; client_body_temp_path RUN; fastcgi_temp_path RUN; client_max_body_size 20m;
     include /etc/nginx/mime.types;
     server {
         listen 127.0.0.1:PORT; root SITE;
