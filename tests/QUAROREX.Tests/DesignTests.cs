@@ -13,12 +13,12 @@ namespace QUAROREX.Tests
         public void TypesListExportAndRefuseDeleteWhileUsed(string controller, string list, string user, string userField, string refusal)
         {
             string name = Site.Unique("类型");
-            string type = Designed.Add(site, controller, list, name);
+            string type = site.Add(controller, list, name);
             site.Json("/" + controller + "/Save", true, ("ID", type), ("DelFlag", "false"), ("Name", name), ("description", "说明"));
             Assert.Contains("Name:'" + name + "',description:'说明'", site.Get("/" + controller + "/" + list));
             Assert.Contains("{id:" + type + ",pid:0,text:'" + name + "',}", site.Get("/" + controller + "/Get" + controller + "s"));
             Assert.Contains(name, site.Xlsx("/" + controller + "/Print"));
-            Designed.Add(site, user, "getRoot" + user + "s", Site.Unique("用"), (userField, type));
+            site.Add(user, "getRoot" + user + "s", Site.Unique("用"), (userField, type));
             Assert.Equal(refusal, site.Json("/" + controller + "/Save", false, ("ID", type), ("DelFlag", "true")));
         }
 

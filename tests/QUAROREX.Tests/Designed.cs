@@ -10,12 +10,12 @@ namespace QUAROREX.Tests
 
         public Designed(Site site, string startNode = "", string taskNode = "\"UserIDs\":\"1\",\"JionType\":\"并集\"")
         {
-            FormType = Add(site, "WorkFormType", "getRootWorkFormTypes", Site.Unique("表单类"));
-            Form = Add(site, "WorkForm", "getRootWorkForms", FormName = Site.Unique("请假单"), ("WorkFormTypeID", FormType));
+            FormType = site.Add("WorkFormType", "getRootWorkFormTypes", Site.Unique("表单类"));
+            Form = site.Add("WorkForm", "getRootWorkForms", FormName = Site.Unique("请假单"), ("WorkFormTypeID", FormType));
             site.Json("/WorkForm/SaveInnerHtml", true, ("WorkFormID", Form), ("param", Uri.EscapeDataString("<input name=\"days\" /><textarea name=\"Reason\"></textarea>")),
                 ("dataFiled", "{\"days\":{\"id\":\"days\"},\"Reason\":{\"id\":\"Reason\"}}"));
-            FlowType = Add(site, "WorkFlowType", "getRootWorkFlowTypes", Site.Unique("流程类"));
-            Flow = Add(site, "WorkFlow", "getRootWorkFlows", FlowName = Site.Unique("请假流程"), ("WorkFlowTypeID", FlowType), ("WorkFormID", Form));
+            FlowType = site.Add("WorkFlowType", "getRootWorkFlowTypes", Site.Unique("流程类"));
+            Flow = site.Add("WorkFlow", "getRootWorkFlows", FlowName = Site.Unique("请假流程"), ("WorkFlowTypeID", FlowType), ("WorkFormID", Form));
             site.Json("/WorkFlowInfo/Save", true, ("ID", "0"), ("DelFlag", "false"), ("Name", "v1"), ("WorkFlowID", Flow));
             Info = Site.IdOf(site.Get("/WorkFlowInfo/getRootWorkFlowInfos?WorkFlowID=" + Flow + "&version=0"), "v1");
             site.Json("/GooFlow/Save", true, ("WorkFlowInfoID", Info), ("Param", Param(startNode, taskNode)));
@@ -33,12 +33,6 @@ namespace QUAROREX.Tests
                 + "\"lines\":{\"" + k + "_4\":{\"type\":\"sl\",\"from\":\"" + k + "_1\",\"to\":\"" + k + "_2\",\"name\":\"\"}"
                 + (withEnd ? ",\"" + k + "_5\":{\"type\":\"sl\",\"from\":\"" + k + "_2\",\"to\":\"" + k + "_3\",\"name\":\"\"}" : "") + "},"
                 + "\"areas\":{\"" + k + "_6\":{\"name\":\"区\",\"left\":0,\"top\":0,\"width\":300,\"height\":100,\"color\":\"red\"}},\"initNum\":7}";
-        }
-
-        public static string Add(Site site, string controller, string list, string name, params (string, string)[] fields)
-        {
-            site.Json("/" + controller + "/Save", true, fields.Concat(new[] { ("ID", "0"), ("DelFlag", "false"), ("Name", name) }).ToArray());
-            return Site.IdOf(site.Get("/" + controller + "/" + list), name);
         }
 
         public static JsonElement Flowchart(Site site, string info)

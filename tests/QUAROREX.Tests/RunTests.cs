@@ -19,7 +19,7 @@ namespace QUAROREX.Tests
         private (Site site, string id, string name) NewUser()
         {
             string name = Site.Unique("员工"), login = Site.Unique("u");
-            string id = Designed.Add(admin, "User", "getRootUsers", name, ("LoginCode", login), ("StationID", "1"), ("PositionsID", "1"), ("DepartmentID", "1"), ("MenuRoles", "1"));
+            string id = admin.Add("User", "getRootUsers", name, ("LoginCode", login), ("StationID", "1"), ("PositionsID", "1"), ("DepartmentID", "1"), ("MenuRoles", "1"));
             var site = new Site();
             Assert.Equal("1", site.Post("/Login/Login", ("LoginCode", login), ("Password", "123456")));
             return (site, id, name);

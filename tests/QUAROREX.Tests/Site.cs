@@ -61,6 +61,13 @@ namespace QUAROREX.Tests
             return message;
         }
 
+        /// <summary>Adds a record through the controller's Save and returns its ID from the list action.</summary>
+        public string Add(string controller, string list, string name, params (string, string)[] fields)
+        {
+            Json("/" + controller + "/Save", true, fields.Concat(new[] { ("ID", "0"), ("DelFlag", "false"), ("Name", name) }).ToArray());
+            return IdOf(Get("/" + controller + "/" + list), name);
+        }
+
         public static string Unique(string name) { return name + Guid.NewGuid().ToString("N").Substring(0, 6); }
 
         /// <summary>The ID of the named row in a list action's answer ({ID:5,...,Name:'x'...}).</summary>

@@ -7,18 +7,12 @@ namespace QUAROREX.Tests
     {
         private readonly Site site = Site.Admin();
 
-        private string Add(string controller, string list, string name, params (string, string)[] fields)
-        {
-            site.Json("/" + controller + "/Save", true, fields.Concat(new[] { ("ID", "0"), ("DelFlag", "false"), ("Name", name) }).ToArray());
-            return Site.IdOf(site.Get("/" + controller + "/" + list), name);
-        }
-
         [Fact]
         public void DepartmentsAddEditMoveDeleteExportAndPick()
         {
             string parentName = Site.Unique("研发"), childName = Site.Unique("一组");
-            string parent = Add("Department", "getRootDepartments", parentName, ("PID", "0"));
-            string child = Add("Department", "getRootDepartments", childName, ("PID", "0"));
+            string parent = site.Add("Department", "getRootDepartments", parentName, ("PID", "0"));
+            string child = site.Add("Department", "getRootDepartments", childName, ("PID", "0"));
             site.Json("/Department/Save", true, ("ID", child), ("DelFlag", "false"), ("Name", childName), ("description", "改"), ("PID", parent));
             Assert.Contains("children:[{ID:" + child + ",PID:" + parent + ",Name:'" + childName + "',description:'改'", site.Get("/Department/getRootDepartments"));
             Assert.Contains("{id:" + child + ",pid:" + parent + ",text:'" + childName + "',}", site.Get("/Department/GetDepartments"));
@@ -29,7 +23,7 @@ namespace QUAROREX.Tests
             Assert.Equal("该部门有下级部门，不能删除", site.Json("/Department/Save", false, ("ID", parent), ("DelFlag", "true"), ("PID", "0")));
             site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), ("DepartmentID", child), ("MenuRoles", ""));
             Assert.Equal("该部门下存在用户，不能删除", site.Json("/Department/Save", false, ("ID", child), ("DelFlag", "true"), ("PID", parent)));
-            string empty = Add("Department", "getRootDepartments", Site.Unique("空"), ("PID", "0"));
+            string empty = site.Add("Department", "getRootDepartments", Site.Unique("空"), ("PID", "0"));
             site.Json("/Department/Save", true, ("ID", empty), ("DelFlag", "true"), ("PID", "0"));
             Assert.DoesNotContain("ID:" + empty + ",", site.Get("/Department/getRootDepartments"));
         }
@@ -37,9 +31,9 @@ namespace QUAROREX.Tests
         [Fact]
         public void MenusWithRolesRefuseDeleteAndExport()
         {
-            string role = Add("MenuRole", "getRootMenuRoles", Site.Unique("角色"));
+            string role = site.Add("MenuRole", "getRootMenuRoles", Site.Unique("角色"));
             string name = Site.Unique("菜单");
-            string menu = Add("Menu", "getRootMenus", name, ("url", "/x/Index"), ("PID", "1"), ("MenuRoles", role));
+            string menu = site.Add("Menu", "getRootMenus", name, ("url", "/x/Index"), ("PID", "1"), ("MenuRoles", role));
             Assert.Contains("ID:" + menu + ",PID:1,Name:'" + name + "',description:'',url:'/x/Index'", site.Get("/Menu/getRootMenus"));
             Assert.Contains("'MenuRoles', '" + role + "'", site.Get("/Menu/Update?ID=" + menu + "&type=edit"));
             Assert.Equal("尚有群组在使用该菜单，不能删除", site.Json("/Menu/Save", false, ("ID", menu), ("DelFlag", "true"), ("PID", "1")));
@@ -51,13 +45,13 @@ namespace QUAROREX.Tests
         public void MenuRolesEditDeleteAndExport()
         {
             string name = Site.Unique("角色");
-            string role = Add("MenuRole", "getRootMenuRoles", name);
+            string role = site.Add("MenuRole", "getRootMenuRoles", name);
             site.Json("/MenuRole/Save", true, ("ID", role), ("DelFlag", "false"), ("Name", name), ("Remarks", "备注"));
             Assert.Contains("Name:'" + name + "',description:'',Remarks:'备注'", site.Get("/MenuRole/getRootMenuRoles"));
             Assert.Contains(name, site.Xlsx("/MenuRole/Print"));
             site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), ("MenuRoles", role));
             Assert.Equal("尚有用户在使用该角色，不能删除", site.Json("/MenuRole/Save", false, ("ID", role), ("DelFlag", "true")));
-            string free = Add("MenuRole", "getRootMenuRoles", Site.Unique("闲"));
+            string free = site.Add("MenuRole", "getRootMenuRoles", Site.Unique("闲"));
             site.Json("/MenuRole/Save", true, ("ID", free), ("DelFlag", "true"));
             Assert.DoesNotContain("ID:" + free + ",", site.Get("/MenuRole/getRootMenuRoles"));
         }
@@ -65,11 +59,11 @@ namespace QUAROREX.Tests
         [Fact]
         public void NewUserGetsDefaultPasswordAndIsListedPickedAndExported()
         {
-            string dep = Add("Department", "getRootDepartments", Site.Unique("部"), ("PID", "0"));
-            string station = Add("Station", "getRootStations", Site.Unique("岗"));
-            string positions = Add("Positions", "getRootPositions", Site.Unique("职"));
+            string dep = site.Add("Department", "getRootDepartments", Site.Unique("部"), ("PID", "0"));
+            string station = site.Add("Station", "getRootStations", Site.Unique("岗"));
+            string positions = site.Add("Positions", "getRootPositions", Site.Unique("职"));
             string name = Site.Unique("用户"), login = Site.Unique("login");
-            string user = Add("User", "getRootUsers", name, ("LoginCode", login), ("StationID", station), ("PositionsID", positions), ("DepartmentID", dep), ("MenuRoles", "1"));
+            string user = site.Add("User", "getRootUsers", name, ("LoginCode", login), ("StationID", station), ("PositionsID", positions), ("DepartmentID", dep), ("MenuRoles", "1"));
             Assert.Contains("ID:" + user + ",Name:'" + name + "'", site.Get("/User/getUsersByDepartment?ID=" + dep));
             Assert.Contains("MenuRoles:'系统管理组'", site.Get("/User/getUsersByDepartment?ID=" + dep));
             Assert.Contains("name=\"user\" value=\"" + user + "\" text=\"" + name + "\"", site.Get("/User/SelectUser"));
@@ -87,12 +81,12 @@ namespace QUAROREX.Tests
         public void StationsAndPositionsRefuseDeleteWhileHeld(string controller, string list, string picker, string refusal, string userField)
         {
             string name = Site.Unique("名");
-            string id = Add(controller, list, name);
+            string id = site.Add(controller, list, name);
             Assert.Contains("value=\"" + id + "\" text=\"" + name + "\"", site.Get("/" + controller + "/" + picker));
             Assert.Contains(name, site.Xlsx("/" + controller + "/Print"));
             site.Json("/User/Save", true, ("ID", "0"), ("Name", Site.Unique("员工")), ("LoginCode", Site.Unique("u")), (userField, id), ("MenuRoles", ""));
             Assert.Equal(refusal, site.Json("/" + controller + "/Save", false, ("ID", id), ("DelFlag", "true")));
-            string free = Add(controller, list, Site.Unique("闲"));
+            string free = site.Add(controller, list, Site.Unique("闲"));
             site.Json("/" + controller + "/Save", true, ("ID", free), ("DelFlag", "true"), ("Name", "x"));
             Assert.DoesNotContain("ID:" + free + ",", site.Get("/" + controller + "/" + list));
         }
