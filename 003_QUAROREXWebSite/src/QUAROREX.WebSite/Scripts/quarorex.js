@@ -34,13 +34,17 @@ function showTable(id, rows, cols, link) {
 function loadTable(id, url, cols, link) {
     return call(url).then(function (t) { showTable(id, rowsOf(t), cols, link); });
 }
-// Posts a form to its action and shows the returned Message.
-function saveForm(form, done) {
-    call(form.action, new FormData(form)).then(function (t) {
+// Posts to a JsonResult action and shows the returned Message; done(result) follows a success.
+function post(url, data, done) {
+    call(url, data).then(function (t) {
         var r = JSON.parse(t);
         document.getElementById('msg').textContent = r.Message;
         if (r.Success && done) done(r);
     });
+}
+// Posts a form to its action.
+function saveForm(form, done) {
+    post(form.action, new FormData(form), done);
     return false;
 }
 // Fills a <select> with the rows of a list action.
