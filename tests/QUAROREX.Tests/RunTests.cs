@@ -71,22 +71,26 @@ namespace QUAROREX.Tests
             string dataId = Start(starter, d, "1", title);
             Assert.Equal(int.Parse(pending) + 1, int.Parse(admin.Json("/Home/GetMessage", true, ("ID", "1"))));
 
-            // admin passes it on to the end node's handler, the starter
-            var (approve, page) = Open(admin, "1", title);
-            Assert.Contains("\"days\":\"3\"", page);
-            Assert.Contains("\"QUAROREX_Next\":\"1\"", page);
-            string next = admin.Get("/WorkFlowApprove/SelectRegUser_?WorkFlowApproveID=" + approve);
-            Assert.Contains("id:" + starterId + "}", next.Replace("\\u0027", "'"));
-            Assert.Contains("Name:\\u0027结束\\u0027", admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=" + dataId));
-            admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, Find(next, "nodeReg = '(\\d+)'"), "同意"));
+            // admin passes it on to the end node's handler, the starter, who sends it back; three rounds, as the steps pile up
+            for (int round = 0; round < 3; round++)
+            {
+                var (approve, page) = Open(admin, "1", title);
+                Assert.Contains("\"days\":\"3\"", page);
+                Assert.Contains("\"QUAROREX_Next\":\"1\"", page);
+                string next = admin.Get("/WorkFlowApprove/SelectRegUser_?WorkFlowApproveID=" + approve);
+                Assert.Contains("id:" + starterId + "}", next.Replace("\\u0027", "'"));
+                Assert.Contains("Name:\\u0027结束\\u0027", admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=" + dataId));
+                admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, Find(next, "nodeReg = '(\\d+)'"), "同意"));
 
-            // the starter sends it back to admin's step
-            var (back, starterPage) = Open(starter, starterId, title);
-            string earlier = Find(starterPage, "var earlier = (\\{.*\\});");
-            Assert.Contains("RegUserName:\\u0027admin\\u0027", starter.Get("/WorkFlowApprove/SelectBackStep?WorkFlowApproveID=" + back + "&DataID=" + dataId));
-            var toAdmin = Regex.Match(earlier, "\"" + approve + "\":\\{\"RegUserID\":(\\d+),\"NodeIDReg\":(\\d+)\\}");
-            Assert.Equal("1", toAdmin.Groups[1].Value);
-            starter.Json("/WorkFlowApprove/Black", true, Step(starterPage, "1", toAdmin.Groups[2].Value, "请补充"));
+                // the starter sends it back to admin's step
+                var (back, starterPage) = Open(starter, starterId, title);
+                string earlier = Find(starterPage, "var earlier = (\\{.*\\});");
+                // the earlier steps in the order they were taken: the start step by the starter, then admin's
+                Assert.Matches("RegUserName:'" + starterName + "'.*RegUserName:'admin'", starter.Get("/WorkFlowApprove/SelectBackStep?WorkFlowApproveID=" + back + "&DataID=" + dataId).Replace("\\u0027", "'"));
+                var toAdmin = Regex.Match(earlier, "\"" + approve + "\":\\{\"RegUserID\":(\\d+),\"NodeIDReg\":(\\d+)\\}");
+                Assert.Equal("1", toAdmin.Groups[1].Value);
+                starter.Json("/WorkFlowApprove/Black", true, Step(starterPage, "1", toAdmin.Groups[2].Value, "请补充"));
+            }
 
             // admin finishes it
             var (_, again) = Open(admin, "1", title);
@@ -99,8 +103,7 @@ namespace QUAROREX.Tests
             Assert.Contains(title, admin.Get("/WorkFlow/ShowAllFlows"));
             string id = Find(mine.Replace("\\u0027", "'"), "DataID_:'" + dataId + "',[^}]*ID_:'(\\d+)'");
             string record = starter.Get("/WorkForm/ShowForm_Read?ID=" + d.Flow + "&DataID=" + dataId + "&WorkFlowApproveID=" + id);
-            Assert.Contains("<td>同意</td>", record);
-            Assert.Contains("<td>请补充</td>", record);
+            Assert.Matches("(?s)<td>0</td><td>" + starterName + "</td>.*<td>同意</td>.*<td>请补充</td>.*<td>准</td>", record);
             Assert.Contains("\"reason\":\"事由\"", record);
         }
 

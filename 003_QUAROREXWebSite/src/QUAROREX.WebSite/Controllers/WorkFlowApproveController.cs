@@ -366,7 +366,7 @@ namespace QUAROREX.WebSite.Controllers
         public ActionResult SelectBackStep(string WorkFlowApproveID, string DataID)
         {
             string step = "";
-            string hql = "FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + (DataID ?? "").Replace("'", "''") + "' AND ID<" + Convert.ToInt32(WorkFlowApproveID);
+            string hql = "FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + (DataID ?? "").Replace("'", "''") + "' AND ID<" + Convert.ToInt32(WorkFlowApproveID) + " order by ID";
             IList li = WorkFlowApproveService.FindIListTByHql(hql);
             if (li.Count > 0)
             {

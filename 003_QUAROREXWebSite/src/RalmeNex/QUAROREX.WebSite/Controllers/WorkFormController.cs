@@ -555,7 +555,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "<div title=\"流程办理情况\" style=\"height: 150px\">";
             IList workFlowApproves = new List<WorkFlowApprove>();
-            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "'");
+            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
             if (workFlowApproves.Count > 0)
             {
 
@@ -656,7 +656,7 @@ namespace QUAROREX.WebSite.Controllers
      
             content += "<div title=\"流程办理情况\" style=\"height: 150px\">";
             IList workFlowApproves = new List<WorkFlowApprove>();
-            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "'");
+            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
             if (workFlowApproves.Count > 0)
             {
 
