@@ -8,8 +8,9 @@ namespace QUAROREX.Tests
     {
         public string FormType, Form, FlowType, Flow, Info, FormName, FlowName, Key = Site.Unique("k");
 
-        public Designed(Site site, string startNode = "", string taskNode = "\"UserIDs\":\"1\",\"JionType\":\"并集\"")
+        public Designed(Site site, string startNode = "", string taskNode = "\"UserIDs\":\"1\",\"JionType\":\"并集\"", string key = null)
         {
+            Key = key ?? Key;
             FormType = site.Add("WorkFormType", "getRootWorkFormTypes", Site.Unique("表单类"));
             Form = site.Add("WorkForm", "getRootWorkForms", FormName = Site.Unique("请假单"), ("WorkFormTypeID", FormType));
             site.Json("/WorkForm/SaveInnerHtml", true, ("WorkFormID", Form), ("param", Uri.EscapeDataString("<input name=\"days\" /><textarea name=\"Reason\"></textarea>")),

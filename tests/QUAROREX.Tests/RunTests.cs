@@ -62,8 +62,10 @@ namespace QUAROREX.Tests
         [Fact]
         public void StartedFlowIsPassedOnSentBackAndFinished()
         {
-            var d = new Designed(admin, taskNode: "\"UserIDs\":\"1\",\"JionType\":\"并集\",\"QUAROREX_Next\":\"1\",\"QUAROREX_Black\":\"1\",\"QUAROREX_Over\":\"1\"");
             var (starter, starterId, starterName) = NewUser();
+            // a flow designed before it with the same node keys, whose task node is the starter's
+            var twin = new Designed(admin, taskNode: "\"UserIDs\":\"" + starterId + "\",\"JionType\":\"并集\"");
+            var d = new Designed(admin, key: twin.Key, taskNode: "\"UserIDs\":\"1\",\"JionType\":\"并集\",\"QUAROREX_Next\":\"1\",\"QUAROREX_Black\":\"1\",\"QUAROREX_Over\":\"1\"");
             Assert.Contains("/WorkForm/ShowForm?ID=" + d.Flow + "\"", starter.Get("/WorkFlow/MyFlow"));
             Assert.Contains("<input name=\"days\" />", starter.Get("/WorkForm/ShowForm?ID=" + d.Flow));
             string pending = admin.Json("/Home/GetMessage", true, ("ID", "1"));
@@ -79,7 +81,10 @@ namespace QUAROREX.Tests
                 Assert.Contains("\"QUAROREX_Next\":\"1\"", page);
                 string next = admin.Get("/WorkFlowApprove/SelectRegUser_?WorkFlowApproveID=" + approve);
                 Assert.Contains("id:" + starterId + "}", next.Replace("\\u0027", "'"));
-                Assert.Contains("Name:\\u0027结束\\u0027", admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=" + dataId));
+                // only this flow's end node, the one the handlers are offered for
+                string steps = admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=" + dataId).Replace("\\u0027", "'");
+                Assert.Single(Regex.Matches(steps, "Name:'结束'"));
+                Assert.Contains("{ID:" + Find(next, "nodeReg = '(\\d+)'") + ",", steps);
                 admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, Find(next, "nodeReg = '(\\d+)'"), "同意"));
 
                 // the starter sends it back to admin's step

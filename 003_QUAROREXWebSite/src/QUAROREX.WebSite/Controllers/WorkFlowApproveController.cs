@@ -407,7 +407,7 @@ namespace QUAROREX.WebSite.Controllers
             if (workFlowApprove.Node != null)
             {
                 step = "{Rows:[";
-                string sql = "select a.ID,a.name,a.key_ from Node a inner join Line b on a.key_=b.to_ where a.DelFlag=0  and b.from_='" + workFlowApprove.Node.key_ + "'";
+                string sql = "select a.ID,a.name,a.key_ from Node a inner join Line b on a.key_=b.to_ where a.DelFlag=0  and b.from_='" + workFlowApprove.Node.key_ + "' and a.GooFlowID=b.GooFlowID and b.GooFlowID=" + workFlowApprove.Node.GooFlow.ID;
                 IList li = NodeService.FindIListTBySql(sql);
                 step += childNodes(li, workFlowApprove.Node.ID.ToString());
                 step += "]}";
@@ -427,7 +427,7 @@ namespace QUAROREX.WebSite.Controllers
                 s += "PID:" + ID + ",";
                 s += "Name:'" + node[1] + "',";
                 s += "key:'" + node[2] + "'";
-                string sql = "select a.ID,a.name,a.key_ from Node a inner join Line b on a.key_=b.to_ where a.DelFlag=0  and b.from_='" + node[2] + "'";
+                string sql = "select a.ID,a.name,a.key_ from Node a inner join Line b on a.key_=b.to_ where a.DelFlag=0  and b.from_='" + node[2] + "' and a.GooFlowID=b.GooFlowID and b.GooFlowID=(select GooFlowID from Node where ID=" + node[0] + ")";
                 IList li = NodeService.FindIListTBySql(sql);
                 if (li.Count > 0)
                 {
@@ -595,7 +595,7 @@ namespace QUAROREX.WebSite.Controllers
             {
                 if (line.from_.Equals(key_))
                 {
-                    IList Nodes = NodeService.FindIListTByHql("FROM Node WHERE key_='" + line.to_ + "'");
+                    IList Nodes = NodeService.FindIListTByHql("FROM Node WHERE key_='" + line.to_ + "' AND GooFlow.ID IN (SELECT g.ID FROM GooFlow g JOIN g.Lines l WHERE l.ID=" + line.ID + ")");
                     if (Nodes.Count > 0)
                     {
                         Node nextn = (Node)Nodes[0];
