@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace QUAROREX.Tests
@@ -28,10 +29,17 @@ namespace QUAROREX.Tests
         [Fact]
         public void FirstRunDataGivesAdminTheSystemMenus()
         {
-            string menus = Site.Admin().Get("/Menu/GetMenus");
+            var site = Site.Admin();
+            string menus = site.Get("/Menu/GetMenus");
             foreach (string url in new[] { "/Menu/Index", "/Department/Index", "/User/Index", "/WorkFlow/MyFlow", "/WorkFlow/ShowAllFlows" })
             {
                 Assert.Contains("url:'" + url + "'", menus);
+            }
+            // the desk links the menus without submenus (the others head their submenus): each opens a page
+            var parents = Regex.Matches(menus, "pid:(\\d+)").Select(m => m.Groups[1].Value).ToHashSet();
+            foreach (Match menu in Regex.Matches(menus, "\\{id:(\\d+),[^}]*url:'([^']*)'").Where(m => !parents.Contains(m.Groups[1].Value)))
+            {
+                Assert.Equal(HttpStatusCode.OK, site.Send(menu.Groups[2].Value).StatusCode);
             }
         }
 
