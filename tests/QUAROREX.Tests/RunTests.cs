@@ -84,8 +84,9 @@ namespace QUAROREX.Tests
                 // only this flow's end node, the one the handlers are offered for
                 string steps = admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=" + dataId).Replace("\\u0027", "'");
                 Assert.Single(Regex.Matches(steps, "Name:'结束'"));
-                Assert.Contains("{ID:" + Find(next, "nodeReg = '(\\d+)'") + ",", steps);
-                admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, Find(next, "nodeReg = '(\\d+)'"), "同意"));
+                string nodeReg = Find(next, "nodeReg = '(\\d+)'");
+                Assert.Contains("{ID:" + nodeReg + ",", steps);
+                admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, nodeReg, "同意"));
 
                 // the starter sends it back to admin's step
                 var (back, starterPage) = Open(starter, starterId, title);
