@@ -13,7 +13,16 @@ namespace QUAROREX.Dao.Dao
         public IList Login(string LoginCode, string Password)
         {
             string hql = "FROM User WHERE LoginCode = ? AND Password = ?";
-            return HibernateTemplate.Find(hql,LoginCode,Password);
+            return HibernateTemplate.Find(hql,LoginCode,HashPassword(LoginCode, Password));
+        }
+
+        //密码只存散列：PBKDF2，盐取自登录名
+        public static string HashPassword(string LoginCode, string Password)
+        {
+            using (var pbkdf2 = new System.Security.Cryptography.Rfc2898DeriveBytes(Password ?? "", System.Text.Encoding.UTF8.GetBytes("QUAROREX:" + LoginCode), 10000))
+            {
+                return Convert.ToBase64String(pbkdf2.GetBytes(32));
+            }
         }
 
         public void initData()
@@ -157,7 +166,7 @@ namespace QUAROREX.Dao.Dao
 
 
             User user = new User("admin");
-            user.Password = "admin";
+            user.Password = HashPassword("admin", System.Configuration.ConfigurationManager.AppSettings["AdminPassword"]);
             user.LoginCode = "admin";
             user.UserID = "admin";
             user.MenuRoles = new List<MenuRole>();

@@ -53,14 +53,14 @@ namespace QUAROREX.WebSite.Controllers
             {
                 WorkFlowInfo workFlowInfo = new WorkFlowInfo();
                 workFlowInfo = WorkFlowInfoService.Get(gooFlow.WorkFlowInfoID);
-                if (workFlowInfo.GooFlows.Count > 0)
+                if (workFlowInfo != null && workFlowInfo.GooFlows.Count > 0)
                 {
                     //通过工作流主键获取所有流程
                     GooFlow entity = workFlowInfo.GooFlows[0];
                     if (null != workFlowInfo)
                     {
                         jsonResult = "{";
-                        jsonResult += "\"title\":\"" + entity.title + "\"";
+                        jsonResult += "\"title\":\"" + HttpUtility.JavaScriptStringEncode(entity.title) + "\"";
                         if (entity.Nodes.Count > 0)
                         {
                             jsonResult += ",\"nodes\":{";
@@ -70,29 +70,29 @@ namespace QUAROREX.WebSite.Controllers
                                 //是否删除
                                 if (!node.DelFlag)
                                 {
-                                    string tempStr = "\"" + node.key_;
+                                    string tempStr = "\"" + HttpUtility.JavaScriptStringEncode(node.key_);
                                     tempStr += "\":{";
-                                    tempStr = tempStr + "\"name\":\"" + node.name + "\",";
+                                    tempStr = tempStr + "\"name\":\"" + HttpUtility.JavaScriptStringEncode(node.name) + "\",";
                                     tempStr = tempStr + "\"left\":" + node.left_ + ",";
                                     tempStr = tempStr + "\"top\":" + node.top_ + ",";
-                                    tempStr = tempStr + "\"type\":\"" + node.type + "\",";
-                                    tempStr = tempStr + "\"JionType\":\"" + node.JionType + "\",";
+                                    tempStr = tempStr + "\"type\":\"" + HttpUtility.JavaScriptStringEncode(node.type) + "\",";
+                                    tempStr = tempStr + "\"JionType\":\"" + HttpUtility.JavaScriptStringEncode(node.JionType) + "\",";
                                     tempStr = tempStr + "\"width\":" + node.width + ",";
                                     tempStr = tempStr + "\"height\":" + node.height + ",";
-                                    tempStr = tempStr + "\"QUAROREX_Black\":\"" + node.QUAROREX_Black + "\",";
-                                    tempStr = tempStr + "\"QUAROREX_Next\":\"" + node.QUAROREX_Next + "\",";
-                                    tempStr = tempStr + "\"QUAROREX_Over\":\"" + node.QUAROREX_Over + "\",";
-                                    tempStr = tempStr + "\"UserIDs\":\"" + node.UserIDs + "\",";
-                                    tempStr = tempStr + "\"DepartmentIDs\":\"" + node.DepartmentIDs + "\",";
-                                    tempStr = tempStr + "\"PositionsIDs\":\"" + node.PositionsIDs + "\",";
-                                    tempStr = tempStr + "\"StationIDs\":\"" + node.StationIDs + "\",";
-                                    tempStr = tempStr + "\"UserNames\":\"" + node.UserNames + "\",";
-                                    tempStr = tempStr + "\"DepartmentNames\":\"" + node.DepartmentNames + "\",";
-                                    tempStr = tempStr + "\"PositionsNames\":\"" + node.PositionsNames + "\",";
-                                    tempStr = tempStr + "\"StationNames\":\"" + node.StationNames + "\",";
-                                    tempStr = tempStr + "\"JionType\":\"" + node.JionType + "\",";
-                                    tempStr = tempStr + "\"Require\":\"" + node.Require + "\",";
-                                    tempStr = tempStr + "\"Step\":\"" + node.Step + "\",";
+                                    tempStr = tempStr + "\"QUAROREX_Black\":\"" + HttpUtility.JavaScriptStringEncode(node.QUAROREX_Black) + "\",";
+                                    tempStr = tempStr + "\"QUAROREX_Next\":\"" + HttpUtility.JavaScriptStringEncode(node.QUAROREX_Next) + "\",";
+                                    tempStr = tempStr + "\"QUAROREX_Over\":\"" + HttpUtility.JavaScriptStringEncode(node.QUAROREX_Over) + "\",";
+                                    tempStr = tempStr + "\"UserIDs\":\"" + HttpUtility.JavaScriptStringEncode(node.UserIDs) + "\",";
+                                    tempStr = tempStr + "\"DepartmentIDs\":\"" + HttpUtility.JavaScriptStringEncode(node.DepartmentIDs) + "\",";
+                                    tempStr = tempStr + "\"PositionsIDs\":\"" + HttpUtility.JavaScriptStringEncode(node.PositionsIDs) + "\",";
+                                    tempStr = tempStr + "\"StationIDs\":\"" + HttpUtility.JavaScriptStringEncode(node.StationIDs) + "\",";
+                                    tempStr = tempStr + "\"UserNames\":\"" + HttpUtility.JavaScriptStringEncode(node.UserNames) + "\",";
+                                    tempStr = tempStr + "\"DepartmentNames\":\"" + HttpUtility.JavaScriptStringEncode(node.DepartmentNames) + "\",";
+                                    tempStr = tempStr + "\"PositionsNames\":\"" + HttpUtility.JavaScriptStringEncode(node.PositionsNames) + "\",";
+                                    tempStr = tempStr + "\"StationNames\":\"" + HttpUtility.JavaScriptStringEncode(node.StationNames) + "\",";
+                                    tempStr = tempStr + "\"JionType\":\"" + HttpUtility.JavaScriptStringEncode(node.JionType) + "\",";
+                                    tempStr = tempStr + "\"Require\":\"" + HttpUtility.JavaScriptStringEncode(node.Require) + "\",";
+                                    tempStr = tempStr + "\"Step\":\"" + HttpUtility.JavaScriptStringEncode(node.Step) + "\",";
                                     tempStr = tempStr + "\"alt\":\"" + node.alt_ + "\"";
                                     tempStr = tempStr + "},";
                                     jsonResult = jsonResult + tempStr;
@@ -110,12 +110,12 @@ namespace QUAROREX.WebSite.Controllers
                             jsonResult = jsonResult + ",\"lines\":{";
                             foreach (Line line in entity.Lines)
                             {
-                                string tempStr = "\"" + line.key_;
+                                string tempStr = "\"" + HttpUtility.JavaScriptStringEncode(line.key_);
                                 tempStr += "\":{";
-                                tempStr = tempStr + "\"name\":\"" + line.name + "\",";
-                                tempStr = tempStr + "\"type\":\"" + line.type + "\",";
-                                tempStr = tempStr + "\"from\":\"" + line.from_ + "\",";
-                                tempStr = tempStr + "\"to\":\"" + line.to_ + "\"";
+                                tempStr = tempStr + "\"name\":\"" + HttpUtility.JavaScriptStringEncode(line.name) + "\",";
+                                tempStr = tempStr + "\"type\":\"" + HttpUtility.JavaScriptStringEncode(line.type) + "\",";
+                                tempStr = tempStr + "\"from\":\"" + HttpUtility.JavaScriptStringEncode(line.from_) + "\",";
+                                tempStr = tempStr + "\"to\":\"" + HttpUtility.JavaScriptStringEncode(line.to_) + "\"";
                                 tempStr = tempStr + "},";
                                 jsonResult = jsonResult + tempStr;
                             }
@@ -128,14 +128,14 @@ namespace QUAROREX.WebSite.Controllers
                             jsonResult = jsonResult + ",\"areas\":{";
                             foreach (Area area in entity.Areas)
                             {
-                                string tempStr = "\"" + area.key_;
+                                string tempStr = "\"" + HttpUtility.JavaScriptStringEncode(area.key_);
                                 tempStr += "\":{";
-                                tempStr = tempStr + "\"name\":\"" + area.name + "\",";
+                                tempStr = tempStr + "\"name\":\"" + HttpUtility.JavaScriptStringEncode(area.name) + "\",";
                                 tempStr = tempStr + "\"left\":" + area.left_ + ",";
                                 tempStr = tempStr + "\"top\":" + area.top_ + ",";
                                 tempStr = tempStr + "\"width\":" + area.width + ",";
                                 tempStr = tempStr + "\"height\":" + area.height + ",";
-                                tempStr = tempStr + "\"color\":\"" + area.color + "\"";
+                                tempStr = tempStr + "\"color\":\"" + HttpUtility.JavaScriptStringEncode(area.color) + "\"";
                                 tempStr = tempStr + "},";
                                 jsonResult = jsonResult + tempStr;
                             }

@@ -30,7 +30,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string fileIndex = System.DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(System.DateTime.Now.Second).Next(10000);
+                string fileIndex = System.DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string path = Server.MapPath("~/File/Positions_Temp_XLS" + fileIndex + ".xlsx");
 
 
@@ -44,6 +44,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ex)
             {
                 log.Error("导出Positions数据错误:" + ex.Message);
+                throw;
             }
         }
 
@@ -113,7 +114,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return jsonstr;
+            return jsonstr.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
 
@@ -171,6 +172,7 @@ namespace QUAROREX.WebSite.Controllers
         /// 下载表单
         /// </summary>
         /// <param name="s_path">文件的物理路径</param>
+        [NonAction]
         public void downloadfile(string s_path)
         {
             FileInfo dow = new FileInfo(s_path);
@@ -182,9 +184,10 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", dow.Length.ToString());
             HttpContext.Response.WriteFile(dow.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
 
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
         #endregion 
 

@@ -27,7 +27,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string datetime = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string datetime = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string file = Server.MapPath("~/File/Station_Temp_XLS" + datetime + ".xlsx");
                 DataTable dt = new DataTable();
                 string Hql = "select * from Station WHERE DelFlag=0";
@@ -38,6 +38,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出Station数据错误:" + e.Message);
+                throw;
             }
         }
 
@@ -102,9 +103,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + user.ID + ",";
-                    st += "Name:'" + user.Name + "',";
-                    st += "description:'" + user.description + "',";
-                    st += "Remarks:'" + user.Remarks + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
                     String isDel = "0";
                     if (user.DelFlag)
                         isDel = "1";
@@ -117,7 +118,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
         // Post: /Station/Save
 
@@ -169,6 +170,7 @@ namespace QUAROREX.WebSite.Controllers
 
         // Dowfilename
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo FileInfo = new System.IO.FileInfo(s_path);
@@ -180,8 +182,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", FileInfo.Length.ToString());
             HttpContext.Response.WriteFile(FileInfo.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
         // 岗位选择
 
@@ -214,8 +217,8 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         Station dp = (Station)StationList[i];
                         string st = "<ul><li>";
-                        st += "<input type=\"checkbox\" name=\"select\" value=\"" + dp.ID + "\" text=\"" + dp.Name + "\" />";
-                        st += "<span><i class=\"icon-leaf\"></i>" + dp.Name + "</span>";
+                        st += "<input type=\"checkbox\" name=\"select\" value=\"" + dp.ID + "\" text=\"" + HttpUtility.HtmlEncode(dp.Name) + "\" />";
+                        st += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(dp.Name) + "</span>";
                         st += "</li></ul>";
                         str += st;
                     }

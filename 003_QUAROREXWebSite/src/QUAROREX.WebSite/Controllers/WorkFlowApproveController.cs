@@ -64,7 +64,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string filename = DateTime.Now.ToString("yyyyMMddhhmmss") + (new Random(DateTime.Now.Second).Next(10000));
+                string filename = DateTime.Now.ToString("yyyyMMddHHmmss") + (Guid.NewGuid().ToString("N"));
                 string path = Server.MapPath("~/File/WorkFlowApprove_Temp_XLS" + filename + ".xlsx");
                 DataTable dt = new DataTable();
                 string StrSql = "select * from WorkFlowApprove WHERE DelFlag=0";
@@ -76,6 +76,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出WorkFlowApprove数据错误:" + e.Message);
+                throw;
             }
         }
         #endregion
@@ -138,8 +139,6 @@ namespace QUAROREX.WebSite.Controllers
         public JsonResult Save(string WorkFlowInfoID, string DataID, string SubUserID, string RegUserID, string NodeIDSub, string NodeIDReg, string title)
         {
             WorkFlowApprove root = new WorkFlowApprove();
-            Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-            Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(WorkFlowInfoID) || "".Equals(DataID) || "".Equals(SubUserID) || "".Equals(RegUserID))
             {
                 LoginResultDTO re1 = new LoginResultDTO();
@@ -150,6 +149,8 @@ namespace QUAROREX.WebSite.Controllers
             }
             try
             {
+                Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
+                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 WorkFlowInfo workFlowInfo = WorkFlowInfoService.Get(Convert.ToInt32(WorkFlowInfoID));
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
@@ -206,9 +207,6 @@ namespace QUAROREX.WebSite.Controllers
         {
             WorkFlowApprove root = new WorkFlowApprove();
 
-            root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-            Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(WorkFlowInfoID) || "".Equals(DataID) || "".Equals(SubUserID) || "".Equals(RegUserID))
             {
                 LoginResultDTO re1 = new LoginResultDTO();
@@ -219,6 +217,9 @@ namespace QUAROREX.WebSite.Controllers
             }
             try
             {
+                root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+                Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
+                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -259,9 +260,6 @@ namespace QUAROREX.WebSite.Controllers
         {
             WorkFlowApprove root = new WorkFlowApprove();
 
-            root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-            Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(WorkFlowInfoID) || "".Equals(DataID) || "".Equals(SubUserID) || "".Equals(RegUserID))
             {
                 LoginResultDTO re1 = new LoginResultDTO();
@@ -272,6 +270,9 @@ namespace QUAROREX.WebSite.Controllers
             }
             try
             {
+                root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+                Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
+                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -314,9 +315,6 @@ namespace QUAROREX.WebSite.Controllers
 
             WorkFlowApprove root = new WorkFlowApprove();
 
-            root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-            Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(WorkFlowInfoID) || "".Equals(DataID) || "".Equals(SubUserID) || "".Equals(RegUserID))
             {
                 LoginResultDTO re1 = new LoginResultDTO();
@@ -327,6 +325,9 @@ namespace QUAROREX.WebSite.Controllers
             }
             try
             {
+                root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+                Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
+                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -375,18 +376,18 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     if (i == 0)
                     {
-                        step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + ((WorkFlowApprove)li[i]).SubUser.Name + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + ((WorkFlowApprove)li[i]).Info + "',NodeName:'" + ((WorkFlowApprove)li[i]).Node.name + "'},";
+                        step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).SubUser.Name) + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Info) + "',NodeName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Node.name) + "'},";
                     }
                     else
                     {
                         if (i == li.Count - 1)
                         {
-                            step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + ((WorkFlowApprove)li[i]).RegUser.Name + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + ((WorkFlowApprove)li[i]).Info + "',NodeName:'" + ((WorkFlowApprove)li[i]).Node.name + "'}";
+                            step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).RegUser.Name) + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Info) + "',NodeName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Node.name) + "'}";
                         }
                         else
                         {
 
-                            step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + ((WorkFlowApprove)li[i]).RegUser.Name + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + ((WorkFlowApprove)li[i]).Info + "',NodeName:'" + ((WorkFlowApprove)li[i]).Node.name + "'},";
+                            step += "{ID:'" + ((WorkFlowApprove)li[i]).ID + "',RegUserName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).RegUser.Name) + "',SubTime:'" + ((WorkFlowApprove)li[i]).SubTime + "',info:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Info) + "',NodeName:'" + HttpUtility.JavaScriptStringEncode(((WorkFlowApprove)li[i]).Node.name) + "'},";
                         }
                     }
                 }
@@ -416,8 +417,9 @@ namespace QUAROREX.WebSite.Controllers
             return View();
         }
 
-        public string childNodes(IList Nodes, string ID)
+        public string childNodes(IList Nodes, string ID, string path = ",")
         {
+            path += ID + ",";//已展开的节点：流程有环时不再重复展开
             string step = "";
             for (int i = 0; i < Nodes.Count; i++)
             {
@@ -425,14 +427,14 @@ namespace QUAROREX.WebSite.Controllers
                 string s = "{";
                 s += "ID:" + node[0] + ",";
                 s += "PID:" + ID + ",";
-                s += "Name:'" + node[1] + "',";
-                s += "key:'" + node[2] + "'";
+                s += "Name:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(node[1])) + "',";
+                s += "key:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(node[2])) + "'";
                 string sql = "select a.ID,a.name,a.key_ from Node a inner join Line b on a.key_=b.to_ where a.DelFlag=0  and b.from_='" + node[2] + "' and a.GooFlowID=b.GooFlowID and b.GooFlowID=(select GooFlowID from Node where ID=" + node[0] + ")";
                 IList li = NodeService.FindIListTBySql(sql);
-                if (li.Count > 0)
+                if (li.Count > 0 && !path.Contains("," + node[0] + ","))
                 {
                     s += ",children:[";
-                    s += childNodes(li, node[0].ToString());
+                    s += childNodes(li, node[0].ToString(), path);
                     s += "]";
                 }
                 s += "}";
@@ -460,9 +462,9 @@ namespace QUAROREX.WebSite.Controllers
                 ViewData["NodeIDSub"] = node.ID;
                 ViewData["NodeIDReg"] = NodeIDReg;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                
+                ViewData["Err"] = e.Message;
             }
             return View("SelectRegUser");
         }
@@ -480,9 +482,9 @@ namespace QUAROREX.WebSite.Controllers
                 ViewData["NodeIDSub"] = node.ID;
                 ViewData["NodeIDReg"] = NodeIDReg;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                ViewData["Err"] = e.Message;
             }
             return View("SelectRegUser");
         }
@@ -647,7 +649,7 @@ namespace QUAROREX.WebSite.Controllers
                 data = "[";
                 foreach (var user in RegUsers)
                 {
-                    data += "{text:'" + ((object[])user)[0].ToString() + "',id:" + ((object[])user)[1].ToString() + "},";
+                    data += "{text:'" + HttpUtility.JavaScriptStringEncode(((object[])user)[0].ToString()) + "',id:" + ((object[])user)[1].ToString() + "},";
                 }
                 data = data.Substring(0, data.Length - 1);
                 data += "]";
@@ -842,6 +844,7 @@ namespace QUAROREX.WebSite.Controllers
         #endregion
 
         #region 流程管理员导出excel表格
+        [NonAction]
         public void downloadfile(string s_path)
         {
             FileInfo fileinfo = new FileInfo(s_path);
@@ -856,8 +859,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", fileinfo.Length.ToString());
             HttpContext.Response.WriteFile(fileinfo.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
         #endregion 
@@ -883,20 +887,20 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     s = "{";
                     s += "ID:" + workFlowInfoRole.ID + ",";
-                    s += "Name:'" + workFlowInfoRole.Name + "',";
-                    s += "Title:'" + workFlowInfoRole.Title + "',";
+                    s += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Name) + "',";
+                    s += "Title:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Title) + "',";
                     if (workFlowInfoRole.TypeFlag > 0)
                         s += "Node:'会签',";
                     else
-                        s += "Node:'" + workFlowInfoRole.Node.name + "',";
+                        s += "Node:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Node.name) + "',";
                     s += "BeginTime:'" + workFlowInfoRole.BeginTime + "',";
                     s += "EndTime:'" + workFlowInfoRole.EndTime + "',";
-                    s += "SubUser:'" + workFlowInfoRole.SubUser.Name + "',";
+                    s += "SubUser:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.SubUser.Name) + "',";
                     s += "SubTime:'" + workFlowInfoRole.SubTime + "',";
-                    s += "RegUser:'" + (workFlowInfoRole.RegUser == null ? "" : workFlowInfoRole.RegUser.Name) + "',";
+                    s += "RegUser:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.RegUser == null ? "" : workFlowInfoRole.RegUser.Name) + "',";
                     s += "RegTime:'" + workFlowInfoRole.RegTime + "',";
-                    s += "Info:'" + workFlowInfoRole.Info + "',";
-                    s += "Remarks:'" + workFlowInfoRole.Remarks + "',";
+                    s += "Info:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Info) + "',";
+                    s += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Remarks) + "',";
                     String DelFlag = "0";
                     if (workFlowInfoRole.DelFlag) DelFlag = "1";
                     s += "DelFlag:'" + DelFlag + "'";
@@ -908,7 +912,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return user;
+            return user.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
     }
 

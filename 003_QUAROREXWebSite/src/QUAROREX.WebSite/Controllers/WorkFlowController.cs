@@ -51,7 +51,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string datetime = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string datetime = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string file = Server.MapPath("~/File/WorkFlow_Temp_XLS" + datetime + ".xlsx");
                 DataTable dt = new DataTable();
                 string Hql = "select * from WorkFlow WHERE DelFlag=0";
@@ -62,6 +62,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出WorkFlow数据错误:" + e.Message);
+                throw;
             }
         }
 
@@ -95,6 +96,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 catch (Exception ex)
                 {
+                    if (workFlow == null) workFlow = new WorkFlow();//没有这个ID
                     workFlow.ID = 0;
                 }
 
@@ -131,10 +133,10 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + wf.ID + ",";
-                    st += "Name:'" + wf.Name + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(wf.Name) + "',";
                     if (wf.WorkFlowType != null)
-                        st += "WorkFlowType:'" + wf.WorkFlowType.Name + "',";
-                    st += "description:'" + wf.description + "',";
+                        st += "WorkFlowType:'" + HttpUtility.JavaScriptStringEncode(wf.WorkFlowType.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(wf.description) + "',";
                     if (wf.Status)
                         st += "Status:'已发布',";
                     else
@@ -148,7 +150,7 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         st += "version:'未设置',";
                     }
-                    st += "Remarks:'" + wf.Remarks + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(wf.Remarks) + "',";
                     String isDel = "0";
                     if (wf.DelFlag)
                         isDel = "1";
@@ -161,7 +163,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         // Post: /WorkFlow/Save
@@ -209,6 +211,7 @@ namespace QUAROREX.WebSite.Controllers
 
         // Dowfilename
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo FileInfo = new System.IO.FileInfo(s_path);
@@ -220,8 +223,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", FileInfo.Length.ToString());
             HttpContext.Response.WriteFile(FileInfo.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
         //根据分类获取
@@ -262,8 +266,8 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + user.ID + ",";
-                    st += "Name:'" + user.Name + "',";
-                    st += "description:'" + user.description + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
                     if (user.Status)
                         st += "Status:'已发布',";
                     else
@@ -276,10 +280,10 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         st += "version:'未设置',";
                     }
-                    st += "Remarks:'" + user.Remarks + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
                     if (user.WorkFlowType != null)
                     {
-                        st += "WorkFlowType:'" + user.WorkFlowType.Name + "',";
+                        st += "WorkFlowType:'" + HttpUtility.JavaScriptStringEncode(user.WorkFlowType.Name) + "',";
                     }
                     String isDel = "0";
                     if (user.DelFlag)
@@ -293,7 +297,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         // 根据根回流程分类
@@ -318,9 +322,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + user.ID + ",";
-                    st += "Name:'" + user.Name + "',";
-                    st += "description:'" + user.description + "',";
-                    st += "Remarks:'" + user.Remarks + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
                     String isDel = "0";
                     if (user.DelFlag)
                         isDel = "1";
@@ -333,7 +337,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
 
@@ -418,12 +422,12 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + user.ID + ",";
-                    st += "Name:'" + user.Name + "',";
-                    st += "description:'" + user.description + "',";
-                    st += "Remarks:'" + user.Remarks + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
                     if (user.WorkForm != null)
                     {
-                        st += "WorkForm:'" + user.WorkForm.Name + "',";
+                        st += "WorkForm:'" + HttpUtility.JavaScriptStringEncode(user.WorkForm.Name) + "',";
                     }
                     String isDel = "0";
                     if (user.DelFlag)
@@ -437,7 +441,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         /**************
@@ -463,9 +467,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string st = "{";
                     st += "ID:" + user.ID + ",";
-                    st += "Name:'" + user.Name + "',";
-                    st += "description:'" + user.description + "',";
-                    st += "Remarks:'" + user.Remarks + "',";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
                     String isDel = "0";
                     if (user.DelFlag)
                         isDel = "1";
@@ -478,7 +482,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
 
@@ -562,10 +566,10 @@ namespace QUAROREX.WebSite.Controllers
                     st += "OverFlag_:'" + ((bool)objs[0] ? "结束" : "办理中") + "',";
                     st += "BeginTime_:'" + objs[1] + "',";
                     st += "EndTime_:'" + objs[2] + "',";
-                    st += "Title_:'" + objs[3] + "',";
+                    st += "Title_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[3])) + "',";
                     st += "DataID_:'" + objs[4] + "',";
-                    st += "Name_:'" + objs[5] + "',";
-                    st += "type_:'" + objs[6] + "',";
+                    st += "Name_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[5])) + "',";
+                    st += "type_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[6])) + "',";
                     st += "WorkFlowID_:'" + objs[7] + "',";
                     st += "WorkFlowInfoID:'" + objs[8] + "',";
                     st += "ID_:'" + app.ID + "'";
@@ -574,7 +578,7 @@ namespace QUAROREX.WebSite.Controllers
                     str += ",";
                 }
             }
-            str = str.Substring(0, str.Length - 1);
+            str = str.TrimEnd(',');//没有记录时为空
             return str;
         }
     }

@@ -37,8 +37,8 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
-                                    + new Random(DateTime.Now.Second).Next(10000); //出来结果的前半部分
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddHHmmss")
+                                    + Guid.NewGuid().ToString("N"); //出来结果的前半部分
                 string path = Server.MapPath("~/File/" + "WorkFlowInfo" + "_"
                             + "Temp_XLS" + fileNameXLS + ".xlsx");
                 DataTable myTable = new DataTable();
@@ -50,6 +50,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出WorkFlowInfo数据错误:" + e.Message);
+                throw;
             }
         }
 
@@ -105,15 +106,15 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string json = "{";
                     json += "ID:" + workFlowInfo.ID + ",";
-                    json += "Name:'" + workFlowInfo.Name + "',";
+                    json += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.Name) + "',";
                     if (workFlowInfo.WorkFlow != null)
-                        json += "WorkFlow:'" + workFlowInfo.WorkFlow.Name + "',";
-                    json += "description:'" + workFlowInfo.description + "',";
+                        json += "WorkFlow:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.WorkFlow.Name) + "',";
+                    json += "description:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.description) + "',";
                     if (version.Equals(workFlowInfo.version.ToString()))
                         json += "version:'" + workFlowInfo.version + "[使用中]',";
                     else
                         json += "version:'" + workFlowInfo.version + "',";
-                    json += "Remarks:'" + workFlowInfo.Remarks + "',";
+                    json += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.Remarks) + "',";
                     string DelFlag = "0";
                     if (workFlowInfo.DelFlag)
                         DelFlag = "1";
@@ -127,7 +128,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return output;
+            return output.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(WorkFlowInfo workFlowInfo)
@@ -180,6 +181,7 @@ namespace QUAROREX.WebSite.Controllers
             }
 
         }
+        [NonAction]
         public void downloadfile(string s_path)
         {
 
@@ -194,8 +196,9 @@ namespace QUAROREX.WebSite.Controllers
             //写文件
             HttpContext.Response.WriteFile(TheFile.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
         //---------------------------编辑界面----------------------------
@@ -234,12 +237,12 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string json = "{";
                     json += "ID:" + workFlowInfo.ID + ",";
-                    json += "Name:'" + workFlowInfo.Name + "'," +
-                            "description:'" + workFlowInfo.description + "'," +
-                            "Remarks:'" + workFlowInfo.Remarks + "',";
+                    json += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.Name) + "'," +
+                            "description:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.description) + "'," +
+                            "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.Remarks) + "',";
                     if (workFlowInfo.WorkFlow != null)
                     {
-                        json += "WorkFlow:'" + workFlowInfo.WorkFlow.Name + "',";
+                        json += "WorkFlow:'" + HttpUtility.JavaScriptStringEncode(workFlowInfo.WorkFlow.Name) + "',";
                     }
                     string DelFlag = "0";
                     if (workFlowInfo.DelFlag)
@@ -255,7 +258,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return output;
+            return output.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         //---------------------------发布界面----------------------------
@@ -281,9 +284,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string json = "{";
                     json += "ID:" + workFlow.ID + ",";
-                    json += "Name:'" + workFlow.Name + "'," +
-                            "description:'" + workFlow.description + "'," +
-                            "Remarks:'" + workFlow.Remarks + "',";
+                    json += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlow.Name) + "'," +
+                            "description:'" + HttpUtility.JavaScriptStringEncode(workFlow.description) + "'," +
+                            "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlow.Remarks) + "',";
                     string DelFlag = "0";
                     if (workFlow.DelFlag)
                         DelFlag = "1";
@@ -298,7 +301,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return output;
+            return output.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
         public JsonResult publishWorkFlowInfo(string ID)
         {

@@ -39,7 +39,7 @@ namespace QUAROREX.WebSite.Controllers
                     output += "{";
                     output += "id:" + (Int32)o[0] + ",";
                     output += "pid:" + (Int32)o[1] + ",";
-                    output += "text:'" + (string)o[2] + "',";
+                    output += "text:'" + HttpUtility.JavaScriptStringEncode((string)o[2]) + "',";
 
                     output += "},";
                 }
@@ -54,8 +54,8 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
-                                   + new Random(DateTime.Now.Second).Next(10000);
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddHHmmss")
+                                   + Guid.NewGuid().ToString("N");
                 string path = Server.MapPath("~/File/" + "WorkFlowType" + "_"
                             + "Temp_XLS" + fileNameXLS + ".xlsx");
                 DataTable myTable = new DataTable();
@@ -67,6 +67,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出WorkFlowType数据错误:" + e.Message);
+                throw;
             }
         }
 
@@ -116,10 +117,10 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string json = "{";
                     json += "ID:" + workFlowType.ID + ",";
-                    json += "Name:'" + workFlowType.Name + "'," +
-                            "description:'" + workFlowType.description + "'," +
-                            "Remarks:'" + workFlowType.Remarks + "'," +
-                            "ImgUrl:'" + workFlowType.ImgUrl + "',";
+                    json += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowType.Name) + "'," +
+                            "description:'" + HttpUtility.JavaScriptStringEncode(workFlowType.description) + "'," +
+                            "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowType.Remarks) + "'," +
+                            "ImgUrl:'" + HttpUtility.JavaScriptStringEncode(workFlowType.ImgUrl) + "',";
 
                     string DelFlag = "0";
                     if (workFlowType.DelFlag)
@@ -135,7 +136,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return output;
+            return output.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(WorkFlowType workFlowType)
@@ -184,6 +185,7 @@ namespace QUAROREX.WebSite.Controllers
             }
 
         }
+        [NonAction]
         public void downloadfile(string s_path)
         {
 
@@ -198,8 +200,9 @@ namespace QUAROREX.WebSite.Controllers
             //写文件
             HttpContext.Response.WriteFile(TheFile.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
     }
 }

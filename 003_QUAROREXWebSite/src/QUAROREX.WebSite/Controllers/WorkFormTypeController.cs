@@ -40,7 +40,7 @@ namespace QUAROREX.WebSite.Controllers
                     output += "{";
                     output +="id:"+ (Int32)o[0] +",";
                     output +="pid:"+ (Int32)o[1] +",";
-                    output +="text:'"+ (string)o[2] +"',";
+                    output +="text:'"+ HttpUtility.JavaScriptStringEncode((string)o[2]) +"',";
                     
                     output += "},";
                 }
@@ -55,8 +55,8 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string fileNameXLS = DateTime.Now.ToString("yyyyMMddhhmmss")
-                                   + new Random(DateTime.Now.Second).Next(10000); //出来结果的前半部分
+                string fileNameXLS = DateTime.Now.ToString("yyyyMMddHHmmss")
+                                   + Guid.NewGuid().ToString("N"); //出来结果的前半部分
                 string path = Server.MapPath("~/File/" + "WorkFormType" + "_"
                             + "Temp_XLS" + fileNameXLS + ".xlsx");
                 DataTable myTable = new DataTable();
@@ -68,6 +68,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception e)
             {
                 log.Error("导出WorkFormType数据错误:" + e.Message);
+                throw;
             }
         }
 
@@ -117,9 +118,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string json = "{";
                     json += "ID:" + workFormType.ID + ",";
-                    json += "Name:'" + workFormType.Name + "'," +
-                            "description:'" + workFormType.description + "'," +
-                            "Remarks:'" + workFormType.Remarks + "',";
+                    json += "Name:'" + HttpUtility.JavaScriptStringEncode(workFormType.Name) + "'," +
+                            "description:'" + HttpUtility.JavaScriptStringEncode(workFormType.description) + "'," +
+                            "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFormType.Remarks) + "',";
 
                     string DelFlag = "0";
                     if (workFormType.DelFlag)
@@ -135,7 +136,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return output;
+            return output.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(WorkFormType workFormType)
@@ -183,6 +184,7 @@ namespace QUAROREX.WebSite.Controllers
             }
 
         }
+        [NonAction]
         public void downloadfile(string s_path)
         {
 
@@ -197,8 +199,9 @@ namespace QUAROREX.WebSite.Controllers
             //写文件
             HttpContext.Response.WriteFile(TheFile.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
     }
 }

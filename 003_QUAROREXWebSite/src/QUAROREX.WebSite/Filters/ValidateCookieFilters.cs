@@ -1,5 +1,6 @@
 using System.Web;
 using System.Web.Mvc;
+using System.Web.Security;
 
 namespace QUAROREX.WebSite.Filters
 {  
@@ -39,6 +40,13 @@ namespace QUAROREX.WebSite.Filters
                     filterContext.Result = new RedirectResult("/Login.aspx");
                 }
                 if (user["ID"] == "")
+                {
+                    filterContext.Result = new RedirectResult("/Login.aspx");
+                }
+                //验证签名：cookie 中的 ID 须是登录时签发的
+                FormsAuthenticationTicket ticket = null;
+                try { ticket = FormsAuthentication.Decrypt(user["Sign"]); } catch (System.Exception) { }
+                if (ticket == null || ticket.Name != user["ID"])
                 {
                     filterContext.Result = new RedirectResult("/Login.aspx");
                 }

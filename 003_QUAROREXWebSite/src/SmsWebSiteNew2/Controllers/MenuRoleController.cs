@@ -30,7 +30,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string rand = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string rand = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string fileName = Server.MapPath("~/File/MenuRole_Temp_XLS" + rand +".xlsx");
                 DataTable dt1 = new DataTable();
                 string sql = "select * from MenuRole WHERE DelFlag=0";
@@ -41,6 +41,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ex)
             {
                 log.Error("导出MenuRole数据错误:" + ex.Message);
+                throw;
             }
         }
         #endregion
@@ -92,9 +93,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     string DelFlag = "0";
                     if (role.DelFlag)
                         DelFlag = "1";
@@ -107,7 +108,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(MenuRole menuRole)
@@ -166,6 +167,7 @@ namespace QUAROREX.WebSite.Controllers
 
         #region Excel导出
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo file = new System.IO.FileInfo(s_path);
@@ -178,8 +180,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", file.Length.ToString());
             HttpContext.Response.WriteFile(file.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
 
         }
         #endregion

@@ -20,7 +20,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string rand = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string rand = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string fileName = Server.MapPath("~/File/User_Temp_XLS" + rand + ".xlsx");
                 DataTable dt1 = new DataTable();
                 string sql = "select * from Users WHERE DelFlag=0";
@@ -31,6 +31,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ex)
             {
                 log.Error("导出User数据错误:" + ex.Message);
+                throw;
             }
         }
 
@@ -97,6 +98,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 catch (Exception e)
                 {
+                    if (user == null) user = new User();//没有这个ID
                     user.ID = 0;
                 }
             }
@@ -120,10 +122,10 @@ namespace QUAROREX.WebSite.Controllers
                 if (user.ID > 0)
                 {
                     u = UserService.Get(user.ID);
-                    if (!"".Equals(MenuRoles))
+                    if (MenuRoles != null)//提交了角色（空即清除全部）
                     {
                         IList<MenuRole> ms = new List<MenuRole>();
-                        string[] strs = MenuRoles.Split(',');
+                        string[] strs = MenuRoles.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < strs.Length; i++)
                         {
                             MenuRole ms1 = new MenuRole();
@@ -146,11 +148,11 @@ namespace QUAROREX.WebSite.Controllers
                 else
                 {
                     u = user;
-                    u.Password = "123456";
+                    u.Password = QUAROREX.Dao.Dao.UserDao.HashPassword(u.LoginCode, System.Configuration.ConfigurationManager.AppSettings["DefaultPassword"]);
                     u.Station = StationService.Get(user.StationID);
                     u.Positions = PositionsService.Get(user.PositionsID);
                     u.Department = DepartmentService.Get(user.DepartmentID);
-                    if (!"".Equals(MenuRoles))
+                    if (!string.IsNullOrEmpty(MenuRoles))
                     {
                         IList<MenuRole> ms = new List<MenuRole>();
                         string[] strs = MenuRoles.Split(',');
@@ -183,6 +185,7 @@ namespace QUAROREX.WebSite.Controllers
 
         #region Excel导出
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo file = new System.IO.FileInfo(s_path);
@@ -195,8 +198,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", file.Length.ToString());
             HttpContext.Response.WriteFile(file.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
 
         }
         #endregion
@@ -219,20 +223,20 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     if (role.Station != null)
                     {
-                        s = s + "Station:'" + role.Station.Name + "',";
+                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(role.Station.Name) + "',";
                     }
                     if (role.Department != null)
                     {
-                        s = s + "Department:'" + role.Department.Name + "',";
+                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(role.Department.Name) + "',";
                     }
                     if (role.Positions != null)
                     {
-                        s = s + "Positions:'" + role.Positions.Name + "',";
+                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(role.Positions.Name) + "',";
                     }
                     if (role.MenuRoles.Count > 0)
                     {
@@ -242,7 +246,7 @@ namespace QUAROREX.WebSite.Controllers
                             strr = strr + r.Name + ",";
                         }
                         strr = strr.Substring(0, strr.Length - 1);
-                        s = s + "MenuRoles:'" + strr + "',";
+                        s = s + "MenuRoles:'" + HttpUtility.JavaScriptStringEncode(strr) + "',";
                     }
                     string DelFlag = "0";
                     if (role.DelFlag)
@@ -256,7 +260,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public string getRootMenuRoles()
@@ -277,9 +281,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     string DelFlag = "0";
                     if (role.DelFlag)
                         DelFlag = "1";
@@ -292,7 +296,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public string getRootStations()
@@ -313,9 +317,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     string DelFlag = "0";
                     if (role.DelFlag)
                         DelFlag = "1";
@@ -328,7 +332,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public string getRootPositions()
@@ -349,9 +353,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     string DelFlag = "0";
                     if (role.DelFlag)
                         DelFlag = "1";
@@ -364,7 +368,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public string getRootDepartments()
@@ -395,9 +399,9 @@ namespace QUAROREX.WebSite.Controllers
                         s += "ID:" + role.ID + ",";
                         s = s + "PID:" + role.PID + ",";
                     }
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     string DelFlag = "0";
                     if (role.DelFlag)
                         DelFlag = "1";
@@ -416,7 +420,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public string getUsersByDepartment(string ID)
@@ -443,7 +447,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     foreach (Department d in dp.children)
                     {
-                        childDepartment(d);
+                        string rows = childDepartment(d);//下级部门的用户
+                        rows = rows.Substring("{Rows:[".Length, rows.Length - "{Rows:[]}".Length);
+                        if (rows != "") str += (str.EndsWith("[") ? "" : ",") + rows;
                     }
                 }
             }
@@ -460,20 +466,20 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string s = "{";
                     s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + role.Name + "',";
-                    s = s + "description:'" + role.description + "',";
-                    s = s + "Remarks:'" + role.Remarks + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
                     if (role.Station != null)
                     {
-                        s = s + "Station:'" + role.Station.Name + "',";
+                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(role.Station.Name) + "',";
                     }
                     if (role.Department != null)
                     {
-                        s = s + "Department:'" + role.Department.Name + "',";
+                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(role.Department.Name) + "',";
                     }
                     if (role.Positions != null)
                     {
-                        s = s + "Positions:'" + role.Positions.Name + "',";
+                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(role.Positions.Name) + "',";
                     }
                     if (role.MenuRoles.Count > 0)
                     {
@@ -483,7 +489,7 @@ namespace QUAROREX.WebSite.Controllers
                             strr = strr + r.Name + ",";
                         }
                         strr = strr.Substring(0, strr.Length - 1);
-                        s = s + "MenuRoles:'" + strr + "',";
+                        s = s + "MenuRoles:'" + HttpUtility.JavaScriptStringEncode(strr) + "',";
                     }
                     string DelFlag = "0";
                     if (role.DelFlag)
@@ -497,7 +503,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public ActionResult SelectUser()
@@ -531,18 +537,18 @@ namespace QUAROREX.WebSite.Controllers
                         if (Dep.children.Count > 0)
                         {
 
-                            s += "<span><i class=\"icon-minus-sign\"></i> " + Dep.Name + "</span>";
+                            s += "<span><i class=\"icon-minus-sign\"></i> " + HttpUtility.HtmlEncode(Dep.Name) + "</span>";
                         }
                         else
                         {
-                            s += "<span><i class=\"icon-leaf\"></i>" + Dep.Name + "</span>";
+                            s += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(Dep.Name) + "</span>";
                         }
 
                         if (Dep.Users.Count > 0)
                         {
                             foreach (User user in Dep.Users)
                             {
-                                s = s + "<input type=\"checkbox\" name=\"user\" value=\"" + user.ID + "\" text=\"" + user.Name + "\" />" + user.Name + "  ";
+                                s = s + "<input type=\"checkbox\" name=\"user\" value=\"" + user.ID + "\" text=\"" + HttpUtility.HtmlEncode(user.Name) + "\" />" + HttpUtility.HtmlEncode(user.Name) + "  ";
                             }
                         }
                         if (Dep.children.Count > 0)

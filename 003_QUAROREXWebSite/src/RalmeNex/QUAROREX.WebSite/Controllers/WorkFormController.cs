@@ -70,7 +70,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string fileVersion = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string fileVersion = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string newPath = Server.MapPath("~/File/WorkForm_Temp_XLS" + fileVersion + ".xlsx");
                 DataTable dt = new DataTable();
                 string cmdText = "select * from WorkForm WHERE DelFlag=0";
@@ -81,6 +81,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ee)
             {
                 log.Error("导出WorkForm数据错误:" + ee.Message);
+                throw;
             }
         }
 
@@ -109,6 +110,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 catch (Exception)
                 {
+                    if (workForm == null) workForm = new WorkForm();//没有这个ID
                     workForm.ID = 0;
                 }
             }
@@ -147,11 +149,11 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string str1 = "{";
                     str1 += "ID:" + m.ID + ",";
-                    str1 += "Name:'" + m.Name + "',";
+                    str1 += "Name:'" + HttpUtility.JavaScriptStringEncode(m.Name) + "',";
                     if (m.WorkFormType != null)
-                        str1 += "WorkFormType:'" + m.WorkFormType.Name + "',";
-                    str1 += "description:'" + m.description + "',";
-                    str1 += "Remarks:'" + m.Remarks + "',";
+                        str1 += "WorkFormType:'" + HttpUtility.JavaScriptStringEncode(m.WorkFormType.Name) + "',";
+                    str1 += "description:'" + HttpUtility.JavaScriptStringEncode(m.description) + "',";
+                    str1 += "Remarks:'" + HttpUtility.JavaScriptStringEncode(m.Remarks) + "',";
                     string flag = "0";
                     if (m.DelFlag == true) flag = "1";
                     str1 += "DelFlag:'" + flag + "'";
@@ -163,7 +165,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(WorkForm workForm)
@@ -204,6 +206,7 @@ namespace QUAROREX.WebSite.Controllers
                 return Json(ee1);
             }
         }
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo file = new System.IO.FileInfo(s_path);
@@ -215,8 +218,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", file.Length.ToString());
             HttpContext.Response.WriteFile(file.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
         #region 表单设计
@@ -278,12 +282,12 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string str1 = "{";
                     str1 += "ID:" + m.ID + ",";
-                    str1 += "Name:'" + m.Name + "',";
-                    str1 += "description:'" + m.description + "',";
-                    str1 += "Remarks:'" + m.Remarks + "',";
+                    str1 += "Name:'" + HttpUtility.JavaScriptStringEncode(m.Name) + "',";
+                    str1 += "description:'" + HttpUtility.JavaScriptStringEncode(m.description) + "',";
+                    str1 += "Remarks:'" + HttpUtility.JavaScriptStringEncode(m.Remarks) + "',";
                     if (m.WorkFormType != null)
                     {
-                        str1 += "WorkFormType:'" + m.WorkFormType.Name + "',";
+                        str1 += "WorkFormType:'" + HttpUtility.JavaScriptStringEncode(m.WorkFormType.Name) + "',";
                     }
                     string flag = "0";
                     if (m.DelFlag == true) flag = "1";
@@ -296,7 +300,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         /// <summary>
@@ -326,9 +330,9 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     string str1 = "{";
                     str1 += "ID:" + m.ID + ",";
-                    str1 += "Name:'" + m.Name + "',";
-                    str1 += "description:'" + m.description + "',";
-                    str1 += "Remarks:'" + m.Remarks + "',";
+                    str1 += "Name:'" + HttpUtility.JavaScriptStringEncode(m.Name) + "',";
+                    str1 += "description:'" + HttpUtility.JavaScriptStringEncode(m.description) + "',";
+                    str1 += "Remarks:'" + HttpUtility.JavaScriptStringEncode(m.Remarks) + "',";
                     string flag = "0";
                     if (m.DelFlag == true) flag = "1";
                     str1 += "DelFlag:'" + flag + "'";
@@ -340,7 +344,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                 }
             }
-            return str;
+            return str.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
         /// <summary>
         /// 表单设计
@@ -513,8 +517,8 @@ namespace QUAROREX.WebSite.Controllers
             content += "</td></tr>";
             content += "<tr><td>";//
             content += "<div>";
-            content += "<label class='label'>流水号</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_liushuihao\" name=\"quarorex_liushuihao\" type=\"text\" value=\"" + wfa.DataID + "\" class=\"input\" />";
-            content += "<label class='label'>标题</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_title\" name=\"quarorex_title\" type=\"text\" value=\"" + wfa.Title + "\" class=\"input\" />";
+            content += "<label class='label'>流水号</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_liushuihao\" name=\"quarorex_liushuihao\" type=\"text\" value=\"" + HttpUtility.HtmlEncode(wfa.DataID) + "\" class=\"input\" />";
+            content += "<label class='label'>标题</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_title\" name=\"quarorex_title\" type=\"text\" value=\"" + HttpUtility.HtmlEncode(wfa.Title) + "\" class=\"input\" />";
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>";  //approve          
@@ -528,17 +532,17 @@ namespace QUAROREX.WebSite.Controllers
             content += "<td>";
             if ("start round".Equals(wfa.Node.type))//开始节点
             {
-                content += wfa.Title;
+                content += HttpUtility.HtmlEncode(wfa.Title);
             }
             else
             {
                 if (wfa.parent.RegUser != null)
                 {
-                    content += wfa.parent.RegUser.Name + "于" + wfa.parent.RegTime + "办理，意见为：" + wfa.parent.Info;
+                    content += HttpUtility.HtmlEncode(wfa.parent.RegUser.Name + "于" + wfa.parent.RegTime + "办理，意见为：" + wfa.parent.Info);
                 }
                 else
                 {
-                    content += wfa.parent.SubUser.Name + "于" + wfa.parent.SubTime + "转交给你的[" + wfa.Title + "]";
+                    content += HttpUtility.HtmlEncode(wfa.parent.SubUser.Name + "于" + wfa.parent.SubTime + "转交给你的[" + wfa.Title + "]");
                 }
             }
             content += "</td>";
@@ -575,12 +579,12 @@ namespace QUAROREX.WebSite.Controllers
                     WorkFlowApprove waf = (WorkFlowApprove)workFlowApproves[i];
                     content += "<tr>";
                     content += "<td>" + i.ToString() + "</td>";
-                    content += "<td>" + (waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
                     content += "<td>" + waf.SubTime + "</td>";
-                    content += "<td>" + (waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
                     content += "<td>" + waf.RegTime + "</td>";
-                    content += "<td>" + waf.Info + "</td>";
-                    content += "<td>" + (waf.Node == null ? "" : waf.Node.name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.Info) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.Node == null ? "" : waf.Node.name) + "</td>";
                     content += "</tr>";
                 }
                 content += "<tfoot><tr>";
@@ -595,7 +599,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + ws.ID + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (ws == null ? 0 : ws.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
             content += HttpUtility.UrlDecode(wr.InnerHtml);
             content += "</div>";
@@ -646,8 +650,8 @@ namespace QUAROREX.WebSite.Controllers
             content += "</td></tr>";
             content += "<tr><td>";//
             content += "<div>";
-            content += "<label class='label'>流水号</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_liushuihao\" name=\"quarorex_liushuihao\" type=\"text\" value=\"" + wfa.DataID + "\" class=\"input\" />";
-            content += "<label class='label'>标题</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_title\" name=\"quarorex_title\" type=\"text\" value=\"" + wfa.Title + "\" class=\"input\" />";
+            content += "<label class='label'>流水号</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_liushuihao\" name=\"quarorex_liushuihao\" type=\"text\" value=\"" + HttpUtility.HtmlEncode(wfa.DataID) + "\" class=\"input\" />";
+            content += "<label class='label'>标题</label><input readonly=\"readonly\" style='width:300px' id=\"quarorex_title\" name=\"quarorex_title\" type=\"text\" value=\"" + HttpUtility.HtmlEncode(wfa.Title) + "\" class=\"input\" />";
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>";  //approve          
@@ -677,13 +681,13 @@ namespace QUAROREX.WebSite.Controllers
                     WorkFlowApprove waf = (WorkFlowApprove)workFlowApproves[i];
                     content += "<tr>";
                     content += "<td>" + i.ToString() + "</td>";
-                    content += "<td>" + (waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
                     content += "<td>" + waf.SubTime + "</td>";
-                    content += "<td>" + (waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
                     content += "<td>" + waf.RegTime + "</td>";
-                    content += "<td>" + waf.Info + "</td>";
-                    content += "<td>" + (waf.Node == null ? "" : waf.Node.name) + "</td>";
-                    content += "<td>" + waf.description + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.Info) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.Node == null ? "" : waf.Node.name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(waf.description) + "</td>";
                     content += "</tr>";
                 }
                 content += "<tfoot><tr>";
@@ -699,7 +703,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + ws.ID + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (ws == null ? 0 : ws.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
             content += HttpUtility.UrlDecode(wr.InnerHtml);
             content += "</div>";
@@ -759,7 +763,7 @@ namespace QUAROREX.WebSite.Controllers
                 return Json(lr5);
             }
 
-            string dataID = Guid.NewGuid().ToString("N");
+            string dataID = string.IsNullOrWhiteSpace(DataID) ? Guid.NewGuid().ToString("N") : DataID;//修改时沿用原记录的ID
             ArrayList alkeys = new ArrayList();
             alkeys.Add("id");//主键
             alkeys.Add("delflag");
@@ -948,14 +952,14 @@ namespace QUAROREX.WebSite.Controllers
                 if (!ilkeys.Contains(name))
                 {
                     fields += name + ",";
-                    values += "'" + SqlEscape(Request.Form[s_fields[i]].ToString()) + "',";
-                    fieldvalues += "" + name + "='" + SqlEscape(Request.Form[s_fields[i]].ToString()) + "',";
+                    values += "'" + SqlEscape(Convert.ToString(Request.Form[s_fields[i]])) + "',";
+                    fieldvalues += "" + name + "='" + SqlEscape(Convert.ToString(Request.Form[s_fields[i]])) + "',";
                 }
             }
             string sql = "";
             if (!"".Equals(fields))
             {
-                if ("".Equals(DataID.Trim()))
+                if ("".Equals((DataID ?? "").Trim()))
                 {
                     sql = "insert into JEWorkForm_" + wr.ID + " (id,";
                     sql += fields.Substring(0, fields.Length - 1);

@@ -41,7 +41,7 @@ namespace QUAROREX.WebSite.Controllers
                     jsonstr = jsonstr + "{";
                     jsonstr = jsonstr + "id:" + ((int)r[0]) + ",";
                     jsonstr = jsonstr + "pid:" + ((int)r[1]) + ",";
-                    jsonstr = jsonstr + "text:'" + ((string)r[2]) + "',";
+                    jsonstr = jsonstr + "text:'" + HttpUtility.JavaScriptStringEncode((string)r[2]) + "',";
 
                     jsonstr = jsonstr + "},";
                 }
@@ -54,7 +54,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string TimeNow = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string TimeNow = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
 
                 string strPath = Server.MapPath("~/File/Department_Temp_XLS" + TimeNow + ".xlsx");
 
@@ -70,6 +70,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ex)
             {
                 log.Error("导出Department数据错误:" + ex.Message);
+                throw;
             }
         }
 
@@ -104,6 +105,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 catch (Exception e)
                 {
+                    if (department == null) department = new Model.Department();//没有这个ID
                     department.ID = 0;
                     pid = 0;
                     pname = "";
@@ -152,9 +154,9 @@ namespace QUAROREX.WebSite.Controllers
                         childjson = childjson + "PID:" + node.PID + ",";
                     }
 
-                    childjson = childjson + "Name:'" + node.Name + "',";
-                    childjson = childjson + "description:'" + node.description + "',";
-                    childjson = childjson + "Remarks:'" + node.Remarks + "',";
+                    childjson = childjson + "Name:'" + HttpUtility.JavaScriptStringEncode(node.Name) + "',";
+                    childjson = childjson + "description:'" + HttpUtility.JavaScriptStringEncode(node.description) + "',";
+                    childjson = childjson + "Remarks:'" + HttpUtility.JavaScriptStringEncode(node.Remarks) + "',";
                     String delFlagStr = "0";
                     if (node.DelFlag) delFlagStr = "1";
                     childjson = childjson + "DelFlag:'" + delFlagStr + "'";
@@ -174,7 +176,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
 
             }
-            return json;
+            return json.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(Model.Department department)
@@ -251,6 +253,7 @@ namespace QUAROREX.WebSite.Controllers
         }
 
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo FI = new System.IO.FileInfo(s_path);
@@ -262,8 +265,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", FI.Length.ToString());
             HttpContext.Response.WriteFile(FI.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
         public ActionResult SelectDepartment()
@@ -297,14 +301,14 @@ namespace QUAROREX.WebSite.Controllers
 
                         //主ul 
                         String strA = "<ul><li>";
-                        strA = strA + "<input type=\"checkbox\" name=\"select\" value=\"" + DepartmentA.ID + "\" text=\"" + DepartmentA.Name + "\" />";
+                        strA = strA + "<input type=\"checkbox\" name=\"select\" value=\"" + DepartmentA.ID + "\" text=\"" + HttpUtility.HtmlEncode(DepartmentA.Name) + "\" />";
                         if (DepartmentA.children.Count > 0)
                         {
-                            strA = strA + "<span><i class=\"icon-minus-sign\"></i> " + DepartmentA.Name + "</span>";
+                            strA = strA + "<span><i class=\"icon-minus-sign\"></i> " + HttpUtility.HtmlEncode(DepartmentA.Name) + "</span>";
                         }
                         else
                         {
-                            strA = strA + "<span><i class=\"icon-leaf\"></i>" + DepartmentA.Name + "</span>";
+                            strA = strA + "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(DepartmentA.Name) + "</span>";
                         }
                         //二级
                         if (DepartmentA.children.Count > 0)

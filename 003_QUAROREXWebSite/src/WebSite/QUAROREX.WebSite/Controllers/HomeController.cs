@@ -56,6 +56,7 @@ namespace QUAROREX.WebSite.Controllers
 
         public JsonResult GetMessage(string ID)
         {
+            ID = Request.Cookies["User"]["ID"];//只看自己的待办
             Model.User currentuser = UserService.Get(Convert.ToInt32(ID));
             try
             {
@@ -82,6 +83,7 @@ namespace QUAROREX.WebSite.Controllers
 
         public ActionResult ShowWork(string ID)
         {
+            ID = Request.Cookies["User"]["ID"];//只看自己的待办
             int count = 0;
             string html = "";
             Model.User currentuser = UserService.Get(Convert.ToInt32(ID));
@@ -98,7 +100,7 @@ namespace QUAROREX.WebSite.Controllers
                     for (int i = 0; i < works.Count; i++)
                     {
                         WorkFlowApprove workItem = (WorkFlowApprove)works[i];
-                        html = html + "<tr><td style='border:1px solid #e0e0e0'><a href='#' onclick=\\\"openForm('" + workItem.WorkFlowInfo.WorkFlow.Name + "','" + workItem.WorkFlowInfo.WorkFlow.ID + "','" + workItem.DataID + "','" + workItem.ID + "');\\\"  >" + workItem.Title + "</a></td></tr>";
+                        html = html + "<tr><td style='border:1px solid #e0e0e0'><a href='#' onclick=\\\"openForm('" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(workItem.WorkFlowInfo.WorkFlow.Name))) + "','" + workItem.WorkFlowInfo.WorkFlow.ID + "','" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(workItem.DataID))) + "','" + workItem.ID + "');\\\"  >" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(workItem.Title)) + "</a></td></tr>";
 
                     }
                     html = html + "</table>";

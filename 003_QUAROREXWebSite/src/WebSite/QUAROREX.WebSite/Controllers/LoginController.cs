@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
+using System.Web.Security;
 using log4net;
 using Newtonsoft.Json;
 using QUAROREX.Tool.ExcelHelper;
@@ -38,9 +39,10 @@ namespace QUAROREX.WebSite.Controllers
                         User user = (User)results[0];
                         HttpCookie users = new HttpCookie("User");
                         users.Expires = DateTime.MinValue;
+                        users.HttpOnly = true;
                         users.Values.Add("ID", user.ID.ToString());
                         users.Values.Add("LoginCode", user.LoginCode);
-                        users.Values.Add("PassWord", user.Password);
+                        users.Values.Add("Sign", FormsAuthentication.Encrypt(new FormsAuthenticationTicket(user.ID.ToString(), false, 0)));//签名，ValidateCookieFilters 据此验证 ID
                         users.Values.Add("UserID", user.UserID);
                         users.Values.Add("Name", HttpUtility.UrlEncode(user.Name, System.Text.Encoding.GetEncoding("UTF-8")));
                         Response.Cookies.Add(users);

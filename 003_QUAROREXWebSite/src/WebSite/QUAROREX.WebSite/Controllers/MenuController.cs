@@ -40,7 +40,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             try
             {
-                string TimeNow = DateTime.Now.ToString("yyyyMMddhhmmss") + new Random(DateTime.Now.Second).Next(10000);
+                string TimeNow = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
 
                 string strPath = Server.MapPath("~/File/Menu_Temp_XLS" + TimeNow + ".xlsx");
 
@@ -56,6 +56,7 @@ namespace QUAROREX.WebSite.Controllers
             catch (Exception ex)
             {
                 log.Error("导出Menu数据错误:" + ex.Message);
+                throw;
             }
         }
 
@@ -86,9 +87,9 @@ namespace QUAROREX.WebSite.Controllers
                     string childjson = "{";
                     childjson = childjson + "ID:" + node.ID + ",";
 
-                    childjson = childjson + "Name:'" + node.Name + "',";
-                    childjson = childjson + "description:'" + node.description + "',";
-                    childjson = childjson + "Remarks:'" + node.Remarks + "',";
+                    childjson = childjson + "Name:'" + HttpUtility.JavaScriptStringEncode(node.Name) + "',";
+                    childjson = childjson + "description:'" + HttpUtility.JavaScriptStringEncode(node.description) + "',";
+                    childjson = childjson + "Remarks:'" + HttpUtility.JavaScriptStringEncode(node.Remarks) + "',";
                     String delFlagStr = "0";
                     if (node.DelFlag) delFlagStr = "1";
                     childjson = childjson + "DelFlag:'" + delFlagStr + "'";
@@ -102,7 +103,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
 
             }
-            return json;
+            return json.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public ActionResult Update(String ID, String type)
@@ -136,6 +137,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 catch (Exception e)
                 {
+                    if (menu == null) menu = new Model.Menu();//没有这个ID
                     menu.ID = 0;
                     pid = 0;
                     pname = "";
@@ -184,10 +186,10 @@ namespace QUAROREX.WebSite.Controllers
                             jsonstr = jsonstr + "{";
                             jsonstr = jsonstr + "id:" + ((int)r[0]) + ",";
                             jsonstr = jsonstr + "pid:" + ((int)r[1]) + ",";
-                            jsonstr = jsonstr + "text:'" + ((string)r[2]) + "',";
-                            jsonstr = jsonstr + "url:'" + ((string)r[3]) + "',";
+                            jsonstr = jsonstr + "text:'" + HttpUtility.JavaScriptStringEncode((string)r[2]) + "',";
+                            jsonstr = jsonstr + "url:'" + HttpUtility.JavaScriptStringEncode((string)r[3]) + "',";
 
-                            jsonstr = jsonstr + "description:'" + ((string)r[4]) + "'";
+                            jsonstr = jsonstr + "description:'" + HttpUtility.JavaScriptStringEncode((string)r[4]) + "'";
 
                             jsonstr = jsonstr + "},";
                         }
@@ -230,10 +232,10 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         childjson = childjson + "PID:" + node.PID + ",";
                     }
-                    childjson = childjson + "Name:'" + node.Name + "',";
-                    childjson = childjson + "description:'" + node.description + "',";
-                    childjson = childjson + "url:'" + node.url + "',";
-                    childjson = childjson + "Remarks:'" + node.Remarks + "',";
+                    childjson = childjson + "Name:'" + HttpUtility.JavaScriptStringEncode(node.Name) + "',";
+                    childjson = childjson + "description:'" + HttpUtility.JavaScriptStringEncode(node.description) + "',";
+                    childjson = childjson + "url:'" + HttpUtility.JavaScriptStringEncode(node.url) + "',";
+                    childjson = childjson + "Remarks:'" + HttpUtility.JavaScriptStringEncode(node.Remarks) + "',";
                     String delFlagStr = "0";
                     if (node.DelFlag) delFlagStr = "1";
                     childjson = childjson + "DelFlag:'" + delFlagStr + "'";
@@ -253,7 +255,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
 
             }
-            return json;
+            return json.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
 
         public JsonResult Save(Model.Menu menu, String MenuRoles)
@@ -285,10 +287,10 @@ namespace QUAROREX.WebSite.Controllers
                         }
                     }
 
-                    if (!string.IsNullOrEmpty(MenuRoles))
+                    if (MenuRoles != null)//提交了角色（空即清除全部）
                     {
                         IList<Model.MenuRole> menuroles = new List<Model.MenuRole>();
-                        String[] ids = MenuRoles.Split(',');
+                        String[] ids = MenuRoles.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < ids.Length; i++)
                         {
                             Model.MenuRole menurole = new Model.MenuRole();
@@ -346,6 +348,7 @@ namespace QUAROREX.WebSite.Controllers
             }
         }
 
+        [NonAction]
         public void downloadfile(string s_path)
         {
             System.IO.FileInfo FI = new System.IO.FileInfo(s_path);
@@ -357,8 +360,9 @@ namespace QUAROREX.WebSite.Controllers
             HttpContext.Response.AddHeader("Content-Length", FI.Length.ToString());
             HttpContext.Response.WriteFile(FI.FullName);
             HttpContext.Response.Flush();
+            System.IO.File.Delete(s_path);//临时导出文件已发出，删除
             HttpContext.Response.Clear();
-            HttpContext.Response.End();
+            HttpContext.ApplicationInstance.CompleteRequest();
         }
 
 

@@ -38,6 +38,11 @@ namespace QUAROREX.WebSite.Controllers
             }
             //取得上传文件的文件名
             var fileName = Path.GetFileName(Filedata.FileName);
+            //只收图片，不让可在服务器上执行的文件进入网站目录
+            if (Array.IndexOf(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, Path.GetExtension(fileName).ToLower()) < 0)
+            {
+                return "";
+            }
             //取得上传文件保存的路径和文件名
             var toFile = string.Format("~/upload/images/{0}", fileName);
             var pathToFile = Server.MapPath(toFile);
@@ -46,9 +51,10 @@ namespace QUAROREX.WebSite.Controllers
             {
                 Filedata.SaveAs(pathToFile);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return "";
+                Response.StatusCode = 500;
+                return e.Message;
             }
             //返回文件名
             return fileName;
