@@ -11,14 +11,23 @@ namespace QUAROREX.Tests
         public void SignInSetsCookieAndTheDeskShowsTheUser()
         {
             var site = Site.Admin();
-            Assert.NotNull(site.Cookies.GetCookies(new Uri(Site.Url))["User"]);
+            var cookie = site.Cookies.GetCookies(new Uri(Site.Url))["User"];
+            Assert.True(cookie.HttpOnly);
+            Assert.DoesNotContain("PassWord", cookie.Value);
             Assert.Contains("欢迎，admin", site.Get("/Home/Main"));
         }
 
         [Fact]
         public void WrongPasswordAnswersZeroAndPagesNeedTheCookie()
         {
-            Site.Admin();
+            string signed = Site.Admin().Cookies.GetCookies(new Uri(Site.Url))["User"].Value;
+            // a cookie that sign-in did not give, or whose ID was changed, signs nobody in
+            foreach (string value in new[] { "ID=1", signed.Replace("ID=1&", "ID=2&") })
+            {
+                var other = new Site();
+                other.Cookies.Add(new Uri(Site.Url), new Cookie("User", value));
+                Assert.Equal("/Login.aspx", other.Send("/Home/Main").Headers.Location?.OriginalString);
+            }
             var site = new Site();
             Assert.Equal("0", site.Post("/Login/Login", ("LoginCode", "admin"), ("Password", "wrong")));
             var response = site.Send("/Home/Main");

@@ -86,21 +86,23 @@ namespace QUAROREX.Tests
                 Assert.Single(Regex.Matches(steps, "Name:'结束'"));
                 string nodeReg = Find(next, "nodeReg = '(\\d+)'");
                 Assert.Contains("{ID:" + nodeReg + ",", steps);
-                admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, nodeReg, "同意"));
+                admin.Json("/WorkFlowApprove/Next", true, Step(page, starterId, nodeReg, "同意'"));
 
                 // the starter sends it back to admin's step
                 var (back, starterPage) = Open(starter, starterId, title);
                 string earlier = Find(starterPage, "var earlier = (\\{.*\\});");
                 // the earlier steps in the order they were taken: the start step by the starter, then admin's
-                Assert.Matches("RegUserName:'" + starterName + "'.*RegUserName:'admin'", starter.Get("/WorkFlowApprove/SelectBackStep?WorkFlowApproveID=" + back + "&DataID=" + dataId).Replace("\\u0027", "'"));
+                string backSteps = starter.Get("/WorkFlowApprove/SelectBackStep?WorkFlowApproveID=" + back + "&DataID=" + dataId).Replace("\\u0027", "'");
+                Assert.Matches("RegUserName:'" + starterName + "'.*RegUserName:'admin'", backSteps);
+                Assert.Contains("info:'同意\\''", backSteps);
                 var toAdmin = Regex.Match(earlier, "\"" + approve + "\":\\{\"RegUserID\":(\\d+),\"NodeIDReg\":(\\d+)\\}");
                 Assert.Equal("1", toAdmin.Groups[1].Value);
-                starter.Json("/WorkFlowApprove/Black", true, Step(starterPage, "1", toAdmin.Groups[2].Value, "请补充"));
+                starter.Json("/WorkFlowApprove/Black", true, Step(starterPage, "1", toAdmin.Groups[2].Value, "请补充'"));
             }
 
             // admin finishes it
             var (_, again) = Open(admin, "1", title);
-            Assert.Contains("意见为：请补充", again);
+            Assert.Contains("意见为：请补充&#39;", again);
             admin.Json("/WorkFlowApprove/Over", true, Step(again, "1", Find(again, "\"NodeIDSub\":(\\d+)"), "准"));
             Assert.Equal(pending, admin.Json("/Home/GetMessage", true, ("ID", "1")));
 
@@ -109,7 +111,7 @@ namespace QUAROREX.Tests
             Assert.Contains(title, admin.Get("/WorkFlow/ShowAllFlows"));
             string id = Find(mine.Replace("\\u0027", "'"), "DataID_:'" + dataId + "',[^}]*ID_:'(\\d+)'");
             string record = starter.Get("/WorkForm/ShowForm_Read?ID=" + d.Flow + "&DataID=" + dataId + "&WorkFlowApproveID=" + id);
-            Assert.Matches("(?s)<td>0</td><td>" + starterName + "</td>.*<td>同意</td>.*<td>请补充</td>.*<td>准</td>", record);
+            Assert.Matches("(?s)<td>0</td><td>" + starterName + "</td>.*<td>同意&#39;</td>.*<td>请补充&#39;</td>.*<td>准</td>", record);
             Assert.Contains("\"reason\":\"事由\"", record);
         }
 
@@ -123,6 +125,10 @@ namespace QUAROREX.Tests
 
             var sameDepartment = new Designed(admin, startNode: "\"DepartmentIDs\":\"1\",\"StationIDs\":\"1\",\"JionType\":\"交集\"");
             Assert.StartsWith("?WorkFlowInfoID=" + sameDepartment.Info + "&", Fill(user, sameDepartment));
+            // a form posted without its data ID and a field, then saved again under its ID
+            string saved = user.Json("/WorkForm/SaveForm?WorkForm_ID_=" + sameDepartment.Form + "&WorkFlow_ID_=" + sameDepartment.Flow, true, ("days", "2"));
+            string dataId = Find(saved, "DataID=(\\w+)");
+            Assert.Contains("&DataID=" + dataId + "&", user.Json("/WorkForm/SaveForm?WorkForm_ID_=" + sameDepartment.Form + "&WorkFlow_ID_=" + sameDepartment.Flow + "&DataID=" + dataId, true, ("days", "4"), ("Reason", "r")));
 
             admin.Json("/WorkFlow/publishWorkFlow", true, ("ID", sameDepartment.Flow));
             Assert.Equal("该流程未发布，不能使用，请联系管理员", user.Json("/WorkForm/SaveForm?WorkForm_ID_=" + sameDepartment.Form + "&WorkFlow_ID_=" + sameDepartment.Flow + "&DataID=", false, ("days", "1"), ("Reason", "r")));
@@ -132,21 +138,29 @@ namespace QUAROREX.Tests
         public void AdministratorSkipsSendsBackAndEndsAStep()
         {
             var d = new Designed(admin);
+            // a line from the end node back to the start: the next steps are listed once round
+            admin.Json("/GooFlow/Save", true, ("WorkFlowInfoID", d.Info), ("Param", d.Param("", "\"UserIDs\":\"1\",\"JionType\":\"并集\"")
+                .Replace("\"lines\":{", "\"lines\":{\"" + d.Key + "_7\":{\"type\":\"sl\",\"from\":\"" + d.Key + "_3\",\"to\":\"" + d.Key + "_1\",\"name\":\"\"},")));
             var (starter, starterId, _) = NewUser();
             var (other, otherId, _) = NewUser();
             string title = Site.Unique("管理");
-            Start(starter, d, "1", title);
-            var (approve, page) = Open(admin, "1", title);
-            Assert.Contains(title, admin.Get("/WorkFlowApprove/getRootWorkFlowApproves"));
+            Assert.Equal("提交信息不完整，请联系管理员", starter.Json("/WorkFlowApprove/Save", false, ("WorkFlowInfoID", d.Info), ("DataID", ""), ("SubUserID", starterId), ("RegUserID", "1"), ("NodeIDSub", ""), ("NodeIDReg", ""), ("title", "t")));
+            Start(starter, d, "1", title + "'s");
+            var (approve, page) = Open(admin, "1", title + "&#39;s");
+            Assert.Contains(title + "\\u0027s]'", admin.Get("/WorkFlowApprove/getRootWorkFlowApproves"));
+            Assert.Contains("Name:'结束'", admin.Get("/WorkFlowApprove/SelectNextStep?WorkFlowApproveID=" + approve + "&DataID=x").Replace("\\u0027", "'"));
+            Assert.DoesNotContain("<p></p>", admin.Get("/WorkFlowApprove/SelectRegUser_?WorkFlowApproveID=0"));
+            admin.Json("/WorkFlowApprove/Next", false, Step(page, otherId, "", "x"));
             Assert.Contains(title, admin.Get("/WorkFlowApprove/Update?ID=" + approve + "&type=edit"));
 
             admin.Json("/WorkFlowApprove/ManageNext", true, ("WorkFlowApproveID", approve), ("RegUserID", otherId), ("NodeIDReg", Find(page, "\"NodeIDSub\":(\\d+)")));
             Assert.Equal("1", other.Json("/Home/GetMessage", true, ("ID", otherId)));
+            Assert.Equal("0", starter.Json("/Home/GetMessage", true, ("ID", otherId)));
             admin.Json("/WorkFlowApprove/ManageBack", true, ("WorkFlowApproveID", approve));
             Assert.Equal("0", other.Json("/Home/GetMessage", true, ("ID", otherId)));
             Assert.Contains("管理员[admin]于", admin.Get("/WorkFlowApprove/Update?ID=" + approve + "&type=edit"));
             admin.Json("/WorkFlowApprove/ManageOver", true, ("WorkFlowApproveID", approve));
-            Assert.DoesNotContain("[" + title + "]", admin.Get("/Home/ShowWork?ID=1"));
+            Assert.DoesNotContain("[" + title + "&#39;s]", admin.Get("/Home/ShowWork?ID=1"));
             Assert.Contains(title, admin.Xlsx("/WorkFlowApprove/Print"));
         }
     }

@@ -78,10 +78,16 @@ namespace QUAROREX.Tests
             return match.Groups[1].Value;
         }
 
-        /// <summary>Downloads an export and returns the text of its .xlsx (shared strings).</summary>
+        /// <summary>The file name of the last export downloaded.</summary>
+        public string LastExport;
+
+        /// <summary>Downloads an export and returns the text of its .xlsx (shared strings); the export's file is gone from the site.</summary>
         public string Xlsx(string path)
         {
-            var bytes = Send(path).Content.ReadAsByteArrayAsync().Result;
+            var response = Send(path);
+            var bytes = response.Content.ReadAsByteArrayAsync().Result;
+            LastExport = response.Content.Headers.ContentDisposition.FileName;
+            Assert.Equal(HttpStatusCode.NotFound, Send("/File/" + LastExport).StatusCode);
             using var zip = new System.IO.Compression.ZipArchive(new MemoryStream(bytes));
             using var reader = new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open());
             return reader.ReadToEnd();
