@@ -38,6 +38,8 @@ namespace QUAROREX.Tests
         [Fact]
         public void FirstRunDataGivesAdminTheSystemMenus()
         {
+            Site.Admin();
+            new Site().Get("/Login/InitData");  // opened once more, it adds no second admin
             var site = Site.Admin();
             string menus = site.Get("/Menu/GetMenus");
             foreach (string url in new[] { "/Menu/Index", "/Department/Index", "/User/Index", "/WorkFlow/MyFlow", "/WorkFlow/ShowAllFlows" })

@@ -27,6 +27,7 @@ namespace QUAROREX.Dao.Dao
 
         public void initData()
         {
+            if (HibernateTemplate.Find("FROM User WHERE LoginCode = ?", "admin").Count > 0) return;//已初始化：再建一个 admin 会让两个都无法登录
             MenuRole superRole = new MenuRole("系统管理组");
             superRole.Menus = new List<Menu>();
             superRole.ID=Convert.ToInt32(HibernateTemplate.Save(superRole));

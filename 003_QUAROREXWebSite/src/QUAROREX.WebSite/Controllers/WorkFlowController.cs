@@ -567,7 +567,7 @@ namespace QUAROREX.WebSite.Controllers
                     st += "BeginTime_:'" + objs[1] + "',";
                     st += "EndTime_:'" + objs[2] + "',";
                     st += "Title_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[3])) + "',";
-                    st += "DataID_:'" + objs[4] + "',";
+                    st += "DataID_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[4])) + "',";
                     st += "Name_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[5])) + "',";
                     st += "type_:'" + HttpUtility.JavaScriptStringEncode(Convert.ToString(objs[6])) + "',";
                     st += "WorkFlowID_:'" + objs[7] + "',";
