@@ -106,9 +106,7 @@ namespace QUAROREX.Dao.Base
         /// <returns></returns>
         public IList FindIListTBySql(string sql)
         {
-            IList list = new ArrayList();
-            list = HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
-            return list;
+            return HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
         }
 
         public DataSet FindIDataSetTBySql(string sql)
@@ -117,8 +115,8 @@ namespace QUAROREX.Dao.Base
             var ds = new DataSet();
             try
             {
-                NpgsqlDataAdapter orders = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
-                orders.Fill(ds);
+                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
+                adapter.Fill(ds);
             }
             catch (Exception ex)
             {
@@ -138,7 +136,6 @@ namespace QUAROREX.Dao.Base
         public void ExcSql(string sql)
         {
             var session = HibernateTemplate.SessionFactory.OpenSession();
-            var ds = new DataSet();
             try
             {
                 using (NpgsqlConnection conn = (NpgsqlConnection)session.Connection)

@@ -20,10 +20,7 @@ namespace QUAROREX.Dao.Dao
 		/// <returns></returns>
 		public IList getAreas(string sql)
 		{
-			IList list = new ArrayList();
-
-			list = HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
-			return list;
+			return HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
 		}
 		/// <summary>
 		/// 获取未删除的记录
@@ -47,8 +44,8 @@ namespace QUAROREX.Dao.Dao
 			ITransaction transaction = null;
 			try
 			{
-				NpgsqlDataAdapter orders = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
-				orders.Fill(ds);
+				NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(sql, (NpgsqlConnection)session.Connection);
+				adapter.Fill(ds);
 			}
 			catch (Exception ex)
 			{

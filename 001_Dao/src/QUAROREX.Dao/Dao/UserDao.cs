@@ -183,9 +183,7 @@ namespace QUAROREX.Dao.Dao
 
         public IList getUsers(string sql)
         {
-            IList ilist = new ArrayList();
-            ilist = HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
-            return ilist;
+            return HibernateTemplate.SessionFactory.GetCurrentSession().CreateSQLQuery(sql).List();
         }
 
 
@@ -196,8 +194,8 @@ namespace QUAROREX.Dao.Dao
             NHibernate.ITransaction transaction = null;
             try
             {
-                Npgsql.NpgsqlDataAdapter adpter = new Npgsql.NpgsqlDataAdapter(sql, (Npgsql.NpgsqlConnection)session.Connection);
-                adpter.Fill(ds);
+                Npgsql.NpgsqlDataAdapter adapter = new Npgsql.NpgsqlDataAdapter(sql, (Npgsql.NpgsqlConnection)session.Connection);
+                adapter.Fill(ds);
             }
             catch (Exception e)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Area数据集</returns>
         public DataSet getAreasToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((AreaDao)CurrentDao).getAreasToDataTable(sql);
-                return dataset;
+                return ((AreaDao)CurrentDao).getAreasToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Department数据集</returns>
         public DataSet getDepartmentsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((DepartmentDao)CurrentDao).getDepartmentsToDataTable(sql);
-                return dataset;
+                return ((DepartmentDao)CurrentDao).getDepartmentsToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>GooFlow数据集</returns>
         public DataSet getGooFlowsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((GooFlowDao)CurrentDao).getGooFlowsToDataTable(sql);
-                return dataset;
+                return ((GooFlowDao)CurrentDao).getGooFlowsToDataTable(sql);
             }
             catch (Exception ex)
             {

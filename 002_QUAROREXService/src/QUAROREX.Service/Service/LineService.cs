@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Line数据集</returns>
         public DataSet getLinesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((LineDao)CurrentDao).getLinesToDataTable(sql);
-                return dataset;
+                return ((LineDao)CurrentDao).getLinesToDataTable(sql);
             }
             catch (Exception ex)
             {

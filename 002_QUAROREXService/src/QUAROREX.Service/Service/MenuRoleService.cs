@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>MenuRole数据集</returns>
         public DataSet getMenuRolesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((MenuRoleDao)CurrentDao).getMenuRolesToDataTable(sql);
-                return dataset;
+                return ((MenuRoleDao)CurrentDao).getMenuRolesToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -53,11 +53,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Menu数据集</returns>
         public DataSet getMenusToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((MenuDao)CurrentDao).getMenusToDataTable(sql);
-                return dataset;
+                return ((MenuDao)CurrentDao).getMenusToDataTable(sql);
             }
             catch (Exception ex)
             {

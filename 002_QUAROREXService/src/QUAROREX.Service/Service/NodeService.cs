@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Node数据集</returns>
         public DataSet getNodesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((NodeDao)CurrentDao).getNodesToDataTable(sql);
-                return dataset;
+                return ((NodeDao)CurrentDao).getNodesToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Positions数据集</returns>
         public DataSet getPositionsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((PositionsDao)CurrentDao).getPositionsToDataTable(sql);
-                return dataset;
+                return ((PositionsDao)CurrentDao).getPositionsToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>Station数据集</returns>
         public DataSet getStationsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((StationDao)CurrentDao).getStationsToDataTable(sql);
-                return dataset;
+                return ((StationDao)CurrentDao).getStationsToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -67,11 +67,9 @@ namespace QUAROREX.Service.Service
         /// <returns>User数据集</returns>
         public DataSet getUsersToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((UserDao)CurrentDao).getUsersToDataTable(sql);
-                return dataset;
+                return ((UserDao)CurrentDao).getUsersToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkFlowApprove数据集</returns>
         public DataSet getWorkFlowApprovesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFlowApproveDao)CurrentDao).getWorkFlowApprovesToDataTable(sql);
-                return dataset;
+                return ((WorkFlowApproveDao)CurrentDao).getWorkFlowApprovesToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkFlowInfo数据集</returns>
         public DataSet getWorkFlowInfosToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFlowInfoDao)CurrentDao).getWorkFlowInfosToDataTable(sql);
-                return dataset;
+                return ((WorkFlowInfoDao)CurrentDao).getWorkFlowInfosToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkFlow数据集</returns>
         public DataSet getWorkFlowsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFlowDao)CurrentDao).getWorkFlowsToDataTable(sql);
-                return dataset;
+                return ((WorkFlowDao)CurrentDao).getWorkFlowsToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkFlowType数据集</returns>
         public DataSet getWorkFlowTypesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFlowTypeDao)CurrentDao).getWorkFlowTypesToDataTable(sql);
-                return dataset;
+                return ((WorkFlowTypeDao)CurrentDao).getWorkFlowTypesToDataTable(sql);
             }
             catch (Exception ex)
             {

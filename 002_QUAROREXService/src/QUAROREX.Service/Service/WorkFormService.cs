@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkForm数据集</returns>
         public DataSet getWorkFormsToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFormDao)CurrentDao).getWorkFormsToDataTable(sql);
-                return dataset;
+                return ((WorkFormDao)CurrentDao).getWorkFormsToDataTable(sql);
             }
             catch (Exception ex)
             {

@@ -49,11 +49,9 @@ namespace QUAROREX.Service.Service
         /// <returns>WorkFormType数据集</returns>
         public DataSet getWorkFormTypesToDataTable(string sql)
         {
-            DataSet dataset = new DataSet();
             try
             {
-                dataset = ((WorkFormTypeDao)CurrentDao).getWorkFormTypesToDataTable(sql);
-                return dataset;
+                return ((WorkFormTypeDao)CurrentDao).getWorkFormTypesToDataTable(sql);
             }
             catch (Exception ex)
             {
