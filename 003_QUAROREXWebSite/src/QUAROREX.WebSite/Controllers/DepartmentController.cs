@@ -135,12 +135,12 @@ namespace QUAROREX.WebSite.Controllers
             return json;
         }
 
-        public string childDepartments(IList departmentRoles)
+        public string childDepartments(IList departments)
         {
             string json = "";
-            for (int i = 0; i < departmentRoles.Count; i++)
+            for (int i = 0; i < departments.Count; i++)
             {
-                Model.Department node = (Model.Department)departmentRoles[i];
+                Model.Department node = (Model.Department)departments[i];
                 if (!node.DelFlag)
                 {
                     string childjson = "{";
@@ -169,7 +169,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                     childjson = childjson + "}";
                     json = json + childjson;
-                    if (i < departmentRoles.Count - 1)
+                    if (i < departments.Count - 1)
                     {
                         json = json + ",";
                     }
@@ -277,7 +277,7 @@ namespace QUAROREX.WebSite.Controllers
             String treeHTML = "";
             try
             {
-                treeHTML = DeparmentStr(list);
+                treeHTML = DepartmentStr(list);
             }
             catch (Exception ex)
             {
@@ -287,7 +287,7 @@ namespace QUAROREX.WebSite.Controllers
             return View();
         }
 
-        public String DeparmentStr(IList DepartmentList)
+        public String DepartmentStr(IList DepartmentList)
         {
 
             String str = "";
@@ -314,7 +314,7 @@ namespace QUAROREX.WebSite.Controllers
                         if (DepartmentA.children.Count > 0)
                         {
                             QUAROREX.Model.Department[] DepartmentBs = DepartmentA.children.ToArray();
-                            strA = strA + DeparmentStr(DepartmentBs);//二级
+                            strA = strA + DepartmentStr(DepartmentBs);//二级
                         }
                         strA = strA + "</li></ul>";//主为一级 ul 闭合
 

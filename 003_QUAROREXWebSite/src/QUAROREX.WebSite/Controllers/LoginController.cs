@@ -37,15 +37,15 @@ namespace QUAROREX.WebSite.Controllers
                     if (results.Count == 1)
                     {
                         User user = (User)results[0];
-                        HttpCookie users = new HttpCookie("User");
-                        users.Expires = DateTime.MinValue;
-                        users.HttpOnly = true;
-                        users.Values.Add("ID", user.ID.ToString());
-                        users.Values.Add("LoginCode", user.LoginCode);
-                        users.Values.Add("Sign", FormsAuthentication.Encrypt(new FormsAuthenticationTicket(user.ID.ToString(), false, 0)));//签名，ValidateCookieFilters 据此验证 ID
-                        users.Values.Add("UserID", user.UserID);
-                        users.Values.Add("Name", HttpUtility.UrlEncode(user.Name, System.Text.Encoding.GetEncoding("UTF-8")));
-                        Response.Cookies.Add(users);
+                        HttpCookie cookie = new HttpCookie("User");
+                        cookie.Expires = DateTime.MinValue;
+                        cookie.HttpOnly = true;
+                        cookie.Values.Add("ID", user.ID.ToString());
+                        cookie.Values.Add("LoginCode", user.LoginCode);
+                        cookie.Values.Add("Sign", FormsAuthentication.Encrypt(new FormsAuthenticationTicket(user.ID.ToString(), false, 0)));//签名，ValidateCookieFilters 据此验证 ID
+                        cookie.Values.Add("UserID", user.UserID);
+                        cookie.Values.Add("Name", HttpUtility.UrlEncode(user.Name, System.Text.Encoding.GetEncoding("UTF-8")));
+                        Response.Cookies.Add(cookie);
                         return "1";
                     }
                     else

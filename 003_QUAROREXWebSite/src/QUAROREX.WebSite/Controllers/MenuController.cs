@@ -171,8 +171,8 @@ namespace QUAROREX.WebSite.Controllers
                     IEnumerator<Model.MenuRole> myEnumerator = currentuser.MenuRoles.GetEnumerator();
                     while (myEnumerator.MoveNext())
                     {
-                        Model.MenuRole objecMenuRole = myEnumerator.Current;
-                        menuroleIDs = menuroleIDs + "," + objecMenuRole.ID;
+                        Model.MenuRole menuRole = myEnumerator.Current;
+                        menuroleIDs = menuroleIDs + "," + menuRole.ID;
                     }
 
 
@@ -214,12 +214,12 @@ namespace QUAROREX.WebSite.Controllers
             return json;
         }
 
-        public string childMenus(IList menuRoles)
+        public string childMenus(IList menus)
         {
             string json = "";
-            for (int i = 0; i < menuRoles.Count; i++)
+            for (int i = 0; i < menus.Count; i++)
             {
-                Model.Menu node = (Model.Menu)menuRoles[i];
+                Model.Menu node = (Model.Menu)menus[i];
                 if (!node.DelFlag)
                 {
                     string childjson = "{";
@@ -248,7 +248,7 @@ namespace QUAROREX.WebSite.Controllers
                     }
                     childjson = childjson + "}";
                     json = json + childjson;
-                    if (i < menuRoles.Count - 1)
+                    if (i < menus.Count - 1)
                     {
                         json = json + ",";
                     }

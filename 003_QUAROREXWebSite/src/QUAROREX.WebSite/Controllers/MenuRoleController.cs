@@ -78,17 +78,17 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootMenuRoles()
         {
             string str = "{Rows:[";
-            IList menuRoleRoles = MenuRoleService.getRootMenuRoles();
-            str += childMenuRoles(menuRoleRoles);
+            IList menuRoles = MenuRoleService.getRootMenuRoles();
+            str += childMenuRoles(menuRoles);
             str += "]}";
             return str;
         }
-        public string childMenuRoles(IList menuRoleRoles)
+        public string childMenuRoles(IList menuRoles)
         {
             string str = "";
-            for (int i = 0; i < menuRoleRoles.Count; i++)
+            for (int i = 0; i < menuRoles.Count; i++)
             {
-                MenuRole role = (MenuRole)menuRoleRoles[i];
+                MenuRole role = (MenuRole)menuRoles[i];
                 if (!role.DelFlag)
                 {
                     string s = "{";
@@ -102,7 +102,7 @@ namespace QUAROREX.WebSite.Controllers
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < menuRoleRoles.Count - 1)
+                    if (i < menuRoles.Count - 1)
                     {
                         str += ",";
                     }

@@ -90,12 +90,12 @@ namespace QUAROREX.WebSite.Controllers
             jsonstr += "]}";
             return jsonstr;
         }
-        public string childPositions(IList positionsRoles)
+        public string childPositions(IList positionsList)
         {
             string jsonstr = "";
-            for (int i = 0; i < positionsRoles.Count; i++)
+            for (int i = 0; i < positionsList.Count; i++)
             {
-                Positions positions = (Positions)positionsRoles[i];
+                Positions positions = (Positions)positionsList[i];
                 if (!positions.DelFlag)
                 {
                     string itemJson = "{";
@@ -108,7 +108,7 @@ namespace QUAROREX.WebSite.Controllers
                     itemJson += "DelFlag:'" + boolStr + "'";
                     itemJson += "}";
                     jsonstr += itemJson;
-                    if (i < positionsRoles.Count - 1)
+                    if (i < positionsList.Count - 1)
                     {
                         jsonstr += ",";
                     }
@@ -175,14 +175,14 @@ namespace QUAROREX.WebSite.Controllers
         [NonAction]
         public void downloadfile(string s_path)
         {
-            FileInfo dow = new FileInfo(s_path);
+            FileInfo fileInfo = new FileInfo(s_path);
             HttpContext.Response.ContentType = "application/ms-download";
             HttpContext.Response.Clear();
             HttpContext.Response.AddHeader("Content-Type", "application/octet-stream");
             HttpContext.Response.Charset = "utf-8";
-            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + System.Web.HttpUtility.UrlEncode(dow.Name, System.Text.Encoding.UTF8));
-            HttpContext.Response.AddHeader("Content-Length", dow.Length.ToString());
-            HttpContext.Response.WriteFile(dow.FullName);
+            HttpContext.Response.AddHeader("Content-Disposition", "attachment;filename=" + System.Web.HttpUtility.UrlEncode(fileInfo.Name, System.Text.Encoding.UTF8));
+            HttpContext.Response.AddHeader("Content-Length", fileInfo.Length.ToString());
+            HttpContext.Response.WriteFile(fileInfo.FullName);
             HttpContext.Response.Flush();
             System.IO.File.Delete(s_path);//临时导出文件已发出，删除
 
@@ -198,7 +198,7 @@ namespace QUAROREX.WebSite.Controllers
 
             try
             {
-                html = DeparmentStr(PositionsList);
+                html = PositionsStr(PositionsList);
             }
             catch (Exception ex)
             {
@@ -211,7 +211,7 @@ namespace QUAROREX.WebSite.Controllers
         }
 
 
-        public string DeparmentStr(IList PositionsList)
+        public string PositionsStr(IList PositionsList)
         {
             string html = "";
             try
@@ -220,11 +220,11 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     for (int i = 0; i < PositionsList.Count; i++)
                     {
-                        Positions dep = (Positions)PositionsList[i];
+                        Positions positions = (Positions)PositionsList[i];
                         string htmlOne = "<ul><li>";
-                        htmlOne += "<input type=\"checkbox\" name=\"select\" value=\"" + dep.ID + "\" text=\"" + HttpUtility.HtmlEncode(dep.Name) + "\" />";
+                        htmlOne += "<input type=\"checkbox\" name=\"select\" value=\"" + positions.ID + "\" text=\"" + HttpUtility.HtmlEncode(positions.Name) + "\" />";
 
-                        htmlOne += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(dep.Name) + "</span>";
+                        htmlOne += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(positions.Name) + "</span>";
 
                         htmlOne += "</li></ul>";
                         html += htmlOne;

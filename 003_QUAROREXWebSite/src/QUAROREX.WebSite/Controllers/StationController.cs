@@ -30,8 +30,8 @@ namespace QUAROREX.WebSite.Controllers
                 string datetime = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string file = Server.MapPath("~/File/Station_Temp_XLS" + datetime + ".xlsx");
                 DataTable dt = new DataTable();
-                string Hql = "select * from Station WHERE DelFlag=0";
-                dt = StationService.getStationsToDataTable(Hql).Tables[0];
+                string sql = "select * from Station WHERE DelFlag=0";
+                dt = StationService.getStationsToDataTable(sql).Tables[0];
                 ExcelHelper.x2007.TableToExcelForXLSX(dt, file);
                 downloadfile(file);
             }
@@ -86,33 +86,33 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootStations()
         {
             string str = "{Rows:[";
-            IList stationRoles = this.StationService.getRootStations();
-            str += this.childStations(stationRoles);
+            IList stations = this.StationService.getRootStations();
+            str += this.childStations(stations);
             str += "]}";
             return str;
         }
 
         //获取岗位数据
-        public string childStations(IList stationRoles)
+        public string childStations(IList stations)
         {
             string str = "";
-            for (int i = 0; i < stationRoles.Count; i++)
+            for (int i = 0; i < stations.Count; i++)
             {
-                Station user = (Station)stationRoles[i];
-                if (!user.DelFlag)
+                Station station = (Station)stations[i];
+                if (!station.DelFlag)
                 {
                     string st = "{";
-                    st += "ID:" + user.ID + ",";
-                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
-                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
-                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
+                    st += "ID:" + station.ID + ",";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(station.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(station.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(station.Remarks) + "',";
                     String isDel = "0";
-                    if (user.DelFlag)
+                    if (station.DelFlag)
                         isDel = "1";
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < stationRoles.Count - 1)
+                    if (i < stations.Count - 1)
                     {
                         str += ",";
                     }
@@ -190,11 +190,11 @@ namespace QUAROREX.WebSite.Controllers
 
         public ActionResult SelectStation()
         {
-            IList dpList = this.StationService.getRootStations();
+            IList stations = this.StationService.getRootStations();
             string html = "";
             try
             {
-                html = DeparmentStr(dpList);
+                html = StationStr(stations);
             }
             catch (Exception ex)
             {
@@ -206,7 +206,7 @@ namespace QUAROREX.WebSite.Controllers
         }
 
         //拼装结构组装HTML
-        public string DeparmentStr(IList StationList)
+        public string StationStr(IList StationList)
         {
             string str = "";
             try
@@ -215,10 +215,10 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     for (int i = 0; i < StationList.Count; i++)
                     {
-                        Station dp = (Station)StationList[i];
+                        Station station = (Station)StationList[i];
                         string st = "<ul><li>";
-                        st += "<input type=\"checkbox\" name=\"select\" value=\"" + dp.ID + "\" text=\"" + HttpUtility.HtmlEncode(dp.Name) + "\" />";
-                        st += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(dp.Name) + "</span>";
+                        st += "<input type=\"checkbox\" name=\"select\" value=\"" + station.ID + "\" text=\"" + HttpUtility.HtmlEncode(station.Name) + "\" />";
+                        st += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(station.Name) + "</span>";
                         st += "</li></ul>";
                         str += st;
                     }

@@ -208,40 +208,40 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootUsers()
         {
             string str = "{Rows:[";
-            IList userRoles = UserService.getRootUsers();
-            str += childUsers(userRoles);
+            IList users = UserService.getRootUsers();
+            str += childUsers(users);
             str += "]}";
             return str;
         }
-        public string childUsers(IList userRoles)
+        public string childUsers(IList users)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < users.Count; i++)
             {
-                User role = (User)userRoles[i];
-                if (!role.DelFlag)
+                User user = (User)users[i];
+                if (!user.DelFlag)
                 {
                     string s = "{";
-                    s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
-                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
-                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
-                    if (role.Station != null)
+                    s += "ID:" + user.ID + ",";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
+                    if (user.Station != null)
                     {
-                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(role.Station.Name) + "',";
+                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(user.Station.Name) + "',";
                     }
-                    if (role.Department != null)
+                    if (user.Department != null)
                     {
-                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(role.Department.Name) + "',";
+                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(user.Department.Name) + "',";
                     }
-                    if (role.Positions != null)
+                    if (user.Positions != null)
                     {
-                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(role.Positions.Name) + "',";
+                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(user.Positions.Name) + "',";
                     }
-                    if (role.MenuRoles.Count > 0)
+                    if (user.MenuRoles.Count > 0)
                     {
                         string strr = "";
-                        foreach (MenuRole r in role.MenuRoles)
+                        foreach (MenuRole r in user.MenuRoles)
                         {
                             strr = strr + r.Name + ",";
                         }
@@ -249,12 +249,12 @@ namespace QUAROREX.WebSite.Controllers
                         s = s + "MenuRoles:'" + HttpUtility.JavaScriptStringEncode(strr) + "',";
                     }
                     string DelFlag = "0";
-                    if (role.DelFlag)
+                    if (user.DelFlag)
                         DelFlag = "1";
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < userRoles.Count - 1)
+                    if (i < users.Count - 1)
                     {
                         str += ",";
                     }
@@ -266,17 +266,17 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootMenuRoles()
         {
             string str = "{Rows:[";
-            IList userRoles = MenuRoleService.getRootMenuRoles();
-            str += childMenuRoles(userRoles);
+            IList menuRoles = MenuRoleService.getRootMenuRoles();
+            str += childMenuRoles(menuRoles);
             str += "]}";
             return str;
         }
-        public string childMenuRoles(IList userRoles)
+        public string childMenuRoles(IList menuRoles)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < menuRoles.Count; i++)
             {
-                MenuRole role = (MenuRole)userRoles[i];
+                MenuRole role = (MenuRole)menuRoles[i];
                 if (!role.DelFlag)
                 {
                     string s = "{";
@@ -290,7 +290,7 @@ namespace QUAROREX.WebSite.Controllers
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < userRoles.Count - 1)
+                    if (i < menuRoles.Count - 1)
                     {
                         str += ",";
                     }
@@ -302,31 +302,31 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootStations()
         {
             string str = "{Rows:[";
-            IList userRoles = StationService.getRootStations();
-            str += childStations(userRoles);
+            IList stations = StationService.getRootStations();
+            str += childStations(stations);
             str += "]}";
             return str;
         }
-        public string childStations(IList userRoles)
+        public string childStations(IList stations)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < stations.Count; i++)
             {
-                Station role = (Station)userRoles[i];
-                if (!role.DelFlag)
+                Station station = (Station)stations[i];
+                if (!station.DelFlag)
                 {
                     string s = "{";
-                    s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
-                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
-                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
+                    s += "ID:" + station.ID + ",";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(station.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(station.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(station.Remarks) + "',";
                     string DelFlag = "0";
-                    if (role.DelFlag)
+                    if (station.DelFlag)
                         DelFlag = "1";
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < userRoles.Count - 1)
+                    if (i < stations.Count - 1)
                     {
                         str += ",";
                     }
@@ -338,31 +338,31 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootPositions()
         {
             string str = "{Rows:[";
-            IList userRoles = PositionsService.getRootPositions();
-            str += childPositions(userRoles);
+            IList positionsList = PositionsService.getRootPositions();
+            str += childPositions(positionsList);
             str += "]}";
             return str;
         }
-        public string childPositions(IList userRoles)
+        public string childPositions(IList positionsList)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < positionsList.Count; i++)
             {
-                Positions role = (Positions)userRoles[i];
-                if (!role.DelFlag)
+                Positions positions = (Positions)positionsList[i];
+                if (!positions.DelFlag)
                 {
                     string s = "{";
-                    s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
-                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
-                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
+                    s += "ID:" + positions.ID + ",";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(positions.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(positions.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(positions.Remarks) + "',";
                     string DelFlag = "0";
-                    if (role.DelFlag)
+                    if (positions.DelFlag)
                         DelFlag = "1";
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < userRoles.Count - 1)
+                    if (i < positionsList.Count - 1)
                     {
                         str += ",";
                     }
@@ -374,47 +374,47 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootDepartments()
         {
             string str = "{Rows:[";
-            IList userRoles = DepartmentService.getRootDepartments();
-            str += childDepartments(userRoles);
+            IList departments = DepartmentService.getRootDepartments();
+            str += childDepartments(departments);
             str += "]}";
             return str;
         }
-        public string childDepartments(IList departmentRoles)
+        public string childDepartments(IList departments)
         {
             string str = "";
-            for (int i = 0; i < departmentRoles.Count; i++)
+            for (int i = 0; i < departments.Count; i++)
             {
-                Department role = (Department)departmentRoles[i];
-                if (!role.DelFlag)
+                Department department = (Department)departments[i];
+                if (!department.DelFlag)
                 {
                     string s = "{";
-                    if (role.parent != null)
+                    if (department.parent != null)
                     {
-                        s += "ID:" + role.ID + ",";
-                        s = s + "PID:" + role.parent.ID + ",";
+                        s += "ID:" + department.ID + ",";
+                        s = s + "PID:" + department.parent.ID + ",";
 
                     }
                     else
                     {
-                        s += "ID:" + role.ID + ",";
-                        s = s + "PID:" + role.PID + ",";
+                        s += "ID:" + department.ID + ",";
+                        s = s + "PID:" + department.PID + ",";
                     }
-                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
-                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
-                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(department.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(department.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(department.Remarks) + "',";
                     string DelFlag = "0";
-                    if (role.DelFlag)
+                    if (department.DelFlag)
                         DelFlag = "1";
                     s = s + "DelFlag:'" + DelFlag + "'";
-                    if (role.children.Count > 0)
+                    if (department.children.Count > 0)
                     {
                         s += ",children:[";
-                        s += childDepartments((IList)role.children);
+                        s += childDepartments((IList)department.children);
                         s += "]";
                     }
                     s += "}";
                     str += s;
-                    if (i < departmentRoles.Count - 1)
+                    if (i < departments.Count - 1)
                     {
                         str += ",";
                     }
@@ -456,35 +456,35 @@ namespace QUAROREX.WebSite.Controllers
             str += "]}";
             return str;
         }
-        public string childUsersD(IList<User> userRoles)
+        public string childUsersD(IList<User> users)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < users.Count; i++)
             {
-                User role = userRoles[i];
-                if (!role.DelFlag)
+                User user = users[i];
+                if (!user.DelFlag)
                 {
                     string s = "{";
-                    s += "ID:" + role.ID + ",";
-                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(role.Name) + "',";
-                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(role.description) + "',";
-                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(role.Remarks) + "',";
-                    if (role.Station != null)
+                    s += "ID:" + user.ID + ",";
+                    s = s + "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
+                    s = s + "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
+                    s = s + "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
+                    if (user.Station != null)
                     {
-                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(role.Station.Name) + "',";
+                        s = s + "Station:'" + HttpUtility.JavaScriptStringEncode(user.Station.Name) + "',";
                     }
-                    if (role.Department != null)
+                    if (user.Department != null)
                     {
-                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(role.Department.Name) + "',";
+                        s = s + "Department:'" + HttpUtility.JavaScriptStringEncode(user.Department.Name) + "',";
                     }
-                    if (role.Positions != null)
+                    if (user.Positions != null)
                     {
-                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(role.Positions.Name) + "',";
+                        s = s + "Positions:'" + HttpUtility.JavaScriptStringEncode(user.Positions.Name) + "',";
                     }
-                    if (role.MenuRoles.Count > 0)
+                    if (user.MenuRoles.Count > 0)
                     {
                         string strr = "";
-                        foreach (MenuRole r in role.MenuRoles)
+                        foreach (MenuRole r in user.MenuRoles)
                         {
                             strr = strr + r.Name + ",";
                         }
@@ -492,12 +492,12 @@ namespace QUAROREX.WebSite.Controllers
                         s = s + "MenuRoles:'" + HttpUtility.JavaScriptStringEncode(strr) + "',";
                     }
                     string DelFlag = "0";
-                    if (role.DelFlag)
+                    if (user.DelFlag)
                         DelFlag = "1";
                     s = s + "DelFlag:'" + DelFlag + "'";
                     s += "}";
                     str += s;
-                    if (i < userRoles.Count - 1)
+                    if (i < users.Count - 1)
                     {
                         str += ",";
                     }
@@ -512,7 +512,7 @@ namespace QUAROREX.WebSite.Controllers
             string Html = "";
             try
             {
-                Html = DeparmentStr(Departments);
+                Html = DepartmentStr(Departments);
             }
             catch (Exception e)
             {
@@ -522,7 +522,7 @@ namespace QUAROREX.WebSite.Controllers
             return View();
         }
 
-        public string DeparmentStr(IList DepartmentList)
+        public string DepartmentStr(IList DepartmentList)
         {
             string str = "";
             try
@@ -531,30 +531,30 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     for (int i = 0; i < DepartmentList.Count; i++)
                     {
-                        Department Dep = (Department)DepartmentList[i];
+                        Department department = (Department)DepartmentList[i];
                         string s = "<ul><li>";
                         s += "<input type=\"checkbox\" name=\"select\" value=\"checkbox\" />";
-                        if (Dep.children.Count > 0)
+                        if (department.children.Count > 0)
                         {
 
-                            s += "<span><i class=\"icon-minus-sign\"></i> " + HttpUtility.HtmlEncode(Dep.Name) + "</span>";
+                            s += "<span><i class=\"icon-minus-sign\"></i> " + HttpUtility.HtmlEncode(department.Name) + "</span>";
                         }
                         else
                         {
-                            s += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(Dep.Name) + "</span>";
+                            s += "<span><i class=\"icon-leaf\"></i>" + HttpUtility.HtmlEncode(department.Name) + "</span>";
                         }
 
-                        if (Dep.Users.Count > 0)
+                        if (department.Users.Count > 0)
                         {
-                            foreach (User user in Dep.Users)
+                            foreach (User user in department.Users)
                             {
                                 s = s + "<input type=\"checkbox\" name=\"user\" value=\"" + user.ID + "\" text=\"" + HttpUtility.HtmlEncode(user.Name) + "\" />" + HttpUtility.HtmlEncode(user.Name) + "  ";
                             }
                         }
-                        if (Dep.children.Count > 0)
+                        if (department.children.Count > 0)
                         {
-                            IList CDepartmentList = Dep.children.ToArray();
-                            s += DeparmentStr(CDepartmentList);
+                            IList CDepartmentList = department.children.ToArray();
+                            s += DepartmentStr(CDepartmentList);
                         }
                         s += "</li></ul>";
                         str += s;

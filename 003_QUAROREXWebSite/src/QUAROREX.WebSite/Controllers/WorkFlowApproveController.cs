@@ -107,23 +107,23 @@ namespace QUAROREX.WebSite.Controllers
             ViewData["type"] = type;
             ViewData["WorkFlowID"] = WorkFlowID;
 
-            WorkFlowApprove workFlowInfo = new WorkFlowApprove();
+            WorkFlowApprove workFlowApprove = new WorkFlowApprove();
             if (ID != "")
             {
                 try
                 {
-                    workFlowInfo = WorkFlowApproveService.Get(Convert.ToInt32(ID));
+                    workFlowApprove = WorkFlowApproveService.Get(Convert.ToInt32(ID));
                 }
                 catch (Exception)
                 {
-                    workFlowInfo.ID = 0;
+                    workFlowApprove.ID = 0;
                 }
             }
             else
             {
-                workFlowInfo.ID = 0;
+                workFlowApprove.ID = 0;
             }
-            ViewData["workFlowInfo"] = workFlowInfo;
+            ViewData["workFlowInfo"] = workFlowApprove;
             return View();
         }
         /// <summary>
@@ -150,7 +150,7 @@ namespace QUAROREX.WebSite.Controllers
             try
             {
                 Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
+                Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 WorkFlowInfo workFlowInfo = WorkFlowInfoService.Get(Convert.ToInt32(WorkFlowInfoID));
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
@@ -171,7 +171,7 @@ namespace QUAROREX.WebSite.Controllers
                 wfa.BeginTime = logDate;
                 wfa.RegUser = RegUser;
                 wfa.DataID = DataID;
-                wfa.Node = noderefg;//当前节点
+                wfa.Node = nodereg;//当前节点
                 wfa.Title = SubUser.Name + "于" + logDate + "发起的" + workFlowInfo.WorkFlow.WorkForm.Name + "[" + title + "]";
                 wfa.parent = root;
                 WorkFlowApproveService.Save(wfa);
@@ -219,7 +219,7 @@ namespace QUAROREX.WebSite.Controllers
             {
                 root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                 Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
+                Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -234,7 +234,7 @@ namespace QUAROREX.WebSite.Controllers
                 wfa.BeginTime = root.BeginTime;
                 wfa.RegUser = RegUser;
                 wfa.DataID = root.DataID;
-                wfa.Node = noderefg;//当前节点
+                wfa.Node = nodereg;//当前节点
                 wfa.Title = root.Title;
                 wfa.parent = root;
                 WorkFlowApproveService.Save(wfa);
@@ -272,7 +272,7 @@ namespace QUAROREX.WebSite.Controllers
             {
                 root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                 Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
+                Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -287,7 +287,7 @@ namespace QUAROREX.WebSite.Controllers
                 wfa.BeginTime = root.BeginTime;
                 wfa.RegUser = RegUser;
                 wfa.DataID = root.DataID;
-                wfa.Node = noderefg;//当前节点
+                wfa.Node = nodereg;//当前节点
                 wfa.Title = root.Title;
                 wfa.parent = root;
                 WorkFlowApproveService.Save(wfa);
@@ -327,7 +327,7 @@ namespace QUAROREX.WebSite.Controllers
             {
                 root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                 Node nodesub = NodeService.Get(Convert.ToInt32(NodeIDSub));
-                Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
+                Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
                 string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
                 User RegUser = UserService.Get(Convert.ToInt32(RegUserID));
@@ -339,11 +339,11 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     foreach (var obj in wfas)
                     {
-                        WorkFlowApprove node = new WorkFlowApprove();
-                        node = (WorkFlowApprove)obj;
-                        node.OverFlag = true;
-                        node.EndTime = logDate;
-                        WorkFlowApproveService.Update(node);
+                        WorkFlowApprove approve = new WorkFlowApprove();
+                        approve = (WorkFlowApprove)obj;
+                        approve.OverFlag = true;
+                        approve.EndTime = logDate;
+                        WorkFlowApproveService.Update(approve);
                     }
                 }
                 LoginResultDTO re = new LoginResultDTO();
@@ -600,8 +600,8 @@ namespace QUAROREX.WebSite.Controllers
                     IList Nodes = NodeService.FindIListTByHql("FROM Node WHERE key_='" + line.to_ + "' AND GooFlow.ID IN (SELECT g.ID FROM GooFlow g JOIN g.Lines l WHERE l.ID=" + line.ID + ")");
                     if (Nodes.Count > 0)
                     {
-                        Node nextn = (Node)Nodes[0];
-                        data = getUserStrByNode(nextn);
+                        Node nextNode = (Node)Nodes[0];
+                        data = getUserStrByNode(nextNode);
                         break;
                     }
                 }
@@ -609,34 +609,34 @@ namespace QUAROREX.WebSite.Controllers
             return data;
         }
 
-        public string getUserStrByNode(Node nextn)
+        public string getUserStrByNode(Node nextNode)
         {
             string data = "";
-            NodeIDReg = nextn.ID.ToString();
+            NodeIDReg = nextNode.ID.ToString();
 
             string sql = "";
             //判断设置了几种审批人方式
-            if (!("".Equals(nextn.UserIDs) && "".Equals(nextn.DepartmentIDs) && "".Equals(nextn.StationIDs) && "".Equals(nextn.PositionsIDs)))
+            if (!("".Equals(nextNode.UserIDs) && "".Equals(nextNode.DepartmentIDs) && "".Equals(nextNode.StationIDs) && "".Equals(nextNode.PositionsIDs)))
             {
-                if ("并集".Equals(nextn.JionType))
+                if ("并集".Equals(nextNode.JionType))
                 {
-                    string hqlUser = "";
-                    if (!"".Equals(nextn.UserIDs)) hqlUser += "or  a.ID in (" + nextn.UserIDs + ") ";
-                    if (!"".Equals(nextn.DepartmentIDs)) hqlUser += "or  b.ID in (" + nextn.DepartmentIDs + ") ";
-                    if (!"".Equals(nextn.StationIDs)) hqlUser += "or  c.ID in (" + nextn.StationIDs + ") ";
-                    if (!"".Equals(nextn.PositionsIDs)) hqlUser += "or  d.ID in (" + nextn.PositionsIDs + ") ";
-                    hqlUser = hqlUser.Substring(2, hqlUser.Length - 2);
-                    sql = "Select a.Name text,a.ID id from Users a inner join Department b on a.DepartmentID=b.ID inner join Station c on a.StationID=c.ID inner join Positions d on a.PositionsID=d.id WHERE a.DelFlag=0 and (" + hqlUser + ")";
+                    string sqlUser = "";
+                    if (!"".Equals(nextNode.UserIDs)) sqlUser += "or  a.ID in (" + nextNode.UserIDs + ") ";
+                    if (!"".Equals(nextNode.DepartmentIDs)) sqlUser += "or  b.ID in (" + nextNode.DepartmentIDs + ") ";
+                    if (!"".Equals(nextNode.StationIDs)) sqlUser += "or  c.ID in (" + nextNode.StationIDs + ") ";
+                    if (!"".Equals(nextNode.PositionsIDs)) sqlUser += "or  d.ID in (" + nextNode.PositionsIDs + ") ";
+                    sqlUser = sqlUser.Substring(2, sqlUser.Length - 2);
+                    sql = "Select a.Name text,a.ID id from Users a inner join Department b on a.DepartmentID=b.ID inner join Station c on a.StationID=c.ID inner join Positions d on a.PositionsID=d.id WHERE a.DelFlag=0 and (" + sqlUser + ")";
                 }
                 else
                 {
-                    string hqlUser = "";
-                    if (!"".Equals(nextn.UserIDs)) hqlUser += "and  a.ID in (" + nextn.UserIDs + ") ";
-                    if (!"".Equals(nextn.DepartmentIDs)) hqlUser += "and  b.ID in (" + nextn.DepartmentIDs + ") ";
-                    if (!"".Equals(nextn.StationIDs)) hqlUser += "and  c.ID in (" + nextn.StationIDs + ") ";
-                    if (!"".Equals(nextn.PositionsIDs)) hqlUser += "and  d.ID in (" + nextn.PositionsIDs + ") ";
-                    hqlUser = hqlUser.Substring(3, hqlUser.Length - 3);
-                    sql = "Select a.Name text,a.ID id from Users a inner join Department b on a.DepartmentID=b.ID inner join Station c on a.StationID=c.ID inner join Positions d on a.PositionsID=d.id WHERE a.DelFlag=0 and (" + hqlUser + ")";
+                    string sqlUser = "";
+                    if (!"".Equals(nextNode.UserIDs)) sqlUser += "and  a.ID in (" + nextNode.UserIDs + ") ";
+                    if (!"".Equals(nextNode.DepartmentIDs)) sqlUser += "and  b.ID in (" + nextNode.DepartmentIDs + ") ";
+                    if (!"".Equals(nextNode.StationIDs)) sqlUser += "and  c.ID in (" + nextNode.StationIDs + ") ";
+                    if (!"".Equals(nextNode.PositionsIDs)) sqlUser += "and  d.ID in (" + nextNode.PositionsIDs + ") ";
+                    sqlUser = sqlUser.Substring(3, sqlUser.Length - 3);
+                    sql = "Select a.Name text,a.ID id from Users a inner join Department b on a.DepartmentID=b.ID inner join Station c on a.StationID=c.ID inner join Positions d on a.PositionsID=d.id WHERE a.DelFlag=0 and (" + sqlUser + ")";
                 }
             }
             else
@@ -690,11 +690,11 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         foreach (var obj in wfas)
                         {
-                            WorkFlowApprove node = new WorkFlowApprove();
-                            node = (WorkFlowApprove)obj;
-                            node.DelFlag = true;
-                            node.description = "管理员[" + LoginUser.Name + "]于[" + logDate + "]退回流程操作时删掉该步骤";
-                            WorkFlowApproveService.Update(node);
+                            WorkFlowApprove approve = new WorkFlowApprove();
+                            approve = (WorkFlowApprove)obj;
+                            approve.DelFlag = true;
+                            approve.description = "管理员[" + LoginUser.Name + "]于[" + logDate + "]退回流程操作时删掉该步骤";
+                            WorkFlowApproveService.Update(approve);
                         }
                     }
                 }
@@ -745,11 +745,11 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         foreach (var obj in wfas)
                         {
-                            WorkFlowApprove node = new WorkFlowApprove();
-                            node = (WorkFlowApprove)obj;
-                            node.OverFlag = true;
-                            node.EndTime = logDate;
-                            WorkFlowApproveService.Update(node);
+                            WorkFlowApprove approve = new WorkFlowApprove();
+                            approve = (WorkFlowApprove)obj;
+                            approve.OverFlag = true;
+                            approve.EndTime = logDate;
+                            WorkFlowApproveService.Update(approve);
                         }
                     }
                 }
@@ -795,7 +795,7 @@ namespace QUAROREX.WebSite.Controllers
 
             WorkFlowApprove root = new WorkFlowApprove();
             root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            Node noderefg = NodeService.Get(Convert.ToInt32(NodeIDReg));
+            Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(RegUserID))
             {
                 LoginResultDTO re1 = new LoginResultDTO();
@@ -819,7 +819,7 @@ namespace QUAROREX.WebSite.Controllers
                 wfa.BeginTime = root.BeginTime;
                 wfa.RegUser = RegUser;
                 wfa.DataID = root.DataID;
-                wfa.Node = noderefg;//当前节点
+                wfa.Node = nodereg;//当前节点
                 wfa.Title = root.Title;
                 wfa.parent = root;
                 WorkFlowApproveService.Save(wfa);
@@ -870,49 +870,49 @@ namespace QUAROREX.WebSite.Controllers
         {
             string res = "{Rows:[";
 
-            IList workFlowInfoRoles = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE  DelFlag=0 ");
-            res += childWorkFlowApproves(workFlowInfoRoles);
+            IList workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE  DelFlag=0 ");
+            res += childWorkFlowApproves(workFlowApproves);
             res += "]}";
             return res;
         }
 
-        public string childWorkFlowApproves(IList workFlowInfoRoles)
+        public string childWorkFlowApproves(IList workFlowApproves)
         {
-            string user = "";
-            for (int i = 0; i < workFlowInfoRoles.Count; i++)
+            string json = "";
+            for (int i = 0; i < workFlowApproves.Count; i++)
             {
-                WorkFlowApprove workFlowInfoRole = (WorkFlowApprove)workFlowInfoRoles[i];
+                WorkFlowApprove workFlowApprove = (WorkFlowApprove)workFlowApproves[i];
                 string s;
-                if (!workFlowInfoRole.DelFlag)
+                if (!workFlowApprove.DelFlag)
                 {
                     s = "{";
-                    s += "ID:" + workFlowInfoRole.ID + ",";
-                    s += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Name) + "',";
-                    s += "Title:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Title) + "',";
-                    if (workFlowInfoRole.TypeFlag > 0)
+                    s += "ID:" + workFlowApprove.ID + ",";
+                    s += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.Name) + "',";
+                    s += "Title:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.Title) + "',";
+                    if (workFlowApprove.TypeFlag > 0)
                         s += "Node:'会签',";
                     else
-                        s += "Node:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Node.name) + "',";
-                    s += "BeginTime:'" + workFlowInfoRole.BeginTime + "',";
-                    s += "EndTime:'" + workFlowInfoRole.EndTime + "',";
-                    s += "SubUser:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.SubUser.Name) + "',";
-                    s += "SubTime:'" + workFlowInfoRole.SubTime + "',";
-                    s += "RegUser:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.RegUser == null ? "" : workFlowInfoRole.RegUser.Name) + "',";
-                    s += "RegTime:'" + workFlowInfoRole.RegTime + "',";
-                    s += "Info:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Info) + "',";
-                    s += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowInfoRole.Remarks) + "',";
+                        s += "Node:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.Node.name) + "',";
+                    s += "BeginTime:'" + workFlowApprove.BeginTime + "',";
+                    s += "EndTime:'" + workFlowApprove.EndTime + "',";
+                    s += "SubUser:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.SubUser.Name) + "',";
+                    s += "SubTime:'" + workFlowApprove.SubTime + "',";
+                    s += "RegUser:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.RegUser == null ? "" : workFlowApprove.RegUser.Name) + "',";
+                    s += "RegTime:'" + workFlowApprove.RegTime + "',";
+                    s += "Info:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.Info) + "',";
+                    s += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowApprove.Remarks) + "',";
                     String DelFlag = "0";
-                    if (workFlowInfoRole.DelFlag) DelFlag = "1";
+                    if (workFlowApprove.DelFlag) DelFlag = "1";
                     s += "DelFlag:'" + DelFlag + "'";
                     s += "}";
-                    user += s;
-                    if (i < workFlowInfoRoles.Count - 1)
+                    json += s;
+                    if (i < workFlowApproves.Count - 1)
                     {
-                        user += ",";
+                        json += ",";
                     }
                 }
             }
-            return user.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
+            return json.TrimEnd(',');//删除的记录在末尾时去掉多余的逗号
         }
     }
 

@@ -54,8 +54,8 @@ namespace QUAROREX.WebSite.Controllers
                 string datetime = DateTime.Now.ToString("yyyyMMddHHmmss") + Guid.NewGuid().ToString("N");
                 string file = Server.MapPath("~/File/WorkFlow_Temp_XLS" + datetime + ".xlsx");
                 DataTable dt = new DataTable();
-                string Hql = "select * from WorkFlow WHERE DelFlag=0";
-                dt = WorkFlowService.getWorkFlowsToDataTable(Hql).Tables[0];
+                string sql = "select * from WorkFlow WHERE DelFlag=0";
+                dt = WorkFlowService.getWorkFlowsToDataTable(sql).Tables[0];
                 ExcelHelper.x2007.TableToExcelForXLSX(dt, file);
                 downloadfile(file);
             }
@@ -116,19 +116,19 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkFlows()
         {
             string str = "{Rows:[";
-            IList workFlowRoles = this.WorkFlowService.getRootWorkFlows();
-            str += this.childWorkFlows(workFlowRoles);
+            IList workFlows = this.WorkFlowService.getRootWorkFlows();
+            str += this.childWorkFlows(workFlows);
             str += "]}";
             return str;
         }
 
         //获取子流程定义
-        public string childWorkFlows(IList workFlowRoles)
+        public string childWorkFlows(IList workFlows)
         {
             string str = "";
-            for (int i = 0; i < workFlowRoles.Count; i++)
+            for (int i = 0; i < workFlows.Count; i++)
             {
-                WorkFlow wf = (WorkFlow)workFlowRoles[i];
+                WorkFlow wf = (WorkFlow)workFlows[i];
                 if (!wf.DelFlag)
                 {
                     string st = "{";
@@ -157,7 +157,7 @@ namespace QUAROREX.WebSite.Controllers
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < workFlowRoles.Count - 1)
+                    if (i < workFlows.Count - 1)
                     {
                         str += ",";
                     }
@@ -236,19 +236,19 @@ namespace QUAROREX.WebSite.Controllers
             {
                 return "";
             }
-            WorkFlowType WorkFlowType = this.WorkFlowTypeService.Get(Convert.ToInt32(ID));
-            if (WorkFlowType != null)
-                return childWorkFlowType(WorkFlowType);
+            WorkFlowType workFlowType = this.WorkFlowTypeService.Get(Convert.ToInt32(ID));
+            if (workFlowType != null)
+                return childWorkFlowType(workFlowType);
             return "";
         }
-        public string childWorkFlowType(WorkFlowType dp)
+        public string childWorkFlowType(WorkFlowType workFlowType)
         {
             string str = "{Rows:[";
-            if (dp != null)
+            if (workFlowType != null)
             {
-                if (dp.WorkFlows.Count > 0)
+                if (workFlowType.WorkFlows.Count > 0)
                 {
-                    str += childWorkFlowsD(dp.WorkFlows);
+                    str += childWorkFlowsD(workFlowType.WorkFlows);
                 }
             }
             str += "]}";
@@ -256,42 +256,42 @@ namespace QUAROREX.WebSite.Controllers
         }
 
         //分类子
-        public string childWorkFlowsD(IList<WorkFlow> userRoles)
+        public string childWorkFlowsD(IList<WorkFlow> workFlows)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFlows.Count; i++)
             {
-                WorkFlow user = userRoles[i];
-                if (!user.DelFlag)
+                WorkFlow workFlow = workFlows[i];
+                if (!workFlow.DelFlag)
                 {
                     string st = "{";
-                    st += "ID:" + user.ID + ",";
-                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
-                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
-                    if (user.Status)
+                    st += "ID:" + workFlow.ID + ",";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlow.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(workFlow.description) + "',";
+                    if (workFlow.Status)
                         st += "Status:'已发布',";
                     else
                         st += "Status:'未发布',";
-                    if (user.version > 0)
+                    if (workFlow.version > 0)
                     {
-                        st += "version:'" + user.version + "',";
+                        st += "version:'" + workFlow.version + "',";
                     }
                     else
                     {
                         st += "version:'未设置',";
                     }
-                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
-                    if (user.WorkFlowType != null)
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlow.Remarks) + "',";
+                    if (workFlow.WorkFlowType != null)
                     {
-                        st += "WorkFlowType:'" + HttpUtility.JavaScriptStringEncode(user.WorkFlowType.Name) + "',";
+                        st += "WorkFlowType:'" + HttpUtility.JavaScriptStringEncode(workFlow.WorkFlowType.Name) + "',";
                     }
                     String isDel = "0";
-                    if (user.DelFlag)
+                    if (workFlow.DelFlag)
                         isDel = "1";
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFlows.Count - 1)
                     {
                         str += ",";
                     }
@@ -305,33 +305,33 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkFlowTypes()
         {
             string str = "{Rows:[";
-            IList userRoles = this.WorkFlowTypeService.getRootWorkFlowTypes();
-            str += this.childWorkFlowTypes(userRoles);
+            IList workFlowTypes = this.WorkFlowTypeService.getRootWorkFlowTypes();
+            str += this.childWorkFlowTypes(workFlowTypes);
             str += "]}";
             return str;
         }
 
         //获取流程分类
-        public string childWorkFlowTypes(IList userRoles)
+        public string childWorkFlowTypes(IList workFlowTypes)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFlowTypes.Count; i++)
             {
-                WorkFlowType user = (WorkFlowType)userRoles[i];
-                if (!user.DelFlag)
+                WorkFlowType workFlowType = (WorkFlowType)workFlowTypes[i];
+                if (!workFlowType.DelFlag)
                 {
                     string st = "{";
-                    st += "ID:" + user.ID + ",";
-                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
-                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
-                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
+                    st += "ID:" + workFlowType.ID + ",";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlowType.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(workFlowType.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlowType.Remarks) + "',";
                     String isDel = "0";
-                    if (user.DelFlag)
+                    if (workFlowType.DelFlag)
                         isDel = "1";
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFlowTypes.Count - 1)
                     {
                         str += ",";
                     }
@@ -393,49 +393,49 @@ namespace QUAROREX.WebSite.Controllers
             {
                 return "";
             }
-            WorkForm WF = this.WorkFormService.Get(Convert.ToInt32(ID));
-            if (WF != null)
-                return childWorkForm(WF);
+            WorkForm workForm = this.WorkFormService.Get(Convert.ToInt32(ID));
+            if (workForm != null)
+                return childWorkForm(workForm);
             return "";
         }
-        public string childWorkForm(WorkForm dp)
+        public string childWorkForm(WorkForm workForm)
         {
             string str = "{Rows:[";
-            if (dp != null)
+            if (workForm != null)
             {
-                if (dp.WorkFlows.Count > 0)
+                if (workForm.WorkFlows.Count > 0)
                 {
-                    str += childWorkFlows(dp.WorkFlows);
+                    str += childWorkFlows(workForm.WorkFlows);
                 }
             }
             str += "]}";
             return str;
         }
         //表单子流程
-        public string childWorkFlows(IList<WorkFlow> userRoles)
+        public string childWorkFlows(IList<WorkFlow> workFlows)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFlows.Count; i++)
             {
-                WorkFlow user = userRoles[i];
-                if (!user.DelFlag)
+                WorkFlow workFlow = workFlows[i];
+                if (!workFlow.DelFlag)
                 {
                     string st = "{";
-                    st += "ID:" + user.ID + ",";
-                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
-                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
-                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
-                    if (user.WorkForm != null)
+                    st += "ID:" + workFlow.ID + ",";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(workFlow.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(workFlow.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workFlow.Remarks) + "',";
+                    if (workFlow.WorkForm != null)
                     {
-                        st += "WorkForm:'" + HttpUtility.JavaScriptStringEncode(user.WorkForm.Name) + "',";
+                        st += "WorkForm:'" + HttpUtility.JavaScriptStringEncode(workFlow.WorkForm.Name) + "',";
                     }
                     String isDel = "0";
-                    if (user.DelFlag)
+                    if (workFlow.DelFlag)
                         isDel = "1";
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFlows.Count - 1)
                     {
                         str += ",";
                     }
@@ -450,33 +450,33 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkForms()
         {
             string str = "{Rows:[";
-            IList userRoles = this.WorkFormService.getRootWorkForms();
-            str += this.childWorkForms(userRoles);
+            IList workForms = this.WorkFormService.getRootWorkForms();
+            str += this.childWorkForms(workForms);
             str += "]}";
             return str;
         }
 
         //获取表单
-        public string childWorkForms(IList userRoles)
+        public string childWorkForms(IList workForms)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workForms.Count; i++)
             {
-                WorkForm user = (WorkForm)userRoles[i];
-                if (!user.DelFlag)
+                WorkForm workForm = (WorkForm)workForms[i];
+                if (!workForm.DelFlag)
                 {
                     string st = "{";
-                    st += "ID:" + user.ID + ",";
-                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(user.Name) + "',";
-                    st += "description:'" + HttpUtility.JavaScriptStringEncode(user.description) + "',";
-                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(user.Remarks) + "',";
+                    st += "ID:" + workForm.ID + ",";
+                    st += "Name:'" + HttpUtility.JavaScriptStringEncode(workForm.Name) + "',";
+                    st += "description:'" + HttpUtility.JavaScriptStringEncode(workForm.description) + "',";
+                    st += "Remarks:'" + HttpUtility.JavaScriptStringEncode(workForm.Remarks) + "',";
                     String isDel = "0";
-                    if (user.DelFlag)
+                    if (workForm.DelFlag)
                         isDel = "1";
                     st += "DelFlag:'" + isDel + "'";
                     st += "}";
                     str += st;
-                    if (i < userRoles.Count - 1)
+                    if (i < workForms.Count - 1)
                     {
                         str += ",";
                     }
@@ -505,22 +505,22 @@ namespace QUAROREX.WebSite.Controllers
         //显示WorkFlow分类
         public ActionResult ShowMyFlow()
         {
-            string Hql = "";
+            string workFlowStr = "";
             IList iList = new ArrayList();
             HttpCookie user = ((HttpCookie)Request.Cookies["User"]);
             long userId;
             if (user != null && long.TryParse(user["ID"], out userId))
             {
                 //根据用户查询
-                string str = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
+                string sql = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
                     "c.Name Name_,d.Name type_,c.ID WorkFlowID_,a.WorkFlowInfoID from WorkFlowApprove a inner join WorkFlowInfo b on " +
                     "a.WorkFlowInfoID=b.ID inner join WorkFlow c on b.WorkFlowID=c.ID inner join WorkFlowType d " +
                     "on c.WorkFlowTypeID=d.id where  a.DelFlag=0 and (a.SubUserID=" + userId + " or a.RegUserID=" + userId + ")";
-                iList = this.WorkFlowApproveService.FindIListTBySql(str);
+                iList = this.WorkFlowApproveService.FindIListTBySql(sql);
                 if (iList.Count > 0)
-                    Hql = getWorkFlowsStrBySql(iList);
+                    workFlowStr = getWorkFlowsStrBySql(iList);
             }
-            ViewData["WorkFlowStr"] = Hql;
+            ViewData["WorkFlowStr"] = workFlowStr;
             return View();
         }
 
@@ -528,12 +528,12 @@ namespace QUAROREX.WebSite.Controllers
 
         public ActionResult ShowAllFlows()
         {
-            string Hql = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
+            string sql = "select distinct a.OverFlag OverFlag_,a.BeginTime BeginTime_,a.EndTime EndTime_,a.Title Title_,a.DataID DataID_," +
                     "c.Name Name_,d.Name type_,c.ID WorkFlowID_,a.WorkFlowInfoID from WorkFlowApprove a inner join WorkFlowInfo b on " +
                     "a.WorkFlowInfoID=b.ID inner join WorkFlow c on b.WorkFlowID=c.ID inner join WorkFlowType d " +
                     "on c.WorkFlowTypeID=d.id where  a.DelFlag=0 ";
             IList iList = new ArrayList();
-            iList = this.WorkFlowApproveService.FindIListTBySql(Hql);
+            iList = this.WorkFlowApproveService.FindIListTBySql(sql);
             string list = "";
             if (iList.Count > 0)
                 list = getWorkFlowsStrBySql(iList);

@@ -91,17 +91,17 @@ namespace QUAROREX.WebSite.Controllers
             string output = "{Rows:[";
             int workFlowId;
             int.TryParse(WorkFlowID, out workFlowId);
-            IList taskInstances = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo WHERE  DelFlag=0 AND WorkFlowID=" + workFlowId);
-            output += childWorkFlowInfos(taskInstances, version);
+            IList workFlowInfos = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo WHERE  DelFlag=0 AND WorkFlowID=" + workFlowId);
+            output += childWorkFlowInfos(workFlowInfos, version);
             output += "]}";
             return output;
         }
-        public string childWorkFlowInfos(IList workFlowInfoRoles, String version)
+        public string childWorkFlowInfos(IList workFlowInfos, String version)
         {
             string output = "";
-            for (int i = 0; i < workFlowInfoRoles.Count; i++)
+            for (int i = 0; i < workFlowInfos.Count; i++)
             {
-                WorkFlowInfo workFlowInfo = (WorkFlowInfo)workFlowInfoRoles[i];
+                WorkFlowInfo workFlowInfo = (WorkFlowInfo)workFlowInfos[i];
                 if (!workFlowInfo.DelFlag)
                 {
                     string json = "{";
@@ -122,7 +122,7 @@ namespace QUAROREX.WebSite.Controllers
                     json += "}";
 
                     output += json;
-                    if (i < workFlowInfoRoles.Count - 1)
+                    if (i < workFlowInfos.Count - 1)
                     {
                         output += ",";
                     }
@@ -165,19 +165,19 @@ namespace QUAROREX.WebSite.Controllers
                     wi.version = version;
                 }
                 WorkFlowInfoService.SaveOrUpdate(wi);
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = true;
-                LoginResultDTO1.Message = "成功";
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = true;
+                result.Message = "成功";
+                result.ReturnUrl = "";
+                return Json(result);
             }
-            catch (Exception ext1)
+            catch (Exception ex)
             {
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = false;
-                LoginResultDTO1.Message = ext1.Message;
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = ex.Message;
+                result.ReturnUrl = "";
+                return Json(result);
             }
 
         }
@@ -208,31 +208,31 @@ namespace QUAROREX.WebSite.Controllers
             {
                 return "";
             }
-            WorkFlow dp = WorkFlowService.Get(Convert.ToInt32(ID));
-            if (dp != null)
-                return childWorkFlow(dp);
+            WorkFlow workFlow = WorkFlowService.Get(Convert.ToInt32(ID));
+            if (workFlow != null)
+                return childWorkFlow(workFlow);
             else
                 return "";
         }
-        public string childWorkFlow(QUAROREX.Model.WorkFlow dp)
+        public string childWorkFlow(QUAROREX.Model.WorkFlow workFlow)
         {
             string output = "{Rows:[";
-            if (dp != null)
+            if (workFlow != null)
             {
-                if (dp.WorkFlowInfos.Count > 0)
+                if (workFlow.WorkFlowInfos.Count > 0)
                 {
-                    output += childWorkFlowInfosD(dp.WorkFlowInfos);
+                    output += childWorkFlowInfosD(workFlow.WorkFlowInfos);
                 }
             }
             output += "]}";
             return output;
         }
-        public string childWorkFlowInfosD(IList<WorkFlowInfo> userRoles)
+        public string childWorkFlowInfosD(IList<WorkFlowInfo> workFlowInfos)
         {
             string output = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFlowInfos.Count; i++)
             {
-                WorkFlowInfo workFlowInfo = userRoles[i];
+                WorkFlowInfo workFlowInfo = workFlowInfos[i];
                 if (!workFlowInfo.DelFlag)
                 {
                     string json = "{";
@@ -252,7 +252,7 @@ namespace QUAROREX.WebSite.Controllers
                     json += "}";
 
                     output += json;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFlowInfos.Count - 1)
                     {
                         output += ",";
                     }
@@ -268,18 +268,18 @@ namespace QUAROREX.WebSite.Controllers
             string output = "{Rows:[";
             int workFlowId;
             int.TryParse(WorkFlowID, out workFlowId);
-            IList taskInstances = WorkFlowService.FindIListTByHql("FROM WorkFlow WHERE  DelFlag=0 AND ID=" + workFlowId);
-            output += childWorkFlows(taskInstances);
+            IList workFlows = WorkFlowService.FindIListTByHql("FROM WorkFlow WHERE  DelFlag=0 AND ID=" + workFlowId);
+            output += childWorkFlows(workFlows);
             output += "]}";
             return output;
         }
 
-        public string childWorkFlows(IList userRoles)
+        public string childWorkFlows(IList workFlows)
         {
             string output = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFlows.Count; i++)
             {
-                WorkFlow workFlow = (WorkFlow)userRoles[i];
+                WorkFlow workFlow = (WorkFlow)workFlows[i];
                 if (!workFlow.DelFlag)
                 {
                     string json = "{";
@@ -295,7 +295,7 @@ namespace QUAROREX.WebSite.Controllers
                     json += "}";
 
                     output += json;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFlows.Count - 1)
                     {
                         output += ",";
                     }
@@ -313,28 +313,28 @@ namespace QUAROREX.WebSite.Controllers
                 try
                 {
                     WorkFlowService.SaveOrUpdate(workFlow);
-                    LoginResultDTO LoginResultDTO = new LoginResultDTO();
-                    LoginResultDTO.Success = true;
-                    LoginResultDTO.Message = "成功";
-                    LoginResultDTO.ReturnUrl = "";
-                    return Json(LoginResultDTO);
+                    LoginResultDTO result = new LoginResultDTO();
+                    result.Success = true;
+                    result.Message = "成功";
+                    result.ReturnUrl = "";
+                    return Json(result);
                 }
                 catch (Exception e)
                 {
-                    LoginResultDTO LoginResultDTO = new LoginResultDTO();
-                    LoginResultDTO.Success = false;
-                    LoginResultDTO.Message = "失败:" + e.Message;
-                    LoginResultDTO.ReturnUrl = "";
-                    return Json(LoginResultDTO);
+                    LoginResultDTO result = new LoginResultDTO();
+                    result.Success = false;
+                    result.Message = "失败:" + e.Message;
+                    result.ReturnUrl = "";
+                    return Json(result);
                 }
             }
             else
             {
-                LoginResultDTO LoginResultDTO = new LoginResultDTO();
-                LoginResultDTO.Success = false;
-                LoginResultDTO.Message = "ID为[" + ID + "]的流程不存在";
-                LoginResultDTO.ReturnUrl = "";
-                return Json(LoginResultDTO);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = "ID为[" + ID + "]的流程不存在";
+                result.ReturnUrl = "";
+                return Json(result);
             }
         }
     }

@@ -102,17 +102,17 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkFlowTypes()
         {
             string output = "{Rows:[";
-            IList taskInstances = WorkFlowTypeService.getRootWorkFlowTypes();
-            output += childWorkFlowTypes(taskInstances);
+            IList workFlowTypes = WorkFlowTypeService.getRootWorkFlowTypes();
+            output += childWorkFlowTypes(workFlowTypes);
             output += "]}";
             return output;
         }
-        public string childWorkFlowTypes(IList workFlowTypeRoles)
+        public string childWorkFlowTypes(IList workFlowTypes)
         {
             string output = "";
-            for (int i = 0; i < workFlowTypeRoles.Count; i++)
+            for (int i = 0; i < workFlowTypes.Count; i++)
             {
-                WorkFlowType workFlowType = (WorkFlowType)workFlowTypeRoles[i];
+                WorkFlowType workFlowType = (WorkFlowType)workFlowTypes[i];
                 if (!workFlowType.DelFlag)
                 {
                     string json = "{";
@@ -130,7 +130,7 @@ namespace QUAROREX.WebSite.Controllers
                     json += "}";
 
                     output += json;
-                    if (i < workFlowTypeRoles.Count - 1)
+                    if (i < workFlowTypes.Count - 1)
                     {
                         output += ",";
                     }
@@ -151,11 +151,11 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         if (wt.WorkFlows.Count > 0)
                         {
-                            LoginResultDTO LoginResultDTO = new LoginResultDTO();
-                            LoginResultDTO.Success = false;
-                            LoginResultDTO.Message = "尚有流程在使用该类型，不能删除";
-                            LoginResultDTO.ReturnUrl = "";
-                            return Json(LoginResultDTO);
+                            LoginResultDTO result1 = new LoginResultDTO();
+                            result1.Success = false;
+                            result1.Message = "尚有流程在使用该类型，不能删除";
+                            result1.ReturnUrl = "";
+                            return Json(result1);
                         }
                     }
                     wt.Name = workFlowType.Name;
@@ -169,19 +169,19 @@ namespace QUAROREX.WebSite.Controllers
                     wt = workFlowType;
                 }
                 WorkFlowTypeService.SaveOrUpdate(wt);
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = true;
-                LoginResultDTO1.Message = "成功";
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = true;
+                result.Message = "成功";
+                result.ReturnUrl = "";
+                return Json(result);
             }
-            catch (Exception ext1)
+            catch (Exception ex)
             {
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = false;
-                LoginResultDTO1.Message = ext1.Message;
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = ex.Message;
+                result.ReturnUrl = "";
+                return Json(result);
             }
 
         }

@@ -129,8 +129,8 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkForms()
         {
             string str = "{Rows:[";
-            IList workFormRoles = WorkFormService.getRootWorkForms();
-            str += childWorkForms(workFormRoles);
+            IList workForms = WorkFormService.getRootWorkForms();
+            str += childWorkForms(workForms);
             str += "]}";
             return str;
         }
@@ -139,12 +139,12 @@ namespace QUAROREX.WebSite.Controllers
         /// </summary>
         /// <param name="workFormRoles">WorkForms列表</param>
         /// <returns>WorkForms列表（树形结构）</returns>
-        public string childWorkForms(IList workFormRoles)
+        public string childWorkForms(IList workForms)
         {
             string str = "";
-            for (int i = 0; i < workFormRoles.Count; i++)
+            for (int i = 0; i < workForms.Count; i++)
             {
-                WorkForm m = (WorkForm)workFormRoles[i];
+                WorkForm m = (WorkForm)workForms[i];
                 if (m.DelFlag == false)
                 {
                     string str1 = "{";
@@ -159,7 +159,7 @@ namespace QUAROREX.WebSite.Controllers
                     str1 += "DelFlag:'" + flag + "'";
                     str1 += "}";
                     str += str1;
-                    if (i < workFormRoles.Count - 1)
+                    if (i < workForms.Count - 1)
                     {
                         str += ",";
                     }
@@ -199,11 +199,11 @@ namespace QUAROREX.WebSite.Controllers
             }
             catch (Exception ee)
             {
-                LoginResultDTO ee1 = new LoginResultDTO();
-                ee1.Success = false;
-                ee1.Message = ee.Message;
-                ee1.ReturnUrl = "";
-                return Json(ee1);
+                LoginResultDTO lr = new LoginResultDTO();
+                lr.Success = false;
+                lr.Message = ee.Message;
+                lr.ReturnUrl = "";
+                return Json(lr);
             }
         }
         [NonAction]
@@ -253,14 +253,14 @@ namespace QUAROREX.WebSite.Controllers
         /// </summary>
         /// <param name="dp">类型</param>
         /// <returns>该类型下的子表单</returns>
-        public string childWorkFormType(WorkFormType dp)
+        public string childWorkFormType(WorkFormType workFormType)
         {
             string str = "{Rows:[";
-            if (dp != null)
+            if (workFormType != null)
             {
-                if (dp.WorkForms.Count > 0)
+                if (workFormType.WorkForms.Count > 0)
                 {
-                    str += childWorkFormsD(dp.WorkForms);
+                    str += childWorkFormsD(workFormType.WorkForms);
                 }
             }
             str += "]}";
@@ -272,12 +272,12 @@ namespace QUAROREX.WebSite.Controllers
         /// </summary>
         /// <param name="userRoles">表单列表</param>
         /// <returns>表单列表（树形结构）</returns>
-        public string childWorkFormsD(IList<WorkForm> userRoles)
+        public string childWorkFormsD(IList<WorkForm> workForms)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workForms.Count; i++)
             {
-                WorkForm m = userRoles[i];
+                WorkForm m = workForms[i];
                 if (m.DelFlag == false)
                 {
                     string str1 = "{";
@@ -294,7 +294,7 @@ namespace QUAROREX.WebSite.Controllers
                     str1 += "DelFlag:'" + flag + "'";
                     str1 += "}";
                     str += str1;
-                    if (i < userRoles.Count - 1)
+                    if (i < workForms.Count - 1)
                     {
                         str += ",";
                     }
@@ -310,8 +310,8 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkFormTypes()
         {
             string str = "{Rows:[";
-            IList userRoles = WorkFormTypeService.getRootWorkFormTypes();
-            str += childWorkFormTypes(userRoles);
+            IList workFormTypes = WorkFormTypeService.getRootWorkFormTypes();
+            str += childWorkFormTypes(workFormTypes);
             str += "]}";
             return str;
         }
@@ -320,12 +320,12 @@ namespace QUAROREX.WebSite.Controllers
         /// </summary>
         /// <param name="userRoles">ilist表单类型列表</param>
         /// <returns>表单类型字符数列</returns>
-        public string childWorkFormTypes(IList userRoles)
+        public string childWorkFormTypes(IList workFormTypes)
         {
             string str = "";
-            for (int i = 0; i < userRoles.Count; i++)
+            for (int i = 0; i < workFormTypes.Count; i++)
             {
-                WorkFormType m = (WorkFormType)userRoles[i];
+                WorkFormType m = (WorkFormType)workFormTypes[i];
                 if (m.DelFlag == false)
                 {
                     string str1 = "{";
@@ -338,7 +338,7 @@ namespace QUAROREX.WebSite.Controllers
                     str1 += "DelFlag:'" + flag + "'";
                     str1 += "}";
                     str += str1;
-                    if (i < userRoles.Count - 1)
+                    if (i < workFormTypes.Count - 1)
                     {
                         str += ",";
                     }
@@ -455,11 +455,11 @@ namespace QUAROREX.WebSite.Controllers
             }
             catch (Exception ee)
             {
-                LoginResultDTO ee1 = new LoginResultDTO();
-                ee1.Success = false;
-                ee1.Message = ee.Message;
-                ee1.ReturnUrl = "";
-                return Json(ee1);
+                LoginResultDTO s = new LoginResultDTO();
+                s.Success = false;
+                s.Message = ee.Message;
+                s.ReturnUrl = "";
+                return Json(s);
             }
         }
 
@@ -490,18 +490,18 @@ namespace QUAROREX.WebSite.Controllers
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
             WorkFlowApprove wfa = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            WorkFlowInfo wf = new WorkFlowInfo();
-            wf = wfa.WorkFlowInfo;
-            WorkFlow ws = new WorkFlow();
-            ws = wf.WorkFlow;
+            WorkFlowInfo workFlowInfo = new WorkFlowInfo();
+            workFlowInfo = wfa.WorkFlowInfo;
+            WorkFlow workFlow = new WorkFlow();
+            workFlow = workFlowInfo.WorkFlow;
             
             WorkForm wr = new WorkForm();
-            if (ws != null)
-                wr = ws.WorkForm;
+            if (workFlow != null)
+                wr = workFlow.WorkForm;
             ViewData["WorkFlowApprove"] = wfa;
-            ViewData["WorkFlowInfo"] = wf;
+            ViewData["WorkFlowInfo"] = workFlowInfo;
             ViewData["WorkForm"] = wr;
-            ViewData["WorkFlow"] = ws;
+            ViewData["WorkFlow"] = workFlow;
             string sql = "JEWorkForm_" + wr.ID;
             sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
             DataSet ds = new DataSet();
@@ -576,15 +576,15 @@ namespace QUAROREX.WebSite.Controllers
 
                 for (int i = 0; i < workFlowApproves.Count; i++)
                 {
-                    WorkFlowApprove waf = (WorkFlowApprove)workFlowApproves[i];
+                    WorkFlowApprove approve = (WorkFlowApprove)workFlowApproves[i];
                     content += "<tr>";
                     content += "<td>" + i.ToString() + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
-                    content += "<td>" + waf.SubTime + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
-                    content += "<td>" + waf.RegTime + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.Info) + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.Node == null ? "" : waf.Node.name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.SubUser == null ? "" : approve.SubUser.Name) + "</td>";
+                    content += "<td>" + approve.SubTime + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.RegUser == null ? "" : approve.RegUser.Name) + "</td>";
+                    content += "<td>" + approve.RegTime + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.Info) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.Node == null ? "" : approve.Node.name) + "</td>";
                     content += "</tr>";
                 }
                 content += "<tfoot><tr>";
@@ -599,7 +599,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (ws == null ? 0 : ws.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
             content += HttpUtility.UrlDecode(wr.InnerHtml);
             content += "</div>";
@@ -622,18 +622,18 @@ namespace QUAROREX.WebSite.Controllers
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
             WorkFlowApprove wfa = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            WorkFlowInfo wf = new WorkFlowInfo();
-            wf = wfa.WorkFlowInfo;
-            WorkFlow ws = new WorkFlow();
-            ws = wf.WorkFlow;
+            WorkFlowInfo workFlowInfo = new WorkFlowInfo();
+            workFlowInfo = wfa.WorkFlowInfo;
+            WorkFlow workFlow = new WorkFlow();
+            workFlow = workFlowInfo.WorkFlow;
 
             WorkForm wr = new WorkForm();
-            if (ws != null)
-                wr = ws.WorkForm;
+            if (workFlow != null)
+                wr = workFlow.WorkForm;
             ViewData["WorkFlowApprove"] = wfa;
-            ViewData["WorkFlowInfo"] = wf;
+            ViewData["WorkFlowInfo"] = workFlowInfo;
             ViewData["WorkForm"] = wr;
-            ViewData["WorkFlow"] = ws;
+            ViewData["WorkFlow"] = workFlow;
 
             string sql = "JEWorkForm_" + wr.ID;
             sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
@@ -678,16 +678,16 @@ namespace QUAROREX.WebSite.Controllers
 
                 for (int i = 0; i < workFlowApproves.Count; i++)
                 {
-                    WorkFlowApprove waf = (WorkFlowApprove)workFlowApproves[i];
+                    WorkFlowApprove approve = (WorkFlowApprove)workFlowApproves[i];
                     content += "<tr>";
                     content += "<td>" + i.ToString() + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.SubUser == null ? "" : waf.SubUser.Name) + "</td>";
-                    content += "<td>" + waf.SubTime + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.RegUser == null ? "" : waf.RegUser.Name) + "</td>";
-                    content += "<td>" + waf.RegTime + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.Info) + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.Node == null ? "" : waf.Node.name) + "</td>";
-                    content += "<td>" + HttpUtility.HtmlEncode(waf.description) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.SubUser == null ? "" : approve.SubUser.Name) + "</td>";
+                    content += "<td>" + approve.SubTime + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.RegUser == null ? "" : approve.RegUser.Name) + "</td>";
+                    content += "<td>" + approve.RegTime + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.Info) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.Node == null ? "" : approve.Node.name) + "</td>";
+                    content += "<td>" + HttpUtility.HtmlEncode(approve.description) + "</td>";
                     content += "</tr>";
                 }
                 content += "<tfoot><tr>";
@@ -703,7 +703,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (ws == null ? 0 : ws.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
             content += HttpUtility.UrlDecode(wr.InnerHtml);
             content += "</div>";
@@ -996,11 +996,11 @@ namespace QUAROREX.WebSite.Controllers
             }
             catch (Exception ee)
             {
-                LoginResultDTO ee1 = new LoginResultDTO();
-                ee1.Success = false;
-                ee1.Message = ee.Message;
-                ee1.ReturnUrl = "";
-                return Json(ee1);
+                LoginResultDTO lr = new LoginResultDTO();
+                lr.Success = false;
+                lr.Message = ee.Message;
+                lr.ReturnUrl = "";
+                return Json(lr);
             }
         }
         #endregion

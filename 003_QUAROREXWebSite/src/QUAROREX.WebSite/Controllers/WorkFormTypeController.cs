@@ -103,17 +103,17 @@ namespace QUAROREX.WebSite.Controllers
         public string getRootWorkFormTypes()
         {
             string output = "{Rows:[";
-            IList taskInstances = WorkFormTypeService.getRootWorkFormTypes();
-            output += childWorkFormTypes(taskInstances);
+            IList workFormTypes = WorkFormTypeService.getRootWorkFormTypes();
+            output += childWorkFormTypes(workFormTypes);
             output += "]}";
             return output;
         }
-        public string childWorkFormTypes(IList workFormTypeRoles)
+        public string childWorkFormTypes(IList workFormTypes)
         {
             string output = "";
-            for (int i = 0; i < workFormTypeRoles.Count; i++)
+            for (int i = 0; i < workFormTypes.Count; i++)
             {
-                WorkFormType workFormType = (WorkFormType)workFormTypeRoles[i];
+                WorkFormType workFormType = (WorkFormType)workFormTypes[i];
                 if (!workFormType.DelFlag)
                 {
                     string json = "{";
@@ -130,7 +130,7 @@ namespace QUAROREX.WebSite.Controllers
                     json += "}";
 
                     output += json;
-                    if (i < workFormTypeRoles.Count - 1)
+                    if (i < workFormTypes.Count - 1)
                     {
                         output += ",";
                     }
@@ -151,11 +151,11 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         if (wt.WorkForms.Count > 0)
                         {
-                            LoginResultDTO LoginResultDTO = new LoginResultDTO();
-                            LoginResultDTO.Success = false;
-                            LoginResultDTO.Message = "尚有表单在使用该类型，不能删除";
-                            LoginResultDTO.ReturnUrl = "";
-                            return Json(LoginResultDTO);
+                            LoginResultDTO result1 = new LoginResultDTO();
+                            result1.Success = false;
+                            result1.Message = "尚有表单在使用该类型，不能删除";
+                            result1.ReturnUrl = "";
+                            return Json(result1);
                         }
                     }
                     wt.Name = workFormType.Name;
@@ -168,19 +168,19 @@ namespace QUAROREX.WebSite.Controllers
                     wt = workFormType;
                 }
                 WorkFormTypeService.SaveOrUpdate(wt);
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = true;
-                LoginResultDTO1.Message = "成功";
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = true;
+                result.Message = "成功";
+                result.ReturnUrl = "";
+                return Json(result);
             }
-            catch (Exception ext1)
+            catch (Exception ex)
             {
-                LoginResultDTO LoginResultDTO1 = new LoginResultDTO();
-                LoginResultDTO1.Success = false;
-                LoginResultDTO1.Message = ext1.Message;
-                LoginResultDTO1.ReturnUrl = "";
-                return Json(LoginResultDTO1);
+                LoginResultDTO result = new LoginResultDTO();
+                result.Success = false;
+                result.Message = ex.Message;
+                result.ReturnUrl = "";
+                return Json(result);
             }
 
         }
