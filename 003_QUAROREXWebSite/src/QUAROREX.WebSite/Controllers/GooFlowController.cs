@@ -51,8 +51,7 @@ namespace QUAROREX.WebSite.Controllers
             string jsonResult = "";
             if (gooFlow.WorkFlowInfoID > 0)
             {
-                WorkFlowInfo workFlowInfo = new WorkFlowInfo();
-                workFlowInfo = WorkFlowInfoService.Get(gooFlow.WorkFlowInfoID);
+                WorkFlowInfo workFlowInfo = WorkFlowInfoService.Get(gooFlow.WorkFlowInfoID);
                 if (workFlowInfo != null && workFlowInfo.GooFlows.Count > 0)
                 {
                     //通过工作流主键获取所有流程

@@ -89,8 +89,7 @@ namespace QUAROREX.WebSite.Controllers
             Model.User currentuser = UserService.Get(Convert.ToInt32(ID));
             try
             {
-                IList works = new ArrayList();
-                works = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE RegUserID=" + Convert.ToInt32(ID) + " AND RegTime is null AND OverFlag=0 AND DelFlag=0");
+                IList works = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE RegUserID=" + Convert.ToInt32(ID) + " AND RegTime is null AND OverFlag=0 AND DelFlag=0");
 
                 if (works.Count > 0)
                 {

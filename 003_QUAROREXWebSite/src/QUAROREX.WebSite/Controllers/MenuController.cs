@@ -293,8 +293,7 @@ namespace QUAROREX.WebSite.Controllers
                         String[] ids = MenuRoles.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < ids.Length; i++)
                         {
-                            Model.MenuRole menurole = new Model.MenuRole();
-                            menurole = MenuRoleService.Get(Convert.ToInt32(ids[i]));
+                            Model.MenuRole menurole = MenuRoleService.Get(Convert.ToInt32(ids[i]));
                             menuroles.Add(menurole);
                         }
                         cuMenu.MenuRoles = menuroles;
@@ -322,8 +321,7 @@ namespace QUAROREX.WebSite.Controllers
                         String[] ids = MenuRoles.Split(',');
                         for (int i = 0; i < ids.Length; i++)
                         {
-                            Model.MenuRole menurole = new Model.MenuRole();
-                            menurole = MenuRoleService.Get(Convert.ToInt32(ids[i]));
+                            Model.MenuRole menurole = MenuRoleService.Get(Convert.ToInt32(ids[i]));
                             menuroles.Add(menurole);
                         }
                         cuMenu.MenuRoles = menuroles;

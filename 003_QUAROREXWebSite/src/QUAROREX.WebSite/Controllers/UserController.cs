@@ -128,8 +128,7 @@ namespace QUAROREX.WebSite.Controllers
                         string[] strs = MenuRoles.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < strs.Length; i++)
                         {
-                            MenuRole ms1 = new MenuRole();
-                            ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
+                            MenuRole ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
                             ms.Add(ms1);
                         }
                         u.MenuRoles = ms;
@@ -158,8 +157,7 @@ namespace QUAROREX.WebSite.Controllers
                         string[] strs = MenuRoles.Split(',');
                         for (int i = 0; i < strs.Length; i++)
                         {
-                            MenuRole ms1 = new MenuRole();
-                            ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
+                            MenuRole ms1 = MenuRoleService.Get(Convert.ToInt32(strs[i]));
                             ms.Add(ms1);
                         }
                         u.MenuRoles = ms;

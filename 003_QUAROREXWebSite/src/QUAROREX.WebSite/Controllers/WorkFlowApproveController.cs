@@ -339,8 +339,7 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     foreach (var obj in wfas)
                     {
-                        WorkFlowApprove approve = new WorkFlowApprove();
-                        approve = (WorkFlowApprove)obj;
+                        WorkFlowApprove approve = (WorkFlowApprove)obj;
                         approve.OverFlag = true;
                         approve.EndTime = logDate;
                         WorkFlowApproveService.Update(approve);
@@ -402,8 +401,7 @@ namespace QUAROREX.WebSite.Controllers
         public ActionResult SelectNextStep(string WorkFlowApproveID, string DataID)
         {
             string step = "";
-            WorkFlowApprove workFlowApprove = new WorkFlowApprove();
-            workFlowApprove = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+            WorkFlowApprove workFlowApprove = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
 
             if (workFlowApprove.Node != null)
             {
@@ -456,8 +454,7 @@ namespace QUAROREX.WebSite.Controllers
                 WorkFlowApprove workFlowApprove = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                 Node node = workFlowApprove.Node;
                 GooFlow gooFlow = node.GooFlow;
-                string data = "";
-                data = getUsersStr(gooFlow.Lines, node.key_);
+                string data = getUsersStr(gooFlow.Lines, node.key_);
                 ViewData["Data"] = data;
                 ViewData["NodeIDSub"] = node.ID;
                 ViewData["NodeIDReg"] = NodeIDReg;
@@ -476,8 +473,7 @@ namespace QUAROREX.WebSite.Controllers
             try
             {
                 Node node = NodeService.Get(Convert.ToInt32(NodeID));
-                string data = "";
-                data = getUserStrByNode(node);
+                string data = getUserStrByNode(node);
                 ViewData["Data"] = data;
                 ViewData["NodeIDSub"] = node.ID;
                 ViewData["NodeIDReg"] = NodeIDReg;
@@ -498,7 +494,6 @@ namespace QUAROREX.WebSite.Controllers
             {
                 WorkFlowInfo workFlowInfo = WorkFlowInfoService.Get(Convert.ToInt32(WorkFlowInfoID));
                 User SubUser = UserService.Get(Convert.ToInt32(SubUserID));
-                IList<User> netuser = new List<User>();
                 IList<GooFlow> GooFlows = workFlowInfo.GooFlows;
                 if (GooFlows.Count > 0)
                 {
@@ -674,8 +669,7 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     User LoginUser = UserService.Get(Convert.ToInt32(cookie["ID"]));
                     string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    WorkFlowApprove root = new WorkFlowApprove();
-                    root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+                    WorkFlowApprove root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                     if (root.RegUser == null)//审批人为空，默认为提交人
                     {
                         root.RegUser = root.SubUser;
@@ -690,8 +684,7 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         foreach (var obj in wfas)
                         {
-                            WorkFlowApprove approve = new WorkFlowApprove();
-                            approve = (WorkFlowApprove)obj;
+                            WorkFlowApprove approve = (WorkFlowApprove)obj;
                             approve.DelFlag = true;
                             approve.description = "管理员[" + LoginUser.Name + "]于[" + logDate + "]退回流程操作时删掉该步骤";
                             WorkFlowApproveService.Update(approve);
@@ -735,8 +728,7 @@ namespace QUAROREX.WebSite.Controllers
                 {
                     User LoginUser = UserService.Get(Convert.ToInt32(cookie["ID"]));
                     string logDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    WorkFlowApprove root = new WorkFlowApprove();
-                    root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+                    WorkFlowApprove root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
                     root.description = "管理员[" + LoginUser.Name + "]于[" + logDate + "]结束流程";
                     WorkFlowApproveService.Update(root);
 
@@ -745,8 +737,7 @@ namespace QUAROREX.WebSite.Controllers
                     {
                         foreach (var obj in wfas)
                         {
-                            WorkFlowApprove approve = new WorkFlowApprove();
-                            approve = (WorkFlowApprove)obj;
+                            WorkFlowApprove approve = (WorkFlowApprove)obj;
                             approve.OverFlag = true;
                             approve.EndTime = logDate;
                             WorkFlowApproveService.Update(approve);
@@ -793,8 +784,7 @@ namespace QUAROREX.WebSite.Controllers
 
             HttpCookie cookie = Request.Cookies["User"];
 
-            WorkFlowApprove root = new WorkFlowApprove();
-            root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
+            WorkFlowApprove root = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
             Node nodereg = NodeService.Get(Convert.ToInt32(NodeIDReg));
             if ("".Equals(RegUserID))
             {

@@ -496,8 +496,7 @@ namespace QUAROREX.WebSite.Controllers
 
         public ActionResult MyFlow()
         {
-            IList WorkFlowTypes = new ArrayList();
-            WorkFlowTypes = this.WorkFlowTypeService.FindIListTByHql("FROM WorkFlowType WHERE DelFlag=0");
+            IList WorkFlowTypes = this.WorkFlowTypeService.FindIListTByHql("FROM WorkFlowType WHERE DelFlag=0");
             ViewData["WorkFlowType"] = WorkFlowTypes;
             return View();
         }
@@ -507,7 +506,7 @@ namespace QUAROREX.WebSite.Controllers
         {
             string workFlowStr = "";
             IList iList = new ArrayList();
-            HttpCookie user = ((HttpCookie)Request.Cookies["User"]);
+            HttpCookie user = Request.Cookies["User"];
             long userId;
             if (user != null && long.TryParse(user["ID"], out userId))
             {
@@ -532,8 +531,7 @@ namespace QUAROREX.WebSite.Controllers
                     "c.Name Name_,d.Name type_,c.ID WorkFlowID_,a.WorkFlowInfoID from WorkFlowApprove a inner join WorkFlowInfo b on " +
                     "a.WorkFlowInfoID=b.ID inner join WorkFlow c on b.WorkFlowID=c.ID inner join WorkFlowType d " +
                     "on c.WorkFlowTypeID=d.id where  a.DelFlag=0 ";
-            IList iList = new ArrayList();
-            iList = this.WorkFlowApproveService.FindIListTBySql(sql);
+            IList iList = this.WorkFlowApproveService.FindIListTBySql(sql);
             string list = "";
             if (iList.Count > 0)
                 list = getWorkFlowsStrBySql(iList);

@@ -155,8 +155,7 @@ namespace QUAROREX.WebSite.Controllers
                     else
                         StrSql = "SELECT id,version FROM WorkFlowInfo WHERE DelFlag=0 AND WorkFlowID =" + workFlowInfo.WorkFlowID
                                + " AND PID IS NULL ORDER BY version desc LIMIT 1";
-                    IList list = new ArrayList();
-                    list = WorkFlowService.FindIListTBySql(StrSql);
+                    IList list = WorkFlowService.FindIListTBySql(StrSql);
                     if (list.Count > 0)
                     {
                         object[] o = (object[])list[0];

@@ -358,8 +358,7 @@ namespace QUAROREX.WebSite.Controllers
 
         public string GetInnerHtml(string WorkFormID)
         {
-            string html = "";
-            html = WorkFormService.Get(Convert.ToInt32(WorkFormID)).InnerHtml;
+            string html = WorkFormService.Get(Convert.ToInt32(WorkFormID)).InnerHtml;
             return html;
         }
         public JsonResult SaveInnerHtml(string WorkFormID,string param, string dataFiled)
@@ -375,8 +374,7 @@ namespace QUAROREX.WebSite.Controllers
             alkeys.Add("createtime");
             IList ilkeys = alkeys;
             string sql = "";
-            WorkForm workForm = new WorkForm();
-            workForm = WorkFormService.Get(Convert.ToInt32(WorkFormID));
+            WorkForm workForm = WorkFormService.Get(Convert.ToInt32(WorkFormID));
             workForm.InnerHtml = param;
             
             JObject ob = JObject.Parse(dataFiled.Trim());
@@ -402,8 +400,7 @@ namespace QUAROREX.WebSite.Controllers
 
                 string tbname = "JEWorkForm_" + WorkFormID;
                 string sqlcheck = "select * from pg_tables where tablename='"+tbname.ToLower()+"'";
-                 IList ilsqlcheck = new ArrayList();
-                 ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
+                 IList ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
                  if (ilsqlcheck!=null)//不为空说明有查询结果返回
                  {
                      if(ilsqlcheck.Count==0)//没有表建立
@@ -468,10 +465,8 @@ namespace QUAROREX.WebSite.Controllers
             HttpCookie hc = Request.Cookies["User"];
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
-            WorkFlow aw = new WorkFlow();
-            aw = WorkFlowService.Get(w.ID);//传入ID
-            WorkForm wr = new WorkForm();
-            wr = aw.WorkForm;
+            WorkFlow aw = WorkFlowService.Get(w.ID);//传入ID
+            WorkForm wr = aw.WorkForm;
             ViewData["WorkForm"] = wr;//将表单数据写入视图页面
             ViewData["WorkFlow"] = aw;
             IList list = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo Where DelFlag=0 AND version=" + aw.version + " And WorkFlowID=" + aw.ID);
@@ -490,10 +485,8 @@ namespace QUAROREX.WebSite.Controllers
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
             WorkFlowApprove wfa = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            WorkFlowInfo workFlowInfo = new WorkFlowInfo();
-            workFlowInfo = wfa.WorkFlowInfo;
-            WorkFlow workFlow = new WorkFlow();
-            workFlow = workFlowInfo.WorkFlow;
+            WorkFlowInfo workFlowInfo = wfa.WorkFlowInfo;
+            WorkFlow workFlow = workFlowInfo.WorkFlow;
             
             WorkForm wr = new WorkForm();
             if (workFlow != null)
@@ -502,10 +495,9 @@ namespace QUAROREX.WebSite.Controllers
             ViewData["WorkFlowInfo"] = workFlowInfo;
             ViewData["WorkForm"] = wr;
             ViewData["WorkFlow"] = workFlow;
-            string sql = "JEWorkForm_" + wr.ID;
-            sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
-            DataSet ds = new DataSet();
-            ds = WorkFlowService.FindIDataSetTBySql(sql);
+            string tbname = "JEWorkForm_" + wr.ID;
+            string sql = "select * from " + tbname + " where id='" + SqlEscape(DataID) + "'";
+            DataSet ds = WorkFlowService.FindIDataSetTBySql(sql);
             ViewData["ds"] = ds;
             string content = "";
             content += "<link href=\"../../Content/table/table.css\" rel=\"stylesheet\" />";
@@ -558,8 +550,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "</table>";
             content += "</div>";
             content += "<div title=\"流程办理情况\" style=\"height: 150px\">";
-            IList workFlowApproves = new List<WorkFlowApprove>();
-            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
+            IList workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
             if (workFlowApproves.Count > 0)
             {
 
@@ -622,10 +613,8 @@ namespace QUAROREX.WebSite.Controllers
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
             WorkFlowApprove wfa = WorkFlowApproveService.Get(Convert.ToInt32(WorkFlowApproveID));
-            WorkFlowInfo workFlowInfo = new WorkFlowInfo();
-            workFlowInfo = wfa.WorkFlowInfo;
-            WorkFlow workFlow = new WorkFlow();
-            workFlow = workFlowInfo.WorkFlow;
+            WorkFlowInfo workFlowInfo = wfa.WorkFlowInfo;
+            WorkFlow workFlow = workFlowInfo.WorkFlow;
 
             WorkForm wr = new WorkForm();
             if (workFlow != null)
@@ -635,10 +624,9 @@ namespace QUAROREX.WebSite.Controllers
             ViewData["WorkForm"] = wr;
             ViewData["WorkFlow"] = workFlow;
 
-            string sql = "JEWorkForm_" + wr.ID;
-            sql = "select * from " + sql + " where id='" + SqlEscape(DataID) + "'";
-            DataSet ds = new DataSet();
-            ds = WorkFlowService.FindIDataSetTBySql(sql);
+            string tbname = "JEWorkForm_" + wr.ID;
+            string sql = "select * from " + tbname + " where id='" + SqlEscape(DataID) + "'";
+            DataSet ds = WorkFlowService.FindIDataSetTBySql(sql);
             ViewData["ds"] = ds;
             string content = "";
             content += "<link href=\"../../Content/table/table.css\" rel=\"stylesheet\" />";
@@ -659,8 +647,7 @@ namespace QUAROREX.WebSite.Controllers
             content += "<div id=\"tab1\" style=\"width: auto; overflow: hidden; border: 1px solid #A3C0E8;\">";
      
             content += "<div title=\"流程办理情况\" style=\"height: 150px\">";
-            IList workFlowApproves = new List<WorkFlowApprove>();
-            workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
+            IList workFlowApproves = WorkFlowApproveService.FindIListTByHql("FROM WorkFlowApprove WHERE DelFlag=0 AND DataID='" + SqlEscape(DataID) + "' order by ID");
             if (workFlowApproves.Count > 0)
             {
 
@@ -741,8 +728,7 @@ namespace QUAROREX.WebSite.Controllers
             //首先判断表单下的数据库表是否已经创建，否则返回该数据表尚未创建，请联系管理员
             string tbname = "JEWorkForm_" + WorkForm_ID_;
             string sqlcheck = "select * from pg_tables where tablename='" + SqlEscape(tbname.ToLower()) + "'";
-            IList ilsqlcheck = new ArrayList();
-            ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
+            IList ilsqlcheck = WorkFormService.FindIListTBySql(sqlcheck);
             if (ilsqlcheck != null)//不为空说明有查询结果返回
             {
                 if (ilsqlcheck.Count == 0)//没有表建立
@@ -769,8 +755,7 @@ namespace QUAROREX.WebSite.Controllers
             alkeys.Add("delflag");
             alkeys.Add("createtime");
             IList ilkeys = alkeys;
-            WorkForm wr = new WorkForm();
-            wr = WorkFormService.Get(Convert.ToInt32(WorkForm_ID_));
+            WorkForm wr = WorkFormService.Get(Convert.ToInt32(WorkForm_ID_));
             WorkFlow workFlow = WorkFlowService.Get(Convert.ToInt32(WorkFlow_ID_));
 
             WorkFlowInfo wi = new WorkFlowInfo();
