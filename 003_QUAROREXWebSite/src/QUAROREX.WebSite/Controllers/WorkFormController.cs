@@ -465,17 +465,17 @@ namespace QUAROREX.WebSite.Controllers
             HttpCookie hc = Request.Cookies["User"];
             User user = UserService.Get(Convert.ToInt32(hc["ID"]));
             ViewData["User"] = user;
-            WorkFlow aw = WorkFlowService.Get(w.ID);//传入ID
-            WorkForm wr = aw.WorkForm;
-            ViewData["WorkForm"] = wr;//将表单数据写入视图页面
-            ViewData["WorkFlow"] = aw;
-            IList list = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo Where DelFlag=0 AND version=" + aw.version + " And WorkFlowID=" + aw.ID);
-            WorkFlowInfo ww = new WorkFlowInfo();
+            WorkFlow workFlow = WorkFlowService.Get(w.ID);//传入ID
+            WorkForm workForm = workFlow.WorkForm;
+            ViewData["WorkForm"] = workForm;//将表单数据写入视图页面
+            ViewData["WorkFlow"] = workFlow;
+            IList list = WorkFlowInfoService.FindIListTByHql("FROM WorkFlowInfo Where DelFlag=0 AND version=" + workFlow.version + " And WorkFlowID=" + workFlow.ID);
+            WorkFlowInfo workFlowInfo = new WorkFlowInfo();
             if (list.Count > 0)
             {
-                ww = (WorkFlowInfo)list[0];
+                workFlowInfo = (WorkFlowInfo)list[0];
             }
-            ViewData["WorkFlowInfo"] = ww;
+            ViewData["WorkFlowInfo"] = workFlowInfo;
             return View();
         }
 
@@ -488,14 +488,14 @@ namespace QUAROREX.WebSite.Controllers
             WorkFlowInfo workFlowInfo = wfa.WorkFlowInfo;
             WorkFlow workFlow = workFlowInfo.WorkFlow;
             
-            WorkForm wr = new WorkForm();
+            WorkForm workForm = new WorkForm();
             if (workFlow != null)
-                wr = workFlow.WorkForm;
+                workForm = workFlow.WorkForm;
             ViewData["WorkFlowApprove"] = wfa;
             ViewData["WorkFlowInfo"] = workFlowInfo;
-            ViewData["WorkForm"] = wr;
+            ViewData["WorkForm"] = workForm;
             ViewData["WorkFlow"] = workFlow;
-            string tbname = "JEWorkForm_" + wr.ID;
+            string tbname = "JEWorkForm_" + workForm.ID;
             string sql = "select * from " + tbname + " where id='" + SqlEscape(DataID) + "'";
             DataSet ds = WorkFlowService.FindIDataSetTBySql(sql);
             ViewData["ds"] = ds;
@@ -590,9 +590,9 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + workForm.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
-            content += HttpUtility.UrlDecode(wr.InnerHtml);
+            content += HttpUtility.UrlDecode(workForm.InnerHtml);
             content += "</div>";
             content += "</form>";
             content += "</td></tr>";
@@ -616,15 +616,15 @@ namespace QUAROREX.WebSite.Controllers
             WorkFlowInfo workFlowInfo = wfa.WorkFlowInfo;
             WorkFlow workFlow = workFlowInfo.WorkFlow;
 
-            WorkForm wr = new WorkForm();
+            WorkForm workForm = new WorkForm();
             if (workFlow != null)
-                wr = workFlow.WorkForm;
+                workForm = workFlow.WorkForm;
             ViewData["WorkFlowApprove"] = wfa;
             ViewData["WorkFlowInfo"] = workFlowInfo;
-            ViewData["WorkForm"] = wr;
+            ViewData["WorkForm"] = workForm;
             ViewData["WorkFlow"] = workFlow;
 
-            string tbname = "JEWorkForm_" + wr.ID;
+            string tbname = "JEWorkForm_" + workForm.ID;
             string sql = "select * from " + tbname + " where id='" + SqlEscape(DataID) + "'";
             DataSet ds = WorkFlowService.FindIDataSetTBySql(sql);
             ViewData["ds"] = ds;
@@ -690,9 +690,9 @@ namespace QUAROREX.WebSite.Controllers
             content += "</div>";
             content += "</td></tr>";
             content += "<tr><td>"; //form
-            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + wr.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
+            content += "<form name=\"form\" method=\"post\" action=\"/WorkForm/SaveForm?WorkForm_ID_=" + workForm.ID + "&WorkFlow_ID_=" + (workFlow == null ? 0 : workFlow.ID) + "&DataID=" + wfa.DataID + "\" id=\"form\">";
             content += "<div id=\"Content\" style=\"font-size:12px;margin:0;padding:0;border:0px solid #e0e0e0\">";
-            content += HttpUtility.UrlDecode(wr.InnerHtml);
+            content += HttpUtility.UrlDecode(workForm.InnerHtml);
             content += "</div>";
             content += "</form>";
             content += "</td></tr>";
@@ -755,7 +755,7 @@ namespace QUAROREX.WebSite.Controllers
             alkeys.Add("delflag");
             alkeys.Add("createtime");
             IList ilkeys = alkeys;
-            WorkForm wr = WorkFormService.Get(Convert.ToInt32(WorkForm_ID_));
+            WorkForm workForm = WorkFormService.Get(Convert.ToInt32(WorkForm_ID_));
             WorkFlow workFlow = WorkFlowService.Get(Convert.ToInt32(WorkFlow_ID_));
 
             WorkFlowInfo wi = new WorkFlowInfo();
@@ -930,7 +930,7 @@ namespace QUAROREX.WebSite.Controllers
             string fields = "";
             string values = "";
             string fieldvalues = "";
-            string[] s_fields = wr.Fields.Split(',');
+            string[] s_fields = workForm.Fields.Split(',');
             for (int i = 0; i < s_fields.Length; i++)
             {
                 string name = s_fields[i].ToLower();//所有字段设置为小写，否则插入数据时需要加双引号或者中括号,以避免区分大小写
@@ -946,7 +946,7 @@ namespace QUAROREX.WebSite.Controllers
             {
                 if ("".Equals((DataID ?? "").Trim()))
                 {
-                    sql = "insert into JEWorkForm_" + wr.ID + " (id,";
+                    sql = "insert into JEWorkForm_" + workForm.ID + " (id,";
                     sql += fields.Substring(0, fields.Length - 1);
                     sql = sql + ") values('" + dataID + "',";
                     sql += values.Substring(0, values.Length - 1);
@@ -954,7 +954,7 @@ namespace QUAROREX.WebSite.Controllers
                 }
                 else
                 {
-                    sql = "update JEWorkForm_" + wr.ID + " set ";
+                    sql = "update JEWorkForm_" + workForm.ID + " set ";
                     sql += fieldvalues.Substring(0, fieldvalues.Length - 1);
                     sql = sql + " where id='" + SqlEscape(DataID) + "'";
                 }
